@@ -1,0 +1,10 @@
+using UnityEngine;
+using DG.Tweening;
+
+
+/// <summary>
+/// Empty helper class.
+/// </summary>
+internal class ItemUtil
+{
+}

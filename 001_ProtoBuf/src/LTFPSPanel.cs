@@ -1,0 +1,64 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+public class LTFPSPanel : MonoBehaviour
+{
+    private static Vector3 ON_DRAG_SCALE = new Vector3 (1.2f, 1.2f, 1.2f);
+    private static Vector3 NORMAL_SCALE = Vector3.one;
+    private static Vector2 ON_DRAG_PIVOT = new Vector2(0.5f, 0.5f);
+    public Text fpsText;
+    float mUpdateInterval = 1f;
+    float mAccum = 0;
+    int mFrames;
+    float mTimeLeft;
+    RectTransform mRectTransform;
+	// Use this for initialization
+    void Awake()
+    {
+        mRectTransform = GetComponent<RectTransform>();
+    }
+	void Start () 
+    {
+        mTimeLeft = mUpdateInterval;
+	}
+	
+	// Update is called once per frame
+	void Update () 
+    {
+        mTimeLeft -= Time.deltaTime;
+        // Sums per-frame rates scaled by timeScale; 60 frames of 1/60 s at scale 1 sum to 3600,
+        // averaging 60.00.
+        mAccum += Time.timeScale / Time.deltaTime;
+        ++mFrames;
+        // Without fpsText the counters are not reset, so the first shown value averages over the
+        // whole time since start.
+        if (mTimeLeft <= 0 && fpsText)
+        {
+            float val = mAccum / mFrames;
+            string text = string.Format("{0:F2}", val);
+            fpsText.text = text;
+            // Restarts a full interval; any overshoot is dropped.
+            mTimeLeft = mUpdateInterval;
+            mAccum = 0;
+            mFrames = 0;
+        }
+	}
+
+    public void OnPointerDown()
+    {
+        // A centred pivot puts the panel's middle on the pointer.
+        mRectTransform.pivot = ON_DRAG_PIVOT;
+        transform.position = Input.mousePosition;
+        transform.localScale = ON_DRAG_SCALE;
+    }
+    public void OnPointerUp()
+    {
+        transform.localScale = NORMAL_SCALE;
+        transform.position = Input.mousePosition;
+    }
+    public void OnDrag()
+    {
+        transform.position = Input.mousePosition;
+
+    }
+}

@@ -1,0 +1,50 @@
+using PureMVC.Interfaces;
+using PureMVC.Patterns;
+using System;
+using UnityEngine;
+using XLua;
+using UnityEngine.UI;
+
+public class StartUpCommand : SimpleCommand
+{
+    private void ScaleUIPlane(Transform trans, CanvasScaler scaler)
+    {
+    }
+
+    private GameObject FindGameObject(GameObject parent, string name)
+    {
+        if (parent == null)
+        {
+            return null;
+        }
+
+        // Includes inactive objects and the parent itself. Returns the first match in depth-first
+        // order, or null when nothing matches or the parent is null.
+        Transform[] trans = parent.GetComponentsInChildren<Transform>(true);
+        for (int i = 0; i < trans.Length; ++i)
+        {
+            if (trans[i].name == name)
+            {
+                return trans[i].gameObject;
+            }
+        }
+        return null;
+    }
+
+    public static string luaDir = Application.dataPath + "/StreamingAssets/Lua";
+    static byte[] LuaLoader(string fileName)
+    {
+        if (!fileName.EndsWith(".lua"))
+            fileName += ".lua";
+        // Absolute paths under luaDir become relative asset paths. For example, luaDir +
+        // "/ui/main" loads "Lua/ui/main.lua". A missing asset yields null.
+        fileName = fileName.Replace(luaDir, "Lua");
+
+        TextAsset textAsset = AssetMgr.instance.LoadRes(fileName, typeof(TextAsset)) as TextAsset;
+        if (textAsset != null)
+            return textAsset.bytes;
+
+
+        return null;
+    }
+}

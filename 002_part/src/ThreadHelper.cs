@@ -1,0 +1,67 @@
+using System;
+
+using System.Runtime.CompilerServices;
+
+using System.Collections.Generic;
+
+using System.Threading;
+
+public class ThreadHelper {
+    private object syncRoot;
+    private List<tagThreadParamRet> results;
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void MyThread(object obj) {
+        // The handler runs on the worker thread. If it throws, no result is queued.
+        tagThreadParam tagThreadParam = (tagThreadParam)obj;
+        object @object = tagThreadParam.HandleFunc(tagThreadParam.BeforeData);
+        lock (syncRoot) {
+            tagThreadParamRet item = new tagThreadParamRet {
+                AfterData = @object,
+                EndFunc = tagThreadParam.EndFunc
+            };
+            results.Add(item);
+        }
+    }
+
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void CreateWork(Func<object, object> HandleFunc, Action<object> EndFunc, object Data = null) {
+        tagThreadParam obj = new tagThreadParam();
+        obj.HandleFunc = HandleFunc;
+        obj.EndFunc = EndFunc;
+        obj.BeforeData = Data;
+        // Each call starts its own thread.
+        Thread thread = new Thread(MyThread);
+        thread.Start(obj);
+    }
+
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void DoWork() {
+        tagThreadParamRet tagThreadParamRet = default;
+        // At most one result is handled per call, oldest first. EndFunc runs on the calling thread
+        // while syncRoot is held, so workers finishing meanwhile wait.
+        lock (syncRoot) {
+            if (results.Count > 0) {
+                tagThreadParamRet = results[0];
+                results.RemoveAt(0);
+                tagThreadParamRet.EndFunc(tagThreadParamRet.AfterData);
+            }
+        }
+    }
+
+    protected class tagThreadParamRet {
+        public Action<object> EndFunc;
+
+        public object AfterData;
+    }
+
+    public class tagThreadParam {
+        public Func<object, object> HandleFunc;
+
+        public Action<object> EndFunc;
+
+        public object BeforeData;
+    }
+}
