@@ -10,12 +10,12 @@ using UnityEngine;
 public class SocketBlockClient
 {
     private Socket  m_Socket;
-    private byte[]  m_RecvBuff;
-    private List<byte[]> m_lstRecvPackets;
-    private List<byte[]> m_lstSendPackets;
+    private byte[]  m_RecvBuff = new byte[30710];
+    private List<byte[]> m_lstRecvPackets = new List<byte[]>();
+    private List<byte[]> m_lstSendPackets = new List<byte[]>();
 
-    private object  m_lockRecv;
-    private object  m_lockSend;
+    private object  m_lockRecv = new object();
+    private object  m_lockSend = new object();
 
     private Thread  m_ThreadSend;
     private Thread  m_ThreadRecv;
@@ -324,7 +324,9 @@ public class SocketBlockClient
     private void SendThread()
     {
         byte[] pSendPacket = null;
-        while (true)
+        // Thread.Abort does nothing on .NET, so the thread ends once Close has dropped its socket.
+        Socket socket = m_Socket;
+        while (socket == m_Socket)
         {
             pSendPacket = null;
 

@@ -27,6 +27,17 @@ public class TCPClientVer {
     private int headerLength;
     private List<string> errorMessages;
 
+    public TCPClientVer() {
+        recvBuffer = new byte[MaxBufferSize];
+        receivedPackets = new List<byte[]>();
+        pendingPackets = new List<byte[]>();
+        recvLock = new object();
+        sendLock = new object();
+        // A 2-byte length prefix, as every sibling client frames its packets.
+        headerLength = 2;
+        errorMessages = new List<string>();
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     ~TCPClientVer() {
         Close();

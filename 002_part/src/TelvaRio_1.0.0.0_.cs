@@ -198,8 +198,9 @@ public class AsyncSocketClient
             connectArgs.Completed += delegate (object sender, SocketAsyncEventArgs e)
             {
                 OnConnected(sender, e);
-                // Receiving starts only after the caller's callback has run.
-                m_Socket.BeginReceive(m_RecvBuffer, 0, m_RecvBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
+                // Receiving starts only after the caller's callback has run, and only on a connection.
+                if (e.SocketError == SocketError.Success && m_Socket != null)
+                    m_Socket.BeginReceive(m_RecvBuffer, 0, m_RecvBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
             };
             m_Socket.ConnectAsync(connectArgs);
         }

@@ -7,8 +7,8 @@ using System.Collections.Generic;
 using System.Threading;
 
 public class ThreadHelper {
-    private object syncRoot;
-    private List<tagThreadParamRet> results;
+    private object syncRoot = new object();
+    private List<tagThreadParamRet> results = new List<tagThreadParamRet>();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void MyThread(object obj) {

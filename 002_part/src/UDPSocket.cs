@@ -173,19 +173,10 @@ public class UDPSocket
 		m_listRecvPacket.Clear();
 		m_listSendPacket.Clear();
 
-		if (m_hSendThread != null)
-		{
-			m_hSendThread.Abort();
-			m_hSendThread.Join();
-			m_hSendThread = null;
-		}
-
-		if (m_hRecvThread != null)
-		{
-			m_hRecvThread.Abort();
-			m_hRecvThread.Join();
-			m_hRecvThread = null;
-		}
+		// .NET has no Thread.Abort: the receive thread ends when its socket closes, the send
+		// thread when it is no longer m_hSendThread.
+		m_hSendThread = null;
+		m_hRecvThread = null;
 	}
 
 	public bool IsOpen()
@@ -233,7 +224,7 @@ public class UDPSocket
 	
 	private void SendThread()
 	{
-		while (true)
+		while (m_hSendThread == Thread.CurrentThread)
 		{
 			tagPacket packet = null;
 			// Dequeue under the lock but send outside it, so Send callers never wait on the
