@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using VisaGameLib;
 
 /// <summary>
 /// Scene root for a battle: creates managers and UI, and switches between melee and escape scenes.

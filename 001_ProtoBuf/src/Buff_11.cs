@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameLogic;
 using System;
 
 public class Buff_11 : Buff

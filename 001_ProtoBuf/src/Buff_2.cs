@@ -66,7 +66,7 @@ class Buff_2 : Buff
         m_fBuffSpeed = 1 / fSpeedRatio;
         m_fBuffTime = fBuffDistance / m_fBuffSpeed;
         
-        m_Owner.ChangeMotionState(Charactor2D.eMotionState.Run, "Sprint", m_fBuffTime);
+        m_Owner.ChangeMotionState(Charactor2D.eMotionState.Run, "Sprint", m_fBuffTime, 1f);
         Transform fxTranStr = GameUtil.FindChild(base.transform, "Effect_Sprinttrail");
         fxTranStr.gameObject.SetActive(true);
         trail = fxTranStr.GetComponent<TrailRenderer>();

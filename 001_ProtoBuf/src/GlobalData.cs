@@ -26,6 +26,9 @@ public class GlobalData : PureSingleton<GlobalData>
         // Each flag is true only when its value is exactly 1. A missing key or a non-integer value
         // throws instead of defaulting.
         m_bIsXiaomi = ((int)publidData["useSDK"]) == 1 ? true : false;
+        // The web base URL and the main server's address come from the settings.
+        m_ServerUrl = (string)publidData["serverUrl"];
+        m_CommonServerData = new tagServerData { ip = (string)publidData["commonServerIp"], port = (short)(int)publidData["commonServerPort"] };
 
         JsonData debugData = ConfigMgr.instance.LoadConfig("Config/game/config_debug");
         m_bIsDebug = ((int)debugData["openDebug"]) == 1 ? true : false;

@@ -210,6 +210,7 @@ public class LuaGameMain : MySingleton<LuaGameMain>
             Debug.Log("key:" + (key != null ? key.Length : 0) + " bytes");
             m_ServerList[idx] = new tagServerData { ip = sIP, port = port, key = key };
         }
+        StartPingBattleServerAndConnect();
     }
     public void RegBattleInfoEvent()
     {

@@ -153,7 +153,7 @@ public class SoundMgr : MySingleton<SoundMgr>
 	}
 	
 	
-	public void PlayBgSound(string soundPath, bool bLoop)
+	public void PlayBgSound(string soundPath, bool bLoop = true)
 	{
 		// Asking for the current track again does nothing, so it does not restart. While
 		// background sound is disabled the request is dropped and not remembered.

@@ -7,6 +7,29 @@ using UnityEngine.UI;
 
 public class StartUpCommand : SimpleCommand
 {
+    /// <summary>
+    /// START_UP joins the Lua loader, connects the main server and waits for its battle-server list;
+    /// CMD_CONNECT_BATTLE_SERVER connects the battle channel to the server picked and opens the battle scene.
+    /// </summary>
+    public override void Execute(INotification notification)
+    {
+        LuaGameMain main = LuaGameMain.instance;
+        if (notification.Name == LuaGameMain.CMD_CONNECT_BATTLE_SERVER)
+        {
+            tagServerData server = GlobalData.instance.m_BattleServerData;
+            if (main.m_BattleMsgHandler == null)
+                main.m_BattleMsgHandler = new MsgHandler();
+            main.m_BattleMsgHandler.ConnectServer(server.ip, server.port, null);
+            UILoading.LoadNewScene("EatMain", null, null);
+            return;
+        }
+        AppFacade.instance.RegisterCommand(LuaGameMain.CMD_CONNECT_BATTLE_SERVER, typeof(StartUpCommand));
+        main.m_LuaEngine.AddLoader(LuaLoader);
+        main.RegBattleInfoEvent();
+        tagServerData common = GlobalData.instance.m_CommonServerData;
+        main.m_MsgHandler.ConnectServer(common.ip, common.port, null);
+    }
+
     private void ScaleUIPlane(Transform trans, CanvasScaler scaler)
     {
     }

@@ -2,9 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using com.game.data;
-using com.game.protocol;
-using com.game;
 
 /// <summary>
 /// Feedback form. It sends a reply with the checked categories, and keeps an unsent draft across

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using com.game.module.Battle;
 
 //游戏结束属性
 public class UIGameover : MonoBehaviour

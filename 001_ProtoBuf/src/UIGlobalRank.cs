@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using com.game;
 
 /// <summary>
 /// Global leaderboard screen. It shows the player's own entry and then adds list rows over time.

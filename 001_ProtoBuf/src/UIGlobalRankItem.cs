@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using com.game;
 
 /// <summary>
 /// One leaderboard row. Assigning Data fills in every field of the row.

@@ -147,12 +147,15 @@ public class SocketBlockClient
                 SocketAsyncEventArgs E = new SocketAsyncEventArgs();
                 E.RemoteEndPoint = remoteEP;
                 // The threads start in this callback, before OnConnected runs.
-                E.Completed += delegate(object sender, SocketAsyncEventArgs e)
+                EventHandler<SocketAsyncEventArgs> completed = delegate(object sender, SocketAsyncEventArgs e)
                 {
                     pFunc();
                     OnConnected(sender, e);
                 };
-                m_Socket.ConnectAsync(E);
+                E.Completed += completed;
+                // A connect that finishes at once raises no Completed on .NET, so it is handed on here.
+                if (!m_Socket.ConnectAsync(E))
+                    completed(m_Socket, E);
             }
         }
 

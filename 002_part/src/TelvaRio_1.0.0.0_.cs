@@ -195,14 +195,17 @@ public class AsyncSocketClient
         {
             SocketAsyncEventArgs connectArgs = new SocketAsyncEventArgs();
             connectArgs.RemoteEndPoint = remoteEndPoint;
-            connectArgs.Completed += delegate (object sender, SocketAsyncEventArgs e)
+            EventHandler<SocketAsyncEventArgs> completed = delegate (object sender, SocketAsyncEventArgs e)
             {
                 OnConnected(sender, e);
                 // Receiving starts only after the caller's callback has run, and only on a connection.
                 if (e.SocketError == SocketError.Success && m_Socket != null)
                     m_Socket.BeginReceive(m_RecvBuffer, 0, m_RecvBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
             };
-            m_Socket.ConnectAsync(connectArgs);
+            connectArgs.Completed += completed;
+            // A connect that finishes at once raises no Completed on .NET, so it is handed on here.
+            if (!m_Socket.ConnectAsync(connectArgs))
+                completed(m_Socket, connectArgs);
         }
 
         // Errors from an earlier connection are dropped.

@@ -1,4 +1,3 @@
-using Renvoro.BattleShared.Skill.Data;
 using UnityEngine;
 
 namespace Cfg

@@ -1,0 +1,9 @@
+/// <summary>
+/// State of the battle mic button.
+/// </summary>
+public enum eVoiceState
+{
+    disable,
+    enable,
+    selected,
+}

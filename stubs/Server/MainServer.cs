@@ -1,0 +1,39 @@
+// Stand-in for the game's main server: the battle-server list on connect (message 180).
+using System;
+using System.IO;
+using System.Text;
+
+public class MainServer
+{
+    private readonly int m_nBattlePort;
+
+    public MainServer(int battlePort)
+    {
+        m_nBattlePort = battlePort;
+    }
+
+    public void Accept(Conn conn)
+    {
+        conn.Run(OnPacket, c => { });
+        conn.Send(180, ServerList());
+    }
+
+    /// <summary>Message 180: an Int16 count, then a 16-byte ASCII IP, an Int16 port and an 80-byte key each.</summary>
+    byte[] ServerList()
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        writer.Write((short)1);
+        byte[] ip = new byte[16];
+        Encoding.ASCII.GetBytes("127.0.0.1").CopyTo(ip, 0);
+        writer.Write(ip);
+        writer.Write((short)m_nBattlePort);
+        writer.Write(new byte[80]);
+        return stream.ToArray();
+    }
+
+    void OnPacket(Conn conn, int msgId, byte[] body)
+    {
+        Console.WriteLine("[main] message " + msgId + " (" + body.Length + " bytes)");
+    }
+}

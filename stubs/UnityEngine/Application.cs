@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Application: data folders under the run directory, log callbacks, OpenURL and Quit.
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        private static LogCallback s_LogCallback;
+
+        static Application()
+        {
+            Debug.LogMessage += (condition, stackTrace, type) => s_LogCallback?.Invoke(condition, stackTrace, type);
+        }
+
+        public static string dataPath { get { return Folder("Data"); } }
+        public static string persistentDataPath { get { return Folder("PersistentData"); } }
+
+        private static string Folder(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Directory.GetCurrentDirectory(), name)).FullName;
+        }
+
+        /// <summary>Makes the handler the one that receives every log message (null removes it).</summary>
+        public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
+
+        public static void OpenURL(string url) { System.Console.WriteLine("OpenURL: " + url); }
+
+        public static void Quit() { EngineLoop.QuitRequested = true; }
+    }
+}
