@@ -1,23 +1,77 @@
-// Stand-in for the game's battle server: answers the ping.
+// Stand-in for the game's battle server: players, rooms and the handlers of each part of the game
+// (each part in its own BattleServer.*.cs file, joined in through its Init method).
 using System;
+using System.Collections.Generic;
 
-public class BattleServer
+public partial class BattleServer
 {
+    public class Player
+    {
+        public Conn m_Conn;
+        public int m_nRoleId;
+        public Room m_Room;
+    }
+
+    public class Room
+    {
+        public int m_nMode;
+        public List<Player> m_Players = new List<Player>();
+    }
+
+    /// <summary>Every handler runs under this lock, and so does the round's clock.</summary>
+    public readonly object m_Lock = new object();
+    public readonly List<Room> m_Rooms = new List<Room>();
+    private readonly Dictionary<int, Action<Player, byte[]>> m_Handlers = new Dictionary<int, Action<Player, byte[]>>();
+    private int m_nLastRoleId;
+
+    public BattleServer()
+    {
+        m_Handlers[(int)eGameMessage.CMSG_PING] = (player, body) => player.m_Conn.Send((int)eGameMessage.CMSG_PING, body);
+        InitMatch();
+        InitBattle();
+        InitItems();
+        InitMonsters();
+        InitRound();
+        InitVoice();
+    }
+
+    partial void InitMatch();
+    partial void InitBattle();
+    partial void InitItems();
+    partial void InitMonsters();
+    partial void InitRound();
+    partial void InitVoice();
+    partial void OnLeave(Player player);
+
     public void Accept(Conn conn)
     {
-        conn.Run(OnPacket, c => { });
+        lock (m_Lock)
+            conn.m_Tag = new Player { m_Conn = conn, m_nRoleId = ++m_nLastRoleId };
+        conn.Run(OnPacket, c =>
+        {
+            lock (m_Lock)
+                OnLeave((Player)c.m_Tag);
+        });
     }
 
     void OnPacket(Conn conn, int msgId, byte[] body)
     {
-        switch (msgId)
+        lock (m_Lock)
         {
-            case (int)eGameMessage.CMSG_PING:
-                conn.Send(msgId, body);
-                break;
-            default:
+            if (m_Handlers.TryGetValue(msgId, out Action<Player, byte[]> handler))
+                handler((Player)conn.m_Tag, body);
+            else
                 Console.WriteLine("[battle] message " + msgId + " (" + body.Length + " bytes)");
-                break;
+        }
+    }
+
+    /// <summary>Sends to every player of the room, but the one given.</summary>
+    public void SendRoom(Room room, int msgId, byte[] body, Player except = null)
+    {
+        foreach (Player p in room.m_Players)
+        {
+            if (p != except)
+                p.m_Conn.Send(msgId, body);
         }
     }
 }

@@ -1,16 +1,27 @@
-// Stand-in for the game's main server: the battle-server list on connect (message 180).
+// Stand-in for the game's main server: the battle-server list on connect (message 180), and the
+// handlers of each part of the game (each part in its own MainServer.*.cs file, joined in through
+// its Init method).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
-public class MainServer
+public partial class MainServer
 {
     private readonly int m_nBattlePort;
+    /// <summary>Every handler runs under this lock.</summary>
+    public readonly object m_Lock = new object();
+    private readonly Dictionary<int, Action<Conn, byte[]>> m_Handlers = new Dictionary<int, Action<Conn, byte[]>>();
 
     public MainServer(int battlePort)
     {
         m_nBattlePort = battlePort;
+        InitLobby();
+        InitRound();
     }
+
+    partial void InitLobby();
+    partial void InitRound();
 
     public void Accept(Conn conn)
     {
@@ -34,6 +45,12 @@ public class MainServer
 
     void OnPacket(Conn conn, int msgId, byte[] body)
     {
-        Console.WriteLine("[main] message " + msgId + " (" + body.Length + " bytes)");
+        lock (m_Lock)
+        {
+            if (m_Handlers.TryGetValue(msgId, out Action<Conn, byte[]> handler))
+                handler(conn, body);
+            else
+                Console.WriteLine("[main] message " + msgId + " (" + body.Length + " bytes)");
+        }
     }
 }
