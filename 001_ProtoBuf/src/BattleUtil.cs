@@ -33,7 +33,7 @@ class BattleUtil
         damage_atter = Mathf.Clamp(damage_atter, 0, Defener.m_nHp);
 
 		//增加的EXP经验值
-        int damage_defener = (int)((float)Attacker.m_pRoleCfg["damageexperience"]*nDamage);
+        int damage_defener = (int)((float)(double)Attacker.m_pRoleCfg["damageexperience"]*nDamage);
         damage_defener = (int)(damage_defener * Attacker.m_fSkillRatio);
         damage_defener = (int)(damage_defener * Attacker.m_fAttackRatio);
         if (UnityEngine.Random.Range(0f, 1f) <= Attacker.m_fCritialRatio && Attacker.m_fCritialRatio > 0)

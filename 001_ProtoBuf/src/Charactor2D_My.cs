@@ -409,11 +409,11 @@ public class Charactor2D_My : Charactor2D
         {
             // Regeneration is a per-second rate from config. For example, deltaTime 0.02 with
             // recoveryTime 5 adds 0.1.
-            AddMp(Time.deltaTime * (float)m_pRoleCfg["recoveryTime"]);
+            AddMp(Time.deltaTime * (float)(double)m_pRoleCfg["recoveryTime"]);
         }
         if (m_fSp < m_fMaxSp)
         {
-            AddSp(Time.deltaTime * (float)m_pRoleCfg["SkillrecoveryTime"]);
+            AddSp(Time.deltaTime * (float)(double)m_pRoleCfg["SkillrecoveryTime"]);
         }
 
         CheckTargetVaild();
@@ -473,7 +473,7 @@ public class Charactor2D_My : Charactor2D
 
         SkillData skill = FindSkill(skillId);
 
-        float fCoolTime = (float)GameUtil.m_pSkillCfg[skillId + string.Empty]["coolTime"];
+        float fCoolTime = (float)(double)GameUtil.m_pSkillCfg[skillId + string.Empty]["coolTime"];
         var elapsed = Time.time - skill.m_fLastUseTime;
         var remain = fCoolTime - elapsed;
         if (remain > 0)
