@@ -14,6 +14,9 @@ public static class Commands
         if (words.Length == 0)
             return now;
         string arg = words.Length > 1 ? words[1] : null;
+        // A path may hold spaces ("QQtipsText/QQ group"): click, down, up and show take the rest of the line.
+        if (words.Length > 2 && Array.IndexOf(new[] { "click", "down", "up", "show" }, words[0]) >= 0)
+            arg += " " + words[2];
         GameObject target = arg == null ? null : Find(arg);
         if (target == null && words[0] != "wait" && words[0] != "key" && !(words[0] == "show" && arg == null))
         {
