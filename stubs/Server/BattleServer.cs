@@ -21,6 +21,8 @@ public partial class BattleServer
     /// <summary>Every handler runs under this lock, and so does the round's clock.</summary>
     public readonly object m_Lock = new object();
     public readonly List<Room> m_Rooms = new List<Room>();
+    /// <summary>Every connected player, in a room or in the lobby.</summary>
+    public readonly List<Player> m_Players = new List<Player>();
     private readonly Dictionary<int, Action<Player, byte[]>> m_Handlers = new Dictionary<int, Action<Player, byte[]>>();
     private int m_nLastRoleId;
 
@@ -46,11 +48,17 @@ public partial class BattleServer
     public void Accept(Conn conn)
     {
         lock (m_Lock)
+        {
             conn.m_Tag = new Player { m_Conn = conn, m_nRoleId = ++m_nLastRoleId };
+            m_Players.Add((Player)conn.m_Tag);
+        }
         conn.Run(OnPacket, c =>
         {
             lock (m_Lock)
+            {
+                m_Players.Remove((Player)c.m_Tag);
                 OnLeave((Player)c.m_Tag);
+            }
         });
     }
 
