@@ -12,7 +12,8 @@ using System.Threading.Tasks;
 public class HttpUtil
 {
     /// <summary>
-    /// DownloadFileAsync reads the file in pieces of this many bytes, one piece a frame at most.
+    /// DownloadFileAsync reads the file in pieces of at most this many bytes (what has arrived), one
+    /// piece a frame at most.
     /// </summary>
     public static int m_nDownLoadFileCacheSize = 1024 * 1024;
 
@@ -65,7 +66,7 @@ public class HttpUtil
         {
             while (true)
             {
-                Task<int> read = input.ReadAtLeastAsync(cache, cache.Length, false).AsTask();
+                Task<int> read = input.ReadAsync(cache, 0, cache.Length);
                 while (!read.IsCompleted)
                 {
                     yield return null;

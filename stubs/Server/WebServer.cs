@@ -1,5 +1,6 @@
 // Stand-in for the game's web server: record.php keeps the posted error logs, check_update.php
-// answers the update URL to an older version, and that URL serves the update file.
+// answers the update URL to an older version, and that URL serves the update file at a network's
+// pace. Each request is answered on its own thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,15 +10,19 @@ using System.Threading;
 
 public class WebServer
 {
-    public const int VERSION = 2;
+    /// <summary>The newest app version: a client whose config_version is below it gets the update URL.</summary>
+    public int m_nVersion = 1;
     public readonly List<Dictionary<string, string>> m_Records = new List<Dictionary<string, string>>();
-    public readonly byte[] m_UpdateFile = new byte[64 * 1024];
+    public readonly byte[] m_UpdateFile = new byte[1024 * 1024];
+    /// <summary>update.apk goes out in pieces of this size, one every PIECE_MS, about 400 KB/s.</summary>
+    const int PIECE = 4 * 1024;
+    const int PIECE_MS = 10;
     private readonly string m_sUrl;
 
     public WebServer(string url)
     {
         m_sUrl = url;
-        new Random(VERSION).NextBytes(m_UpdateFile);
+        new Random(1).NextBytes(m_UpdateFile);
         m_Listener.Prefixes.Add(url);
         m_Listener.Start();
         new Thread(() =>
@@ -25,7 +30,17 @@ public class WebServer
             try
             {
                 while (true)
-                    Answer(m_Listener.GetContext());
+                {
+                    HttpListenerContext context = m_Listener.GetContext();
+                    new Thread(() =>
+                    {
+                        try
+                        {
+                            Answer(context);
+                        }
+                        catch (Exception) { } // the client went away
+                    }) { IsBackground = true }.Start();
+                }
             }
             catch (HttpListenerException) { }
             catch (ObjectDisposedException) { }
@@ -59,11 +74,20 @@ public class WebServer
         else if (page == "check_update.php")
         {
             int.TryParse(context.Request.QueryString["ver"], out int ver);
-            body = Encoding.UTF8.GetBytes(ver < VERSION ? m_sUrl + "update.apk" : "");
+            body = Encoding.UTF8.GetBytes(ver < m_nVersion ? m_sUrl + "update.apk" : "");
+            Console.WriteLine("[web] check_update.php?ver=" + ver + ": \"" + Encoding.UTF8.GetString(body) + "\"");
         }
         else if (page == "update.apk")
         {
-            body = m_UpdateFile;
+            context.Response.ContentLength64 = m_UpdateFile.Length;
+            for (int i = 0; i < m_UpdateFile.Length; i += PIECE)
+            {
+                context.Response.OutputStream.Write(m_UpdateFile, i, Math.Min(PIECE, m_UpdateFile.Length - i));
+                Thread.Sleep(PIECE_MS);
+            }
+            context.Response.Close();
+            Console.WriteLine("[web] update.apk: " + m_UpdateFile.Length + " bytes sent");
+            return;
         }
         else
         {
