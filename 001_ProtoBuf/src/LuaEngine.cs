@@ -36,6 +36,14 @@ public class LuaEngine
     }
 
     /// <summary>
+    /// Runs the script that the loaders find under the search paths; none found runs nothing.
+    /// </summary>
+    public void DoFile(string fileName)
+    {
+        m_LuaEnv.DoFile(fileName);
+    }
+
+    /// <summary>
     /// Calls the Lua global function of that name and returns its results. A name with no global
     /// behind it gives null, so a script loaded later can still define it; an error inside the
     /// function, or a global that is not a function, throws to the caller.

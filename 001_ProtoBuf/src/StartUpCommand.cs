@@ -8,7 +8,8 @@ using UnityEngine.UI;
 public class StartUpCommand : SimpleCommand
 {
     /// <summary>
-    /// START_UP joins the Lua loader, connects the main server and waits for its battle-server list;
+    /// START_UP joins the Lua loader, runs the Lua entry script Lua/main when there is one, checks for
+    /// an app update, connects the main server and waits for its battle-server list;
     /// CMD_CONNECT_BATTLE_SERVER connects the battle channel to the server picked and opens the battle scene.
     /// </summary>
     public override void Execute(INotification notification)
@@ -25,6 +26,8 @@ public class StartUpCommand : SimpleCommand
         }
         AppFacade.instance.RegisterCommand(LuaGameMain.CMD_CONNECT_BATTLE_SERVER, typeof(StartUpCommand));
         main.m_LuaEngine.AddLoader(LuaLoader);
+        main.m_LuaEngine.DoFile("main");
+        GameUtil.UpdateServison();
         main.RegBattleInfoEvent();
         tagServerData common = GlobalData.instance.m_CommonServerData;
         main.m_MsgHandler.ConnectServer(common.ip, common.port, null);
