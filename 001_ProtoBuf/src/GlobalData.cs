@@ -32,6 +32,12 @@ public class GlobalData : PureSingleton<GlobalData>
 
         JsonData debugData = ConfigMgr.instance.LoadConfig("Config/game/config_debug");
         m_bIsDebug = ((int)debugData["openDebug"]) == 1 ? true : false;
+
+        // The test servers of the manual picker (UIIPSelector) come from the settings too.
+        JsonData testData = ConfigMgr.instance.LoadConfig("Config/game/config_testserver");
+        UIIPSelector.m_sIp1 = (string)testData["ip1"];
+        UIIPSelector.m_sIp2 = (string)testData["ip2"];
+        UIIPSelector.m_sIp3 = (string)testData["ip3"];
     }
 }
 

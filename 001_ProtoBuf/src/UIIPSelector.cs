@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Test server picker: each button selects one address and hides the picker. All three use port
-/// 9806.
+/// 9806; GlobalData.Init replaces the addresses with those of Config/game/config_testserver.
 /// </summary>
 public class UIIPSelector : MonoBehaviour 
 {
@@ -54,10 +54,11 @@ public class UIIPSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the main scene is loaded here; the data argument is not read.
+    /// The picked server becomes the battle server, then the battle scene opens.
     /// </summary>
     void SelectIp(tagServerData data)
     {
+        GlobalData.instance.m_BattleServerData = data;
         UILoading.LoadNewScene(m_sSceneName, null, null);
     }
 }
