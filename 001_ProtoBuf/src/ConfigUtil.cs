@@ -179,7 +179,7 @@ public class ConfigUtil
 
         keyName = "surprisedfishiID";
         int surprisedfishiID = (int)item[keyName];
-        if (id < 0) { LogErrorMsg(tableName, keyName, key + string.Empty); return false; }
+        if (surprisedfishiID < 0) { LogErrorMsg(tableName, keyName, key + string.Empty); return false; }
 
         // npcID follows the same '|'-list rule as Profession: non-empty, not starting or ending
         // with '|'.
@@ -219,7 +219,7 @@ public class ConfigUtil
 
         keyName = "damage";
         float damage = (float)(double)item[keyName];
-        if (string.IsNullOrEmpty(model)) { LogErrorMsg(tableName, keyName, damage + string.Empty); return false; }
+        if (damage < 0) { LogErrorMsg(tableName, keyName, damage + string.Empty); return false; }
 
         keyName = "damageexperience";
         float damageexperience = (float)(double)item[keyName];
