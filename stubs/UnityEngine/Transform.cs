@@ -76,10 +76,15 @@ namespace UnityEngine
 
         /// <summary>
         /// Finds a child by relative path ("a/b"), inactive ones included. Under a placeholder, a missing
-        /// path is made of blank children.
+        /// path is made of blank children. A path from a scene root ("/Root/a") is found as GameObject.Find finds it.
         /// </summary>
         public Transform Find(string n)
         {
+            if (n.StartsWith("/"))
+            {
+                GameObject found = GameObject.Find(n);
+                return found == null ? null : found.transform;
+            }
             Transform current = this;
             foreach (string part in n.Split('/'))
             {
