@@ -85,7 +85,7 @@ public static class Commands
         return t.name == name || t.name == name + "(Clone)";
     }
 
-    /// <summary>The active objects under go, one a line, with what each Text, Image, Toggle, Slider and InputField shows.</summary>
+    /// <summary>The active objects under go, one a line, with what each Text, Image, Toggle, Slider, InputField and on-screen console shows.</summary>
     static void Show(GameObject go, int depth, StringBuilder screen)
     {
         if (!go.activeSelf)
@@ -98,6 +98,7 @@ public static class Commands
             else if (c is Toggle toggle) screen.Append(" [Toggle ").Append(toggle.isOn ? "on" : "off").Append("]");
             else if (c is Slider slider) screen.Append(" [Slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append("]");
             else if (c is InputField input) screen.Append(" [InputField \"").Append(input.text).Append("\"]");
+            else if (c is UnityGuiConsole console) lock (console.m_Lines) screen.Append(" [Console: ").Append(string.Join(" | ", console.m_Lines)).Append("]");
         }
         screen.AppendLine();
         for (int i = 0; i < go.transform.childCount; i++)
