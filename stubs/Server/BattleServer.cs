@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public partial class BattleServer
 {
-    public class Player
+    public partial class Player
     {
         public Conn m_Conn;
         public int m_nRoleId;
