@@ -23,7 +23,7 @@ public static class Scenes
         root.AddComponent<LuaGameMain>();
     }
 
-    /// <summary>The battle scene: BattleMain, the main camera following the own fish, and both arenas with their spawn points.</summary>
+    /// <summary>The battle scene: BattleMain, the main camera following the own fish, and both arenas with their spawn points and safe-zone renderer.</summary>
     static void BuildEatMain()
     {
         GameObject camera = new GameObject("Main Camera");
@@ -37,7 +37,7 @@ public static class Scenes
             GameObject born = Child(arena, "BornPoint", Vector3.zero);
             for (int i = 1; i <= 4; i++)
                 Child(born, "BornPoint" + i, new Vector3(i % 2 == 0 ? 8 : -8, i > 2 ? 8 : -8, 0));
-            Child(arena, "pollution", Vector3.zero);
+            Child(arena, "pollution", Vector3.zero).AddComponent<Renderer>();
         }
         new GameObject("BattleMain").AddComponent<BattleMain>();
     }

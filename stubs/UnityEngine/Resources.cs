@@ -121,7 +121,7 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Sets a public field or property from a string, number, bool or [x,y,z] value.</summary>
+        /// <summary>Sets a public field or property from a string, number, bool or [x,y,z] value; a component from a path.</summary>
         private static void SetMember(Component c, string name, JsonElement value)
         {
             FieldInfo field = c.GetType().GetField(name);
@@ -132,6 +132,16 @@ namespace UnityEngine
             {
                 float[] v = Array.ConvertAll(new List<JsonElement>(value.EnumerateArray()).ToArray(), e => e.GetSingle());
                 converted = type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v[2]);
+            }
+            else if (value.ValueKind == JsonValueKind.String && typeof(Component).IsAssignableFrom(type))
+            {
+                // A component member names the described object holding it by its path from the prefab's root.
+                Transform root = c.transform;
+                while (root.parent != null)
+                {
+                    root = root.parent;
+                }
+                converted = root.Find(value.GetString()).GetComponent(type);
             }
             else if (value.ValueKind == JsonValueKind.String)
             {

@@ -75,11 +75,18 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Finds a child by relative path ("a/b"), inactive ones included. Under a placeholder, a missing
-        /// path is made of blank children.
+        /// Finds a child by relative path ("a/b"), inactive ones included; by "/Root/a" an active object from
+        /// an active scene root. Under a placeholder, a missing path is made of blank children.
         /// </summary>
         public Transform Find(string n)
         {
+            if (n.StartsWith("/"))
+            {
+                string[] parts = n.Substring(1).Split(new[] { '/' }, 2);
+                GameObject root = EngineLoop.s_Roots.Find(r => r.name == parts[0] && r.activeSelf);
+                Transform found = root == null || parts.Length == 1 ? root?.transform : root.transform.Find(parts[1]);
+                return found != null && found.gameObject.activeInHierarchy ? found : null;
+            }
             Transform current = this;
             foreach (string part in n.Split('/'))
             {
