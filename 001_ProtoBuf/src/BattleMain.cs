@@ -51,6 +51,8 @@ public class BattleMain : MySingleton<BattleMain>
     }
 
     private SafeArea m_pSafeArea = null;
+    private GameObject m_pSceneMelee;
+    private GameObject m_pSceneEscape;
 
     int m_nLastLockTime = 0;
     #endregion
@@ -83,10 +85,15 @@ public class BattleMain : MySingleton<BattleMain>
     {
         FightMode = (eFightMode)mode;
 
-        // Both scene roots must be active when this runs, because GameObject.Find does not return
-        // inactive objects.
-        GameObject.Find("/Scene_MELEE").SetActive(fightMode == eFightMode.MELEE);
-        GameObject.Find("/Scene_ESCAPE").SetActive(fightMode == eFightMode.ESCAPE);
+        // Both scene roots are found on the first call, while both are still active, because
+        // GameObject.Find does not return inactive objects.
+        if (!m_pSceneMelee)
+        {
+            m_pSceneMelee = GameObject.Find("/Scene_MELEE");
+            m_pSceneEscape = GameObject.Find("/Scene_ESCAPE");
+        }
+        m_pSceneMelee.SetActive(fightMode == eFightMode.MELEE);
+        m_pSceneEscape.SetActive(fightMode == eFightMode.ESCAPE);
 
         if (fightMode == eFightMode.ESCAPE)
         {

@@ -412,6 +412,7 @@ public class NetMsg_Game
         dataBuffer.Attach(msgData);
         int roldId = dataBuffer.ReadInt32();
         UIBattle.instance.m_nRoleId = roldId;
+        LuaGameMain.instance.m_BattleMsgHandler.RegEvent((int)eGameMessage.SMSG_MATCH_ROOM_COMPLETE, OnMatchRoomComplete);
 
     }
     static void OnMatchRoomComplete(int nMsgId, byte[] msgData)
@@ -422,8 +423,8 @@ public class NetMsg_Game
         GameUtil.SetSceneParams(type);
         BattleMain.instance.RefreshScene(type);
         UIBattle.instance.SetFightMode(type);
-        // The handler removes its own registration after the first match result, so a repeated
-        // completion message is ignored until BattleInit registers it again.
+        // The handler removes its own registration after the match result, so a repeated
+        // completion message is ignored until the next match's OK registers it again.
         LuaGameMain.instance.m_BattleMsgHandler.RemoveEvent((int)eGameMessage.SMSG_MATCH_ROOM_COMPLETE);
         UIChooseRole.instance.OnMatchRoomComplete();
     }
@@ -1005,7 +1006,6 @@ public class NetMsg_Game
                 pRole.m_bCanAttack = false;
                 Debug.Log("<color=red>create 主角    roleId:</color>" + nRoleId);
                 UIBattle.instance.gameObject.AddComponent<FPSAndPingRecord>();
-                UIBattle.instance.OnChooseRole();
             }
             else
             {
@@ -1031,6 +1031,10 @@ public class NetMsg_Game
             pRole.Init(nTemplateId);
             pRole.LifeChanged(true);
             pRole.SetNameVisiable(false);
+            if (m_bIsMainRole)
+            {
+                UIBattle.instance.OnChooseRole();
+            }
             SoundMgr.instance.PlayBgSound(UILoading.BG_SOUND1);
         });
     }
