@@ -1,6 +1,8 @@
-// Stand-in for the game's battle server, match part: rooms by mode (a newcomer joins the first open
-// room of the mode asked), leaving them, and the hero choices relayed to the whole room.
+// Stand-in for the game's battle server, match part: a match request is answered with the role id at
+// once and, after the matchmaking wait, puts the player in the first open room of the mode asked;
+// cancel and leave take it out; the hero choices are relayed to the whole room.
 using System;
+using System.Threading.Tasks;
 
 public partial class BattleServer
 {
@@ -8,14 +10,16 @@ public partial class BattleServer
     {
         /// <summary>The body of this player's last choose-role message in its room, or null.</summary>
         public byte[] m_ChooseRole;
+        /// <summary>Counts match requests, cancels and leaves, so a wait they overtook comes to nothing.</summary>
+        public int m_nMatchTicket;
     }
 
     const int ROOM_SIZE = 4;
+    const int MATCH_WAIT_MS = 3000;
 
     partial void InitMatch()
     {
-        // Body: bool match (else cancel), byte mode. Answers OK with the role id, then COMPLETE with
-        // the mode, then the choices already made in the room.
+        // Body: bool match (else cancel), byte mode.
         m_Handlers[(int)eGameMessage.CMSG_MATCH_ROOM] = (player, body) =>
         {
             DataBuffer data = new DataBuffer();
@@ -25,22 +29,16 @@ public partial class BattleServer
             LeaveRoom(player);
             if (!match)
                 return;
-            Room room = m_Rooms.Find(r => r.m_nMode == mode && r.m_Players.Count < ROOM_SIZE);
-            if (room == null)
-            {
-                room = new Room { m_nMode = mode };
-                m_Rooms.Add(room);
-            }
-            room.m_Players.Add(player);
-            player.m_Room = room;
-            Console.WriteLine("[battle] role " + player.m_nRoleId + " joins a room of mode " + mode + " (" + room.m_Players.Count + " players)");
+            int ticket = player.m_nMatchTicket;
             player.m_Conn.Send((int)eGameMessage.SMSG_MATCH_ROOM_OK, BitConverter.GetBytes(player.m_nRoleId));
-            player.m_Conn.Send((int)eGameMessage.SMSG_MATCH_ROOM_COMPLETE, BitConverter.GetBytes(mode));
-            foreach (Player other in room.m_Players)
+            Task.Delay(MATCH_WAIT_MS).ContinueWith(t =>
             {
-                if (other.m_ChooseRole != null)
-                    player.m_Conn.Send((int)eGameMessage.SMSG_PLAYER_CHOOSE_ROLE, other.m_ChooseRole);
-            }
+                lock (m_Lock)
+                {
+                    if (player.m_nMatchTicket == ticket)
+                        JoinRoom(player, mode);
+                }
+            });
         };
         m_Handlers[(int)eGameMessage.CMSG_LEAVE_ROOM] = (player, body) => LeaveRoom(player);
         m_Handlers[(int)eGameMessage.CMSG_PLAYER_CHOOSE_ROLE] = (player, body) =>
@@ -57,9 +55,30 @@ public partial class BattleServer
         LeaveRoom(player);
     }
 
-    /// <summary>Takes the player out of its room; the others drop its fish; an empty room closes.</summary>
+    /// <summary>Puts the player in the first open room of the mode (or a new one): COMPLETE with the mode, then the choices made there.</summary>
+    void JoinRoom(Player player, int mode)
+    {
+        Room room = m_Rooms.Find(r => r.m_nMode == mode && r.m_Players.Count < ROOM_SIZE);
+        if (room == null)
+        {
+            room = new Room { m_nMode = mode };
+            m_Rooms.Add(room);
+        }
+        room.m_Players.Add(player);
+        player.m_Room = room;
+        Console.WriteLine("[battle] role " + player.m_nRoleId + " joins a room of mode " + mode + " (" + room.m_Players.Count + " players)");
+        player.m_Conn.Send((int)eGameMessage.SMSG_MATCH_ROOM_COMPLETE, BitConverter.GetBytes(mode));
+        foreach (Player other in room.m_Players)
+        {
+            if (other.m_ChooseRole != null)
+                player.m_Conn.Send((int)eGameMessage.SMSG_PLAYER_CHOOSE_ROLE, other.m_ChooseRole);
+        }
+    }
+
+    /// <summary>Ends the player's matchmaking wait and takes it out of its room; the others drop its fish; an empty room closes.</summary>
     void LeaveRoom(Player player)
     {
+        player.m_nMatchTicket++;
         Room room = player.m_Room;
         if (room == null)
             return;

@@ -19,7 +19,7 @@ public class MatchTests : IDisposable
         PlayerPrefs.DeleteKey("AddRankRewardTime");
     }
 
-    /// <summary>A second player: a raw battle client, keeping the role ids of the choices relayed to it.</summary>
+    /// <summary>A second player in a melee room: a raw battle client, keeping the role ids of the choices relayed to it.</summary>
     class Other : IDisposable
     {
         public readonly MsgHandler m_Conn = new MsgHandler();
@@ -28,11 +28,13 @@ public class MatchTests : IDisposable
 
         public Other(ServerHost host)
         {
+            bool inRoom = false;
             m_Conn.ConnectServer("127.0.0.1", host.m_nBattlePort, null);
             m_Conn.RegEvent((int)eGameMessage.SMSG_MATCH_ROOM_OK, (id, body) => m_nRoleId = BitConverter.ToInt32(body, 0));
+            m_Conn.RegEvent((int)eGameMessage.SMSG_MATCH_ROOM_COMPLETE, (id, body) => inRoom = true);
             m_Conn.RegEvent((int)eGameMessage.SMSG_PLAYER_CHOOSE_ROLE, (id, body) => m_Chosen.Add(BitConverter.ToInt32(body, 0)));
             m_Conn.SendMsg((int)eGameMessage.CMSG_MATCH_ROOM, new byte[] { 1, (byte)eFightMode.MELEE });
-            Assert.True(Until(() => m_nRoleId > 0, this));
+            Assert.True(Until(() => inRoom, this, 8));
         }
 
         /// <summary>The choice as NetMsg_Game.SendChooseRole lays it out: role, template, name length and bytes, skin.</summary>
@@ -70,7 +72,7 @@ public class MatchTests : IDisposable
             EngineLoop.PointerDown(lobby.Find("gamestar/go/bg").gameObject);
         else
             EngineLoop.Click(lobby.Find("BattleRoyaleMode/go/bg").gameObject);
-        Assert.True(Until(() => UISelectHero.instance != null, other));
+        Assert.True(Until(() => UISelectHero.instance != null, other, 8));
         Play.Frames(0.1f);
         return UISelectHero.instance.transform;
     }
