@@ -12,11 +12,16 @@ public partial class BattleServer
         public Room m_Room;
     }
 
-    public class Room
+    public partial class Room
     {
         public int m_nMode;
         public List<Player> m_Players = new List<Player>();
+        /// <summary>Seconds since the room was made, counted by the clock.</summary>
+        public float m_fTime;
     }
+
+    /// <summary>The clock's step: every part's Tick runs this often for each room, under m_Lock.</summary>
+    public const float TICK = 0.1f;
 
     /// <summary>Every handler runs under this lock, and so does the round's clock.</summary>
     public readonly object m_Lock = new object();
@@ -35,7 +40,30 @@ public partial class BattleServer
         InitMonsters();
         InitRound();
         InitVoice();
+        new System.Threading.Thread(() =>
+        {
+            while (true)
+            {
+                System.Threading.Thread.Sleep((int)(TICK * 1000));
+                lock (m_Lock)
+                {
+                    foreach (Room room in m_Rooms.ToArray())
+                    {
+                        room.m_fTime += TICK;
+                        TickBattle(room);
+                        TickItems(room);
+                        TickMonsters(room);
+                        TickRound(room);
+                    }
+                }
+            }
+        }) { IsBackground = true }.Start();
     }
+
+    partial void TickBattle(Room room);
+    partial void TickItems(Room room);
+    partial void TickMonsters(Room room);
+    partial void TickRound(Room room);
 
     partial void InitMatch();
     partial void InitBattle();

@@ -14,6 +14,8 @@ public class StartTests
     [Fact]
     public void StartPicksTheBattleServerByPingAndShowsTheLobbyCard()
     {
+        // A first run: no name kept from earlier ones.
+        PlayerPrefs.DeleteAll();
         ServerHost host = Play.Start();
 
         Assert.True(Play.Until(() => UIChooseRole.instance != null && Lobby().text != ""));

@@ -120,7 +120,7 @@ public class VoiceSoundTests
         Assert.True(PlayerPrefs.HasKey("InitVoice"));
         SendRoundTime(b, 60);
         AudioSource bg = Bg();
-        Assert.True(Play.Until(() => bg.isPlaying));
+        Assert.True(Play.Until(() => bg.isPlaying && bg.clip.name == "bg_battle_end"));
 
         Transform bar = UIBattle.instance.transform.Find("liveUI/voice");
         GameObject mic = bar.Find("mic").gameObject;
@@ -222,7 +222,7 @@ public class VoiceSoundTests
         Battle b = EnterBattle();
         SendRoundTime(b, 60);
         AudioSource bg = Bg();
-        Assert.True(Play.Until(() => bg.isPlaying));
+        Assert.True(Play.Until(() => bg.isPlaying && bg.clip.name == "bg_battle_end"));
         Assert.Equal("bg_battle_end", bg.clip.name);
         SoundMgr.instance.DisableBgSound();
         Assert.False(bg.isPlaying);
