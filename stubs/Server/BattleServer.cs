@@ -10,6 +10,11 @@ public partial class BattleServer
         public Conn m_Conn;
         public int m_nRoleId;
         public Room m_Room;
+        /// <summary>Kept by the battle part from the role info and hurt messages; read by the round's parts.</summary>
+        public int m_nHp;
+        public int m_nExp;
+        public float m_fX;
+        public float m_fY;
     }
 
     public partial class Room
@@ -59,6 +64,9 @@ public partial class BattleServer
             }
         }) { IsBackground = true }.Start();
     }
+
+    /// <summary>The battle part's hurt handler hands on a hurt that names a monster as the one bitten.</summary>
+    partial void OnMonsterHurt(Player from, int monsterId, int damage);
 
     partial void TickBattle(Room room);
     partial void TickItems(Room room);
