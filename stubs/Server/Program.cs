@@ -1,6 +1,7 @@
 // Stand-in for the game's servers: the main server, the battle server and the web server, on
 // 127.0.0.1 at the ports of the game's settings (Resources/Config/game/config_publish.json).
-// `--battle-down` lists a battle server that nobody answers on.
+// `--battle-down` lists a battle server that nobody answers on; `--version N` makes the web server
+// offer the update to a game older than N.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +15,9 @@ public static class Program
     public static void Main(string[] args)
     {
         ServerHost host = ServerHost.Start(AppContext.BaseDirectory, Array.IndexOf(args, "--battle-down") >= 0);
+        int version = Array.IndexOf(args, "--version");
+        if (version >= 0)
+            host.m_Web.m_nVersion = int.Parse(args[version + 1]);
         Console.WriteLine("[server] main :" + host.m_nMainPort + ", battle :" + host.m_nBattlePort + ", web " + host.m_sWebUrl);
         Thread.Sleep(Timeout.Infinite);
     }
