@@ -88,7 +88,7 @@ public static class Commands
         return t.name == name || t.name == name + "(Clone)";
     }
 
-    /// <summary>The active objects under go, one a line, with what each Text, Image, Toggle, Slider, InputField and on-screen console shows.</summary>
+    /// <summary>The active objects under go, one a line, with what each Text, Image (and its fill when partly filled), Toggle, Slider, InputField, AudioSource and on-screen console shows.</summary>
     static void Show(GameObject go, int depth, StringBuilder screen)
     {
         if (!go.activeSelf)
@@ -97,10 +97,13 @@ public static class Commands
         foreach (Component c in go.GetComponents<Component>())
         {
             if (c is Text text) screen.Append(" [Text \"").Append(text.text).Append("\"]");
-            else if (c is Image image) screen.Append(" [Image ").Append(image.sprite == null ? "none" : image.sprite.name).Append("]");
+            else if (c is Image image) screen.Append(" [Image ").Append(image.sprite == null ? "none" : image.sprite.name)
+                .Append(image.fillAmount < 1 ? " fill " + image.fillAmount.ToString("0.##", CultureInfo.InvariantCulture) : "").Append("]");
             else if (c is Toggle toggle) screen.Append(" [Toggle ").Append(toggle.isOn ? "on" : "off").Append("]");
             else if (c is Slider slider) screen.Append(" [Slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append("]");
             else if (c is InputField input) screen.Append(" [InputField \"").Append(input.text).Append("\"]");
+            else if (c is AudioSource a) screen.Append(" [AudioSource ").Append(a.clip == null ? "none" : a.clip.name + " " + a.clip.length.ToString("0.###", CultureInfo.InvariantCulture) + "s")
+                .Append(a.isPlaying ? " playing" : " stopped").Append(" volume ").Append(a.volume.ToString(CultureInfo.InvariantCulture)).Append("]");
             else if (c is UnityGuiConsole console) lock (console.m_Lines) screen.Append(" [Console: ").Append(string.Join(" | ", console.m_Lines)).Append("]");
         }
         screen.AppendLine();
