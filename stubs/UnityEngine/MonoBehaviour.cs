@@ -46,7 +46,8 @@ namespace UnityEngine
             Coroutine coroutine = new Coroutine(this, routine);
             EngineLoop.s_Coroutines.Add(coroutine);
             coroutine.Step();
-            return coroutine;
+            // As in Unity, a coroutine that ends without yielding leaves no handle.
+            return coroutine.m_Done ? null : coroutine;
         }
 
         public void StopCoroutine(Coroutine routine)
