@@ -17,9 +17,10 @@ public static class Scenes
         GameObject uiRoot = Child(root, "UIRoot", Vector3.zero);
         GameObject canvas = Child(uiRoot, "Canvas", Vector3.zero);
         canvas.AddComponent<RectTransform>();
-        canvas.AddComponent<Canvas>();
+        Canvas screen = canvas.AddComponent<Canvas>();
         canvas.AddComponent<EventSystem>();
-        Child(uiRoot, "UICamera", Vector3.zero).AddComponent<Camera>();
+        // The UI is drawn by the UI camera (a screen-space camera canvas), which the game's UI code projects through.
+        screen.worldCamera = Child(uiRoot, "UICamera", Vector3.zero).AddComponent<Camera>();
         root.AddComponent<LuaGameMain>();
     }
 
