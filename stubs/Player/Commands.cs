@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: the player's typed commands, and `show`, which prints the screen.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -37,7 +38,9 @@ public static class Commands
             case "wait": return now + Number(arg);
             case "show":
                 StringBuilder screen = new StringBuilder();
-                Show(target ?? LuaGameMain.instance.m_UIRoot, 0, screen);
+                // A scene root's name may be shared (two fish of one hero): each such root is shown.
+                foreach (GameObject go in target == null ? new List<GameObject> { LuaGameMain.instance.m_UIRoot } : FindAll(arg))
+                    Show(go, 0, screen);
                 Console.Write(screen);
                 break;
             default: Console.WriteLine("[player] unknown command: " + line); break;
@@ -50,37 +53,51 @@ public static class Commands
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>An active object by path under the UI root, or "/Root/child" from a scene root. Makes nothing.</summary>
+    /// <summary>An active object by path under the UI root, or "/Root/child" from a scene root (the last such root). Makes nothing.</summary>
     public static GameObject Find(string path)
     {
+        List<GameObject> all = FindAll(path);
+        return all.Count == 0 ? null : all[all.Count - 1];
+    }
+
+    /// <summary>The object at the path from each root that the path names.</summary>
+    static List<GameObject> FindAll(string path)
+    {
         string[] parts = path.Trim('/').Split('/');
-        Transform at = null;
+        List<Transform> roots = new List<Transform>();
         int first = 0;
         if (path.StartsWith("/"))
         {
             foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
             {
                 if (t.parent == null && t.gameObject.activeInHierarchy && Named(t, parts[0]))
-                    at = t;
+                    roots.Add(t);
             }
             first = 1;
         }
         else if (LuaGameMain.instance != null)
         {
-            at = LuaGameMain.instance.m_UIRoot.transform;
+            roots.Add(LuaGameMain.instance.m_UIRoot.transform);
         }
-        for (int i = first; at != null && i < parts.Length; i++)
+        List<GameObject> found = new List<GameObject>();
+        foreach (Transform root in roots)
         {
-            Transform next = null;
-            for (int c = 0; c < at.childCount && next == null; c++)
+            Transform at = root;
+            for (int i = first; at != null && i < parts.Length; i++)
             {
-                Transform child = at.GetChild(c);
-                if (child.gameObject.activeSelf && Named(child, parts[i]))
-                    next = child;
+                Transform next = null;
+                for (int c = 0; c < at.childCount && next == null; c++)
+                {
+                    Transform child = at.GetChild(c);
+                    if (child.gameObject.activeSelf && Named(child, parts[i]))
+                        next = child;
+                }
+                at = next;
             }
-            at = next;
+            if (at != null)
+                found.Add(at.gameObject);
         }
-        return at == null ? null : at.gameObject;
+        return found;
     }
 
     static bool Named(Transform t, string name)
@@ -88,19 +105,36 @@ public static class Commands
         return t.name == name || t.name == name + "(Clone)";
     }
 
-    /// <summary>The active objects under go, one a line, with what each Text, Image, Toggle, Slider, InputField and on-screen console shows.</summary>
+    /// <summary>
+    /// The active objects under go, one a line, with what each Text (and its colour when not white), Image (the sprite
+    /// shown, its fill when not full), Toggle, Slider, InputField and on-screen console shows; an object of the world
+    /// shows where it is, its scale, its camera's size, its Animator's state and a fish's hp and level.
+    /// </summary>
     static void Show(GameObject go, int depth, StringBuilder screen)
     {
         if (!go.activeSelf)
             return;
         screen.Append(' ', depth * 2).Append(go.name);
+        // An object of the world (not of the UI) shows where it is and its scale.
+        if (go.GetComponentInParent<Canvas>() == null)
+        {
+            Vector3 at = go.transform.position;
+            screen.Append(string.Format(CultureInfo.InvariantCulture, " (at {0:0.00}, {1:0.00}", at.x, at.y));
+            if (go.transform.localScale != Vector3.one)
+                screen.Append(string.Format(CultureInfo.InvariantCulture, ", scale {0:0.000}", go.transform.localScale.x));
+            screen.Append(")");
+        }
         foreach (Component c in go.GetComponents<Component>())
         {
-            if (c is Text text) screen.Append(" [Text \"").Append(text.text).Append("\"]");
-            else if (c is Image image) screen.Append(" [Image ").Append(image.sprite == null ? "none" : image.sprite.name).Append("]");
+            if (c is Text text) screen.Append(" [Text \"").Append(text.text).Append(text.color != Color.white ? "\" " + text.color : "\"").Append("]");
+            else if (c is Image image) screen.Append(" [Image ").Append(image.overrideSprite == null ? "none" : image.overrideSprite.name)
+                .Append(image.fillAmount < 1 ? string.Format(CultureInfo.InvariantCulture, " fill {0:0.00}", image.fillAmount) : "").Append("]");
+            else if (c is Animator animator) screen.Append(" [Animator ").Append(animator.GetCurrentAnimatorClipInfo(0)[0].clip.name).Append("]");
             else if (c is Toggle toggle) screen.Append(" [Toggle ").Append(toggle.isOn ? "on" : "off").Append("]");
             else if (c is Slider slider) screen.Append(" [Slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append("]");
             else if (c is InputField input) screen.Append(" [InputField \"").Append(input.text).Append("\"]");
+            else if (c is Camera camera) screen.Append(string.Format(CultureInfo.InvariantCulture, " [Camera size {0}]", camera.orthographicSize));
+            else if (c is LifeObj life) screen.Append(" [").Append(life.GetType().Name).Append(" hp ").Append(life.m_nHp).Append(" LV ").Append(life.m_nLevel).Append("]");
             else if (c is UnityGuiConsole console) lock (console.m_Lines) screen.Append(" [Console: ").Append(string.Join(" | ", console.m_Lines)).Append("]");
         }
         screen.AppendLine();

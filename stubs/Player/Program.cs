@@ -27,7 +27,7 @@ public static class Program
         }) { IsBackground = true }.Start();
 
         Stopwatch clock = Stopwatch.StartNew();
-        double next = 0, waitUntil = 0;
+        double next = 0, waitUntil = 0, last = 0;
         while (!EngineLoop.QuitRequested)
         {
             while (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryTake(out string line))
@@ -36,7 +36,10 @@ public static class Program
                     return;
                 waitUntil = Commands.Run(line, clock.Elapsed.TotalSeconds);
             }
-            EngineLoop.Frame(FRAME);
+            // As in Unity, a frame's delta time is the real time since the last frame.
+            double now = clock.Elapsed.TotalSeconds;
+            EngineLoop.Frame((float)(now - last));
+            last = now;
             next += FRAME;
             double sleep = next - clock.Elapsed.TotalSeconds;
             if (sleep > 0)
