@@ -864,7 +864,7 @@ public class Charactor2D : LifeObj
             // Level tables are read with 1-based indexes here, so index Count is taken as the last
             // level and index 0 is never read by this loop.
             int maxHp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][GameUtil.m_pHerosLevelCfg[m_nProfession].Count]["life"];
-            if (m_nHp > maxHp)
+            if (m_nHp >= maxHp)
             {
                 RefreshLevelCfg(int.Parse((string)GameUtil.m_pHerosLevelCfg[m_nProfession][m_nMaxLevel]["key"]));
             }
