@@ -46,7 +46,8 @@ namespace UnityEngine
             Coroutine coroutine = new Coroutine(this, routine);
             EngineLoop.s_Coroutines.Add(coroutine);
             coroutine.Step();
-            return coroutine;
+            // Like Unity, a coroutine that ends in its first run gives null.
+            return coroutine.m_Done ? null : coroutine;
         }
 
         public void StopCoroutine(Coroutine routine)
