@@ -88,7 +88,7 @@ public static class Commands
         return t.name == name || t.name == name + "(Clone)";
     }
 
-    /// <summary>The active objects under go, one a line, with what each Text, Image, Toggle, Slider, InputField and on-screen console shows.</summary>
+    /// <summary>The active objects under go, one a line, with what each Text, Image, Toggle, Slider, InputField and on-screen console shows, and where each body (a fish) is.</summary>
     static void Show(GameObject go, int depth, StringBuilder screen)
     {
         if (!go.activeSelf)
@@ -101,6 +101,7 @@ public static class Commands
             else if (c is Toggle toggle) screen.Append(" [Toggle ").Append(toggle.isOn ? "on" : "off").Append("]");
             else if (c is Slider slider) screen.Append(" [Slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append("]");
             else if (c is InputField input) screen.Append(" [InputField \"").Append(input.text).Append("\"]");
+            else if (c is Rigidbody) screen.Append(" [at ").Append(go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture)).Append(',').Append(go.transform.position.y.ToString("0.0", CultureInfo.InvariantCulture)).Append(']');
             else if (c is UnityGuiConsole console) lock (console.m_Lines) screen.Append(" [Console: ").Append(string.Join(" | ", console.m_Lines)).Append("]");
         }
         screen.AppendLine();
