@@ -35,11 +35,11 @@ public partial class BattleServer
     }
 
     /// <summary>The kinds of monster a round has: hero key, type, and how far from the player it comes into view.</summary>
-    static readonly (int m_nKey, int m_nType, float m_fDistance)[] MONSTER_KINDS = { (15002, 1, 6f), (10003, 3, 25f) };
+    static readonly (int m_nKey, int m_nType, float m_fDistance)[] MONSTER_KINDS = { (15001, 1, 8f), (10003, 3, 25f) };
     const float MONSTER_SPEED = 5f;
     const float MONSTER_ROAM = 4f;
     const float MONSTER_ROAM_TIME = 1.5f;
-    const float MONSTER_CHASE = 5f;
+    const float MONSTER_CHASE = 7f;
     const float MONSTER_GIVE_UP = 12f;
     const float MONSTER_RESPAWN = 10f;
 
@@ -55,11 +55,9 @@ public partial class BattleServer
     partial void TickMonsters(Room room)
     {
         List<Player> live = room.m_Players.FindAll(p => p.m_nHp > 0);
-        if (live.Count == 0)
-            return;
         for (int kind = 0; kind < MONSTER_KINDS.Length; kind++)
         {
-            if (room.m_fTime >= room.m_fMonsterDue[kind] && !room.m_Monsters.Exists(m => m.m_nType == MONSTER_KINDS[kind].m_nType))
+            if (live.Count > 0 && room.m_fTime >= room.m_fMonsterDue[kind] && !room.m_Monsters.Exists(m => m.m_nType == MONSTER_KINDS[kind].m_nType))
                 SpawnMonster(room, kind, live[0]);
         }
         foreach (Monster m in room.m_Monsters)

@@ -75,8 +75,8 @@ public class MonsterTests : IDisposable
         Play.Frames(0.2f);
         MonsterAI monster = GameObject.FindObjectsOfType<MonsterAI>().Single(m => m.typeId == 1);
         Assert.Equal("NPC_" + monster.m_nId, monster.name);
-        Assert.Equal(15002, monster.m_pOwner.m_nTemplateId);
-        Assert.Equal(200, monster.m_pOwner.m_nHp);
+        Assert.Equal(15001, monster.m_pOwner.m_nTemplateId);
+        Assert.Equal(100, monster.m_pOwner.m_nHp);
         Assert.True(Vector3.Distance(monster.transform.position, mine.transform.position) < 10);
         Text[] names = UIBattle.instance.transform.Find("playerTextRoot").GetComponentsInChildren<Text>();
         Assert.Contains(names, t => t.text == "食人鱼");
@@ -99,14 +99,13 @@ public class MonsterTests : IDisposable
         // The own fish swims near: the monster chases it and bites.
         lock (host.m_Battle.m_Lock)
             Place(host, mine, served.m_fX + 1.5f, served.m_fY);
-        Assert.True(Play.Until(() => monster.m_pOwner.IsAttacking(), 5));
-        Assert.True(Vector3.Distance(monster.transform.position, mine.transform.position) < 2);
+        Assert.True(Play.Until(() => monster.m_pOwner.IsAttacking() && monster.m_pOwner.m_AttackTargetList.Contains(mine), 5));
 
         // Bitten back: its hp falls with each hurt, and it leaves when none is left.
-        Hurt(host, monster.m_nId, 150);
-        Assert.True(Play.Until(() => monster.m_pOwner.m_nHp == 50));
+        Hurt(host, monster.m_nId, 60);
+        Assert.True(Play.Until(() => monster.m_pOwner.m_nHp == 40));
         int id = monster.m_nId;
-        Hurt(host, id, 60);
+        Hurt(host, id, 50);
         Assert.True(Play.Until(() => monster == null));
         Assert.True(GameUtil.FindCharactor(id, false) == null);
         Assert.DoesNotContain(names, t => t != null && t.text == "食人鱼");
