@@ -41,6 +41,7 @@ public class ServerHost
         if (!battleDown)
             host.Listen(host.m_nBattlePort, host.m_Battle.Accept);
         host.m_Main = new MainServer(host.m_nBattlePort);
+        host.m_Battle.m_Main = host.m_Main;
         host.Listen(host.m_nMainPort, host.m_Main.Accept);
         return host;
     }
