@@ -852,7 +852,7 @@ public class NetMsg_Game
 
         if (defener)
         {
-            defener.AddHp(nDemageDefener, defener, beAttackerSkillRef);
+            defener.AddHp(nDemageDefener, attacker, beAttackerSkillRef);
         }
         if (attacker)
         {
