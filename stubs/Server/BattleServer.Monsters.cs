@@ -21,7 +21,11 @@ public partial class BattleServer
         public float m_fX, m_fY;
         public float m_fHomeX, m_fHomeY;
         public float m_fToX, m_fToY;
+        /// <summary>Its heading: as MonsterAI does, a roaming monster that has come to its place swims on along it.</summary>
+        public float m_fDirX, m_fDirY;
         public float m_fNextRoam;
+        /// <summary>Bitten, it swims off and chases no one until this room time.</summary>
+        public float m_fFleeing;
         public Player m_Target;
         /// <summary>The players it has come into view for.</summary>
         public List<Player> m_Seen = new List<Player>();
@@ -36,12 +40,14 @@ public partial class BattleServer
 
     /// <summary>The kinds of monster a round has: hero key, type, and how far from the player it comes into view.</summary>
     static readonly (int m_nKey, int m_nType, float m_fDistance)[] MONSTER_KINDS = { (15001, 1, 8f), (10003, 3, 25f) };
-    const float MONSTER_SPEED = 5f;
+    /// <summary>As the game moves it: 1 / the hero's "speed" (0.18 for 15001).</summary>
+    const float MONSTER_SPEED = 5.5f;
     const float MONSTER_ROAM = 4f;
     const float MONSTER_ROAM_TIME = 1.5f;
     const float MONSTER_CHASE = 7f;
     const float MONSTER_GIVE_UP = 12f;
     const float MONSTER_RESPAWN = 10f;
+    const float MONSTER_FLEE = 3f;
 
     int m_nLastMonsterId = 10000;
     JsonElement m_Heroes;
@@ -75,7 +81,7 @@ public partial class BattleServer
                 m.m_Target = null;
                 m.m_fNextRoam = 0;
             }
-            if (m.m_Target == null && m.m_nType == 1)
+            if (m.m_Target == null && m.m_nType == 1 && room.m_fTime >= m.m_fFleeing)
             {
                 m.m_Target = live.Find(p => Distance(m, p) < MONSTER_CHASE);
                 if (m.m_Target != null)
@@ -109,16 +115,23 @@ public partial class BattleServer
                     w.Write(m.m_fToY);
                 }));
             }
-            float dx = m.m_fToX - m.m_fX, dy = m.m_fToY - m.m_fY;
-            float step = Math.Min(1f, MONSTER_SPEED * TICK / Math.Max(0.001f, (float)Math.Sqrt(dx * dx + dy * dy)));
-            m.m_fX += dx * step;
-            m.m_fY += dy * step;
+            float dx = m.m_fToX - m.m_fX, dy = m.m_fToY - m.m_fY, d = (float)Math.Sqrt(dx * dx + dy * dy);
+            if (d > 0.5f)
+            {
+                m.m_fDirX = dx / d;
+                m.m_fDirY = dy / d;
+            }
+            float step = m.m_Target != null ? Math.Min(d, MONSTER_SPEED * TICK) : MONSTER_SPEED * TICK;
+            float halfW = room.m_nMode == (int)eFightMode.MELEE ? 30 : 50, halfH = room.m_nMode == (int)eFightMode.MELEE ? 20 : 50;
+            m.m_fX = Math.Clamp(m.m_fX + m.m_fDirX * step, -halfW, halfW);
+            m.m_fY = Math.Clamp(m.m_fY + m.m_fDirY * step, -halfH, halfH);
         }
     }
 
+    /// <summary>From is the player whose bite it was (null when a monster bit it).</summary>
     partial void OnMonsterHurt(Player from, int monsterId, int damage)
     {
-        Room room = from.m_Room;
+        Room room = m_Rooms.Find(r => r.m_Monsters.Exists(x => x.m_nId == monsterId));
         Monster m = room?.m_Monsters.Find(x => x.m_nId == monsterId);
         if (m == null)
             return;
@@ -129,12 +142,45 @@ public partial class BattleServer
             w.Write(m.m_nHp);
             w.Write((byte)0);
         }));
+        if (m.m_nHp > 0 && from != null)
+        {
+            // It lets go and swims off, away from the biter (back the way it came when it is on it), for a while.
+            float dx = m.m_fX - from.m_fX, dy = m.m_fY - from.m_fY, d = (float)Math.Sqrt(dx * dx + dy * dy);
+            if (d < 0.5f)
+            {
+                dx = -m.m_fDirX;
+                dy = -m.m_fDirY;
+                d = 1;
+            }
+            m.m_Target = null;
+            m.m_fFleeing = m.m_fNextRoam = room.m_fTime + MONSTER_FLEE;
+            m.m_fToX = m.m_fX + dx / d * MONSTER_ROAM * 2;
+            m.m_fToY = m.m_fY + dy / d * MONSTER_ROAM * 2;
+            Console.WriteLine("[battle] monster " + m.m_nId + " bitten by role " + from.m_nRoleId + " (hp " + m.m_nHp + "), swims off");
+            SendRoom(room, (int)eGameMessage.SMSG_MONSTER_LOCATION, Message(w =>
+            {
+                w.Write(m.m_nId);
+                w.Write(m.m_fToX);
+                w.Write(m.m_fToY);
+            }));
+        }
         if (m.m_nHp > 0)
             return;
-        Console.WriteLine("[battle] monster " + m.m_nId + " leaves, bitten by role " + from.m_nRoleId);
+        Console.WriteLine("[battle] monster " + m.m_nId + " leaves, its hp gone");
         room.m_Monsters.Remove(m);
         room.m_fMonsterDue[Array.FindIndex(MONSTER_KINDS, k => k.m_nType == m.m_nType)] = room.m_fTime + MONSTER_RESPAWN;
         SendRoom(room, (int)eGameMessage.SMSG_MONSTER_LEAVE_VIEW, BitConverter.GetBytes(m.m_nId));
+    }
+
+    /// <summary>The battle part's hurt answer carries the monster's hp as kept here (a monster that has left keeps the hp given).</summary>
+    partial void GetMonsterHp(int monsterId, ref int hp)
+    {
+        foreach (Room room in m_Rooms)
+        {
+            Monster m = room.m_Monsters.Find(x => x.m_nId == monsterId);
+            if (m != null)
+                hp = m.m_nHp;
+        }
     }
 
     /// <summary>A monster of the kind, its hp and name from the hero table, put toward the scene's middle from the player, inside the scene.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,16 +46,6 @@ public class MonsterTests : IDisposable
         }
     }
 
-    /// <summary>What the battle part's hurt handler does with a hurt that names a monster.</summary>
-    static void Hurt(ServerHost host, int monsterId, int damage)
-    {
-        lock (host.m_Battle.m_Lock)
-        {
-            typeof(BattleServer).GetMethod("OnMonsterHurt", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(host.m_Battle, new object[] { Server(host), monsterId, damage });
-        }
-    }
-
     [Fact]
     public void AMonsterComesNearRoamsChasesAndBitesTheOwnFishAndLeavesWhenBittenEnoughAndASurpriseFishIsPointedAt()
     {
@@ -68,6 +57,7 @@ public class MonsterTests : IDisposable
         EngineLoop.Click(UISelectHero.instance.transform.Find("go").gameObject);
         Assert.True(Play.Until(() => UIBattle.instance.m_MyRole != null));
         Charactor2D_My mine = UIBattle.instance.m_MyRole;
+        Vector3 born = mine.transform.position;
         mine.m_vAutoDir = Vector2.zero;
         Place(host, mine, mine.transform.position.x, mine.transform.position.y);
 
@@ -77,7 +67,10 @@ public class MonsterTests : IDisposable
         Assert.Equal("NPC_" + monster.m_nId, monster.name);
         Assert.Equal(15001, monster.m_pOwner.m_nTemplateId);
         Assert.Equal(100, monster.m_pOwner.m_nHp);
-        Assert.True(Vector3.Distance(monster.transform.position, mine.transform.position) < 10);
+        BattleServer.Monster served;
+        lock (host.m_Battle.m_Lock)
+            served = Server(host).m_Room.m_Monsters.Single(m => m.m_nId == monster.m_nId);
+        Assert.True(Vector3.Distance(new Vector3(served.m_fHomeX, served.m_fHomeY), born) < 8.5f);
         Text[] names = UIBattle.instance.transform.Find("playerTextRoot").GetComponentsInChildren<Text>();
         Assert.Contains(names, t => t.text == "食人鱼");
 
@@ -88,24 +81,28 @@ public class MonsterTests : IDisposable
         Assert.Contains(Noted.All, n => (string)n.Body == "惊喜鱼出现了,有很厉害的道具掉落哦~");
 
         // Located: away from the own fish it swims to where the server sends it.
-        BattleServer.Monster served;
-        lock (host.m_Battle.m_Lock)
-            served = Server(host).m_Room.m_Monsters.Single(m => m.m_nId == monster.m_nId);
         Place(host, mine, monster.transform.position.x + (monster.transform.position.x > 0 ? -15 : 15), monster.transform.position.y);
         Vector3 from = monster.transform.position;
         Assert.True(Play.Until(() => Vector3.Distance(monster.transform.position, from) > 1));
         Assert.True(Play.Until(() => { lock (host.m_Battle.m_Lock) return monster.TargetPos == new Vector3(served.m_fToX, served.m_fToY); }));
 
-        // The own fish swims near: the monster chases it and bites.
-        lock (host.m_Battle.m_Lock)
-            Place(host, mine, served.m_fX + 1.5f, served.m_fY);
+        // The own fish swims near, ahead of it: the monster chases it and bites.
+        Vector3 ahead = monster.transform.position + monster.m_pOwner.m_vCurrentDir * 2;
+        Place(host, mine, ahead.x, ahead.y);
+        int hp = mine.m_nHp;
+        Assert.True(Play.Until(() => Vector3.Distance(monster.m_pOwner.m_vDstPos, mine.transform.position) < 0.01f, 2));
         Assert.True(Play.Until(() => monster.m_pOwner.IsAttacking() && monster.m_pOwner.m_AttackTargetList.Contains(mine), 5));
+        Assert.True(Play.Until(() => mine.m_nHp < hp, 8));
 
-        // Bitten back: its hp falls with each hurt, and it leaves when none is left.
-        Hurt(host, monster.m_nId, 60);
+        // Bitten back (the hurts the own fish's bites send): its hp falls with each and it swims off, and it leaves
+        // when none is left.
+        NetMsg_Game.SendPlayerHurt(-1, mine, monster.m_pOwner, 60, 60, false, 0);
         Assert.True(Play.Until(() => monster.m_pOwner.m_nHp == 40));
+        Assert.True(Play.Until(() => Vector3.Distance(monster.TargetPos, mine.transform.position) > 6));
+        Play.Frames(0.3f);
+        Assert.Equal(40, monster.m_pOwner.m_nHp);
         int id = monster.m_nId;
-        Hurt(host, id, 50);
+        NetMsg_Game.SendPlayerHurt(-1, mine, monster.m_pOwner, 50, 50, false, 0);
         Assert.True(Play.Until(() => monster == null));
         Assert.True(GameUtil.FindCharactor(id, false) == null);
         Assert.DoesNotContain(names, t => t != null && t.text == "食人鱼");
@@ -113,11 +110,12 @@ public class MonsterTests : IDisposable
             Assert.DoesNotContain(Server(host).m_Room.m_Monsters, m => m.m_nId == id);
     }
 
-    /// <summary>The lobby with the melee scene's bounds, as a match found sets them.</summary>
+    /// <summary>The battle screen and scene of a melee match found (hero select open), with no room on the server.</summary>
     ServerHost ToMeleeScene()
     {
         ServerHost host = ToLobby();
-        GameUtil.SetSceneParams((int)eFightMode.MELEE);
+        Send(host, eGameMessage.SMSG_MATCH_ROOM_COMPLETE, w => w.Write((int)eFightMode.MELEE));
+        Assert.True(Play.Until(() => UISelectHero.instance != null && MiniMap.instance != null));
         return host;
     }
 
