@@ -19,8 +19,6 @@ public partial class BattleServer
         public int m_nBattleSecond;
     }
 
-    /// <summary>Seconds a round lasts; the time left counts down from it to 0.</summary>
-    public const float ROUND_TIME = 300f;
     const int RANK_SIZE = 10;
 
     /// <summary>
@@ -135,10 +133,10 @@ public partial class BattleServer
         return data.GetBuffer().AsSpan(0, data.GetPos()).ToArray();
     }
 
-    /// <summary>The seconds left of the room's round, never below 0.</summary>
+    /// <summary>The seconds left of the room's round (its length is the round part's), never below 0.</summary>
     public static float RoundLeft(Room room)
     {
-        return Math.Max(ROUND_TIME - room.m_fTime, 0f);
+        return Math.Max((room.m_nMode == (int)eFightMode.MELEE ? MELEE_ROUND : ESCAPE_WAIT + ESCAPE_ROUND) - room.m_fTime, 0f);
     }
 
     /// <summary>Once a second: the time left, each player's rank among the fish by experience, and its counts.</summary>

@@ -116,6 +116,17 @@ public partial class BattleServer
         }
     }
 
+    /// <summary>A monster's hp for the battle part's hurt answer; one that has left keeps 0.</summary>
+    partial void GetMonsterHp(int monsterId, ref int hp)
+    {
+        foreach (Room room in m_Rooms)
+        {
+            Monster m = room.m_Monsters.Find(x => x.m_nId == monsterId);
+            if (m != null)
+                hp = m.m_nHp;
+        }
+    }
+
     partial void OnMonsterHurt(Player from, int monsterId, int damage)
     {
         Room room = from.m_Room;

@@ -12,8 +12,6 @@ public partial class BattleServer
 {
     public partial class Player
     {
-        /// <summary>The players this one has eaten in its round.</summary>
-        public int m_nKills;
         /// <summary>Battle royale: in the round since m_fStartTime, out (eaten) since m_fOutTime, in seconds of the round.</summary>
         public bool m_bStarted;
         public bool m_bOut;
@@ -46,17 +44,6 @@ public partial class BattleServer
 
     partial void InitRound()
     {
-        // A bite that takes a player's hp to 0 counts for the biter; the battle part's hurt handler keeps the hp.
-        m_Handlers.TryGetValue((int)eGameMessage.CMSG_PLAYER_HURT, out Action<Player, byte[]> hurt);
-        m_Handlers[(int)eGameMessage.CMSG_PLAYER_HURT] = (player, body) =>
-        {
-            Player eater = body[4] > 0 ? player.m_Room?.m_Players.Find(p => p.m_nRoleId == BitConverter.ToInt32(body, 0)) : null;
-            Player eaten = body[9] > 0 ? player.m_Room?.m_Players.Find(p => p.m_nRoleId == BitConverter.ToInt32(body, 5)) : null;
-            bool alive = eaten != null && eaten.m_nHp > 0;
-            hurt?.Invoke(player, body);
-            if (alive && eaten.m_nHp <= 0 && eater != null)
-                eater.m_nKills++;
-        };
         // The next fish of the room still in the round after the one watched: Int32 role id, Int8 1 (a player).
         m_Handlers[(int)eGameMessage.CMSG_CHANGE_SIGHT] = (player, body) =>
         {

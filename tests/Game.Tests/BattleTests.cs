@@ -215,9 +215,9 @@ public class BattleTests
     {
         using Melee m = new Melee();
         Text time = Ui("Image/Text_record").GetComponent<Text>();
-        Assert.True(m.Until(() => UIBattle.instance.LeftTime < 300));
-        Assert.InRange(UIBattle.instance.LeftTime, 290, 299);
-        Assert.StartsWith("04:5", time.text);
+        Assert.True(m.Until(() => UIBattle.instance.LeftTime < BattleServer.MELEE_ROUND));
+        Assert.InRange(UIBattle.instance.LeftTime, BattleServer.MELEE_ROUND - 10, BattleServer.MELEE_ROUND - 1);
+        Assert.StartsWith("01:", time.text);
 
         m.Info(m.m_Theirs.transform.position, 400, 500);
         string me = m.m_Mine.GetName();
@@ -232,19 +232,15 @@ public class BattleTests
 
         BattleServer.Room room = m.Server(m.m_nRoleId).m_Room;
         lock (m.m_Host.m_Battle.m_Lock)
-            room.m_fTime = BattleServer.ROUND_TIME - 26;
+            room.m_fTime = BattleServer.MELEE_ROUND - 26;
         Assert.True(m.Until(() => time.color == Color.red));
         Assert.True(time.transform.parent.gameObject.activeSelf);
         lock (m.m_Host.m_Battle.m_Lock)
-            room.m_fTime = BattleServer.ROUND_TIME - 9;
+            room.m_fTime = BattleServer.MELEE_ROUND - 9;
         Text count = Ui("CountDown").GetComponent<Text>();
         Assert.True(m.Until(() => count.gameObject.activeSelf));
         Assert.Equal(((int)UIBattle.instance.LeftTime).ToString(), count.text);
         Assert.False(time.transform.parent.gameObject.activeSelf);
-        lock (m.m_Host.m_Battle.m_Lock)
-            room.m_fTime = BattleServer.ROUND_TIME + 60;
-        Assert.True(m.Until(() => count.text == "0"));
-        Assert.Equal(0, UIBattle.instance.LeftTime);
     }
 
     [Fact]

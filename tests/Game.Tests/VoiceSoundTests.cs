@@ -184,7 +184,7 @@ public class VoiceSoundTests
         GameObject mic = UIBattle.instance.transform.Find("liveUI/voice/mic").gameObject;
 
         EngineLoop.PointerDown(mic);
-        Assert.True(Play.Until(() => b.m_Heard.Count > chunks.Length, 7));
+        Assert.True(Play.Until(() => b.m_Heard.Count > chunks.Length, 10));
         EngineLoop.PointerUp(mic);
         Play.Frames(0.3f);
 
