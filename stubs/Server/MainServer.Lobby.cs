@@ -74,10 +74,6 @@ public partial class MainServer
             string line = ProtobufHelper.DeSerialize<EatGameMsg.Msg_CToS_GM>(body).strGMMsg;
             m_GMLines.Add(line);
             Console.WriteLine("[main] GM: " + line);
-            // "*star N" gives the speaking player N season stars.
-            string[] words = line.Split(' ');
-            if (words[0] == "*star" && words.Length > 1 && conn.m_Tag is LobbyPlayer speaker && int.TryParse(words[1], out int stars))
-                speaker.m_nStars = stars;
         };
     }
 
