@@ -128,6 +128,17 @@ public partial class BattleServer
         }
     }
 
+    /// <summary>A monster's hp for the battle part's hurt answer; one that has left keeps 0.</summary>
+    partial void GetMonsterHp(int monsterId, ref int hp)
+    {
+        foreach (Room room in m_Rooms)
+        {
+            Monster m = room.m_Monsters.Find(x => x.m_nId == monsterId);
+            if (m != null)
+                hp = m.m_nHp;
+        }
+    }
+
     /// <summary>From is the player whose bite it was (null when a monster bit it).</summary>
     partial void OnMonsterHurt(Player from, int monsterId, int damage)
     {
@@ -170,17 +181,6 @@ public partial class BattleServer
         room.m_Monsters.Remove(m);
         room.m_fMonsterDue[Array.FindIndex(MONSTER_KINDS, k => k.m_nType == m.m_nType)] = room.m_fTime + MONSTER_RESPAWN;
         SendRoom(room, (int)eGameMessage.SMSG_MONSTER_LEAVE_VIEW, BitConverter.GetBytes(m.m_nId));
-    }
-
-    /// <summary>The battle part's hurt answer carries the monster's hp as kept here (a monster that has left keeps the hp given).</summary>
-    partial void GetMonsterHp(int monsterId, ref int hp)
-    {
-        foreach (Room room in m_Rooms)
-        {
-            Monster m = room.m_Monsters.Find(x => x.m_nId == monsterId);
-            if (m != null)
-                hp = m.m_nHp;
-        }
     }
 
     /// <summary>A monster of the kind, its hp and name from the hero table, put toward the scene's middle from the player, inside the scene.</summary>
