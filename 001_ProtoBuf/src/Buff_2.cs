@@ -129,6 +129,8 @@ class Buff_2 : Buff
 
     protected override void LateUpdate()
     {
+        // Start may have ended it already (another player's fish): it does no more.
+        if (!trail) return;
         base.LateUpdate();
 
         if (GetLiveTime() > m_fBuffTime && !m_bDestroying)

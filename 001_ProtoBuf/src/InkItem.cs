@@ -11,6 +11,7 @@ public class InkItem : Item
         transform.SetParent(Camera.main.transform);
         transform.localPosition = Vector3.zero;
         if (m_nMakerId == MySingleton<BattleMain>.instance.m_MyRole.m_nRoleId) {
+            CancelInvoke("CheckVisable");
             gameObject.SetActive(false);
         }
     }
