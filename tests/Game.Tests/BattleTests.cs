@@ -20,7 +20,8 @@ public class Melee : IDisposable
     public Charactor2D m_Theirs;
     public int m_nRoleId;
 
-    public Melee()
+    /// <summary>Items (the buff and item tests) or the monsters: each part's rules are tested without the other in the room.</summary>
+    public Melee(bool items = false)
     {
         m_Host = Play.Start();
         // The role-info rate limit keeps the last send time across games; this world's time starts at 0.
@@ -34,6 +35,14 @@ public class Melee : IDisposable
         m_Conn.SendMsg((int)eGameMessage.CMSG_MATCH_ROOM, new byte[] { 1, (byte)eFightMode.MELEE });
         EngineLoop.PointerDown(UIChooseRole.instance.transform.Find("gamestar/go/bg").gameObject);
         Assert.True(Until(() => UISelectHero.instance != null && m_nRoleId != 0, 8));
+        lock (m_Host.m_Battle.m_Lock)
+        {
+            BattleServer.Room room = Server(m_nRoleId).m_Room;
+            if (items)
+                room.m_fMonsterDue = new[] { float.MaxValue, float.MaxValue };
+            else
+                room.m_fNextItems = room.m_fNextRelease = room.m_fNextObjects = float.MaxValue;
+        }
         Play.Frames(0.1f);
         byte[] name = Encoding.UTF8.GetBytes("Other");
         m_Conn.SendMsg((int)eGameMessage.CMSG_PLAYER_CHOOSE_ROLE, BitConverter.GetBytes(m_nRoleId).Concat(BitConverter.GetBytes(10001))

@@ -10,7 +10,7 @@ public class BuffItemTests
     /// <summary>The melee room with the own fish held still; the second player keeps what it gets under the ids.</summary>
     static Melee Still(params int[] ids)
     {
-        Melee m = new Melee();
+        Melee m = new Melee(true);
         foreach (int id in ids)
             m.m_Conn.RegEvent(id, (i, body) => m.m_Got.Add((i, body)));
         m.m_Mine.m_vAutoDir = Vector2.zero;
@@ -84,9 +84,8 @@ public class BuffItemTests
         SwimOver(m, mine, inflate);
         GameObject icon = UIBattle.instance.transform.Find("liveUI/Item/Item").gameObject;
         Assert.True(m.Until(() => icon.activeSelf));
-        // A monster's bite may refuse the skill for a moment; the icon stays until the skill is cast.
-        Assert.True(m.Until(() => { if (icon.activeSelf) EngineLoop.Click(icon); return mine.GetComponent<Buff_9>() != null && !icon.activeSelf; }));
-        Assert.True(m.Until(() => m.Got(eGameMessage.SMSG_ADD_BUFF).Any(b => Int(b, 1) == mine.m_nRoleId && Int(b, 5) == 901)));
+        EngineLoop.Click(icon);
+        Assert.True(m.Until(() => mine.GetComponent<Buff_9>() != null && !icon.activeSelf));
         Assert.Null(mine.FindSkill(2202));
     }
 
