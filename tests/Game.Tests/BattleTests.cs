@@ -21,7 +21,9 @@ public class Melee : IDisposable
     public int m_nRoleId;
 
     /// <summary>Items (the buff and item tests) or the monsters: each part's rules are tested without the other in the room.</summary>
-    public Melee(bool items = false)
+    public Melee() : this(false) { }
+
+    protected Melee(bool items)
     {
         m_Host = Play.Start();
         // The role-info rate limit keeps the last send time across games; this world's time starts at 0.

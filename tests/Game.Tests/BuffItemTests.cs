@@ -7,10 +7,15 @@ using Xunit;
 // Jobs 17 and 18: buffs and items, each from the start with a second player in the melee room.
 public class BuffItemTests
 {
+    class ItemRoom : Melee
+    {
+        public ItemRoom() : base(true) { }
+    }
+
     /// <summary>The melee room with the own fish held still; the second player keeps what it gets under the ids.</summary>
     static Melee Still(params int[] ids)
     {
-        Melee m = new Melee(true);
+        Melee m = new ItemRoom();
         foreach (int id in ids)
             m.m_Conn.RegEvent(id, (i, body) => m.m_Got.Add((i, body)));
         m.m_Mine.m_vAutoDir = Vector2.zero;
