@@ -20,7 +20,7 @@ public class Melee : IDisposable
     public Charactor2D m_Theirs;
     public int m_nRoleId;
 
-    /// <summary>Items (the buff and item tests) or the monsters: each part's rules are tested without the other in the room.</summary>
+    /// <summary>No monsters (a bite of theirs holds and hides a fish for a while), and items only for the buff and item tests.</summary>
     public Melee() : this(false) { }
 
     protected Melee(bool items)
@@ -40,9 +40,8 @@ public class Melee : IDisposable
         lock (m_Host.m_Battle.m_Lock)
         {
             BattleServer.Room room = Server(m_nRoleId).m_Room;
-            if (items)
-                room.m_fMonsterDue = new[] { float.MaxValue, float.MaxValue };
-            else
+            room.m_fMonsterDue = new[] { float.MaxValue, float.MaxValue };
+            if (!items)
                 room.m_fNextItems = room.m_fNextRelease = room.m_fNextObjects = float.MaxValue;
         }
         Play.Frames(0.1f);
