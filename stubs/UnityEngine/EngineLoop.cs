@@ -42,6 +42,8 @@ namespace UnityEngine
         internal static int s_Tick;
         private static bool s_InFrame;
         private static string s_PendingScene;
+        /// <summary>A frame has run since the world was made: a scene loaded from then on waits for a frame's end.</summary>
+        private static bool s_Framed;
 
         /// <summary>
         /// Runs one frame: finished async operations, pending Starts, Update, coroutines and Invokes, OnUpdate,
@@ -50,6 +52,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             s_InFrame = true;
+            s_Framed = true;
             Time.Advance(deltaTime);
             foreach (AsyncOperation operation in s_Operations.ToArray())
             {
@@ -109,6 +112,7 @@ namespace UnityEngine
             s_DestroyQueue.Clear();
             s_PendingScene = null;
             s_InFrame = false;
+            s_Framed = false;
             QuitRequested = false;
             Resources.s_Cache.Clear();
             SceneManager.s_ActiveScene = new Scene();
@@ -327,10 +331,14 @@ namespace UnityEngine
             c.m_Destroyed = true;
         }
 
-        /// <summary>Loads at once outside a frame, else at the end of the current frame, as Unity does on the next one.</summary>
+        /// <summary>
+        /// Loads at once before the first frame (the start), else at the end of the current frame or, for a
+        /// player's command between frames, of the next one, after that frame's destroys, as Unity loads on the
+        /// next frame.
+        /// </summary>
         internal static void LoadScene(string name)
         {
-            if (s_InFrame)
+            if (s_Framed)
             {
                 s_PendingScene = name;
             }

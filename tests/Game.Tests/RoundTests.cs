@@ -197,6 +197,9 @@ public class RoundTests : IDisposable
         me = Battle(eFightMode.MELEE, other);
         Play.Frames(0.5f);
         Assert.Empty(Noted.All);
+        // The battle screen on show is the one the round drives: the fish's names and the melee panel.
+        Assert.NotNull(Commands.Find("UI_Battle/playerTextRoot/PlayerName"));
+        Assert.NotNull(Commands.Find("UI_Battle/MeleeMode"));
 
         Server(host, me.m_nRoleId, p => p.m_Conn.m_Client.Close());
         Assert.True(Play.Until(() => Noted.All.Count > 0, 3));
