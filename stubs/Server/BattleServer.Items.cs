@@ -170,7 +170,8 @@ public partial class BattleServer
         int itemId = BitConverter.ToInt32(body, 4);
         GroundItem item = room.m_Items.Find(i => i.m_nId == itemId);
         JsonElement row = item == null ? default : m_ItemTable.GetProperty(item.m_nTemplateId.ToString());
-        if (item == null || row.GetProperty("type").GetInt32() == (int)eItemType.Released)
+        int type = item == null ? 0 : row.GetProperty("type").GetInt32();
+        if (item == null || type == (int)eItemType.Released)
         {
             player.m_Conn.Send((int)NetCmd.SIDestroyItem, BitConverter.GetBytes(itemId));
             return;
@@ -178,7 +179,7 @@ public partial class BattleServer
         room.m_Items.Remove(item);
         Console.WriteLine("[battle] item " + itemId + " (" + item.m_nTemplateId + ") eaten by role " + roleId);
         SendRoom(room, (int)NetCmd.SIEatItem, body);
-        if (row.GetProperty("type").GetInt32() != (int)eItemType.AddBuff)
+        if (type != (int)eItemType.AddBuff)
             return;
         // The item's buff (NetMsg_Game.OnMsgAddBuff) on the eater, made by the eater, with the item id after it.
         int buffId = m_SkillTable.GetProperty(row.GetProperty("skillID").GetInt32().ToString()).GetProperty("buffId").GetInt32();
@@ -191,8 +192,9 @@ public partial class BattleServer
             w.Write(roleId);
             w.Write(itemId);
         }));
+        if (item.m_nTemplateId != SHIELD_PICK_UP)
+            return;
         Player eater = body[8] > 0 ? room.m_Players.Find(p => p.m_nRoleId == roleId) : null;
-        if (item.m_nTemplateId == SHIELD_PICK_UP)
-            Release(room, SHIELD_ITEM, roleId, body[8] > 0, eater?.m_fX ?? 0, eater?.m_fY ?? 0, BuffTime(buffId));
+        Release(room, SHIELD_ITEM, roleId, body[8] > 0, eater?.m_fX ?? 0, eater?.m_fY ?? 0, BuffTime(buffId));
     }
 }

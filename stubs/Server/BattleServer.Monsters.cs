@@ -55,7 +55,7 @@ public partial class BattleServer
 
     partial void InitMonsters()
     {
-        m_Heroes = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Config/game/common/hero.json"))).RootElement;
+        m_Heroes = Table("hero");
     }
 
     partial void TickMonsters(Room room)

@@ -40,7 +40,6 @@ namespace UnityEngine
         private static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
         private static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         internal static int s_Tick;
-        private static bool s_InFrame;
         private static string s_PendingScene;
         /// <summary>A frame has run since the world was made: a scene loaded from then on waits for a frame's end.</summary>
         private static bool s_Framed;
@@ -51,7 +50,6 @@ namespace UnityEngine
         /// </summary>
         public static void Frame(float deltaTime)
         {
-            s_InFrame = true;
             s_Framed = true;
             Time.Advance(deltaTime);
             foreach (AsyncOperation operation in s_Operations.ToArray())
@@ -88,7 +86,6 @@ namespace UnityEngine
             Physics.Step();
             RunCoroutines(true);
             RunDestroys();
-            s_InFrame = false;
             if (s_PendingScene != null)
             {
                 string scene = s_PendingScene;
@@ -111,7 +108,6 @@ namespace UnityEngine
             s_Operations.Clear();
             s_DestroyQueue.Clear();
             s_PendingScene = null;
-            s_InFrame = false;
             s_Framed = false;
             QuitRequested = false;
             Resources.s_Cache.Clear();
