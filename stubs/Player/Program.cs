@@ -40,7 +40,8 @@ public static class Program
             double now = clock.Elapsed.TotalSeconds;
             EngineLoop.Frame((float)(now - last));
             last = now;
-            next += FRAME;
+            // Behind (a slow frame), the schedule restarts from now: no frames run back to back to catch up.
+            next = Math.Max(next + FRAME, clock.Elapsed.TotalSeconds);
             double sleep = next - clock.Elapsed.TotalSeconds;
             if (sleep > 0)
                 Thread.Sleep(TimeSpan.FromSeconds(sleep));

@@ -24,7 +24,7 @@ public static class Scenes
         root.AddComponent<LuaGameMain>();
     }
 
-    /// <summary>The battle scene: BattleMain, the main camera following the own fish, and both arenas with their spawn points and safe-zone renderer.</summary>
+    /// <summary>The battle scene: BattleMain, the main camera following the own fish, the minimap camera following it, and both arenas with their spawn points and safe-zone renderer.</summary>
     static void BuildEatMain()
     {
         GameObject camera = new GameObject("Main Camera");
@@ -32,6 +32,9 @@ public static class Scenes
         camera.transform.position = new Vector3(0, 0, -10);
         camera.AddComponent<Camera>();
         camera.AddComponent<MyFollowTarget>();
+        GameObject miniMap = new GameObject("MiniMapCamera");
+        miniMap.AddComponent<Camera>();
+        miniMap.AddComponent<MiniMapCamera>();
         foreach (string mode in new[] { "MELEE", "ESCAPE" })
         {
             GameObject arena = new GameObject("Scene_" + mode);

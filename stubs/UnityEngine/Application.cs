@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Application: data folders under the run directory, log callbacks, OpenURL and Quit.
 using System.IO;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -10,10 +11,12 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         private static LogCallback s_LogCallback;
+        private static Thread s_MainThread;
 
         static Application()
         {
-            Debug.LogMessage += (condition, stackTrace, type) => s_LogCallback?.Invoke(condition, stackTrace, type);
+            // As in Unity, the callback hears only what the main thread (the one that registered it) logs.
+            Debug.LogMessage += (condition, stackTrace, type) => { if (Thread.CurrentThread == s_MainThread) s_LogCallback?.Invoke(condition, stackTrace, type); };
         }
 
         public static string dataPath { get { return Folder("Data"); } }
@@ -24,8 +27,8 @@ namespace UnityEngine
             return Directory.CreateDirectory(Path.Combine(Directory.GetCurrentDirectory(), name)).FullName;
         }
 
-        /// <summary>Makes the handler the one that receives every log message (null removes it).</summary>
-        public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
+        /// <summary>Makes the handler the one that receives the main thread's log messages (null removes it).</summary>
+        public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; s_MainThread = Thread.CurrentThread; }
 
         public static void OpenURL(string url) { System.Console.WriteLine("OpenURL: " + url); }
 

@@ -52,6 +52,10 @@ public class AppTests
     {
         ServerHost host = Play.Start();
         Assert.True(Play.Until(Lobby));
+        // The battle-server ping's closed socket logs on a worker thread, which the callback does not hear.
+        Play.Frames(1);
+        lock (host.m_Web.m_Records)
+            Assert.Empty(host.m_Web.m_Records);
         Debug.LogError("lost fish");
         Func<Dictionary<string, string>> record = () => { lock (host.m_Web.m_Records) return host.m_Web.m_Records.Find(r => r["LogDetail"].Contains("condition : lost fish")); };
         Assert.True(Play.Until(() => record() != null));
@@ -305,8 +309,6 @@ public class AppTests
         ItemSpawner spawner = new GameObject("spawner").AddComponent<ItemSpawner>();
         spawner.fTime = 1;
         spawner.m_fSwitchTime = 0.5f;
-        Camera mini = new GameObject("MiniMap").AddComponent<Camera>();
-        mini.gameObject.AddComponent<MiniMapCamera>();
         SoundController voice = new GameObject("voice").AddComponent<SoundController>();
         voice.SoundPath = "bite";
         voice.PlayDelayTime = 0.4f;
@@ -317,8 +319,6 @@ public class AppTests
         {
             Play.Frames(0.2f);
             Assert.True(hidden.activeSelf && deleted != null && played.Count == 0);
-            Assert.Equal((new Vector3(3, 4, -10), 24f), (mini.transform.position, mini.orthographicSize));
-            Assert.Equal(1 << LayerMask.NameToLayer("PlayerInMainMap"), mini.cullingMask & (1 << LayerMask.NameToLayer("PlayerInMainMap") | 1 << LayerMask.NameToLayer("Enemy") | 1 << LayerMask.NameToLayer("DeadBody")));
 
             Assert.True(Play.Until(() => Time.timeSinceLevelLoad >= 0.5f));
             Vector3 forward = spawner.transform.position;

@@ -239,6 +239,10 @@ public class BattleTests
         Assert.Equal("SettlementNO2", ranks.Find("11/Image").GetComponent<Image>().sprite.name);
         Image[] icons = MiniMap.instance.GetComponentsInChildren<Image>().Where(i => i.name == "FishImage(Clone)").ToArray();
         Assert.Equal("minimapNO1", Assert.Single(icons).sprite.name);
+        // The battle scene's minimap camera follows the main camera at four times its size, without enemies and the dead.
+        Camera mini = GameObject.Find("/MiniMapCamera").GetComponent<Camera>(), main = Camera.main;
+        Assert.Equal((main.transform.position, main.orthographicSize * 4), (mini.transform.position, mini.orthographicSize));
+        Assert.Equal(1 << LayerMask.NameToLayer("PlayerInMainMap"), mini.cullingMask & (1 << LayerMask.NameToLayer("PlayerInMainMap") | 1 << LayerMask.NameToLayer("Enemy") | 1 << LayerMask.NameToLayer("DeadBody")));
 
         BattleServer.Room room = m.Server(m.m_nRoleId).m_Room;
         lock (m.m_Host.m_Battle.m_Lock)
