@@ -62,7 +62,8 @@ public partial class BattleServer
         };
     }
 
-    static JsonElement Table(string name)
+    /// <summary>A config table of the game (Resources/Config/game/common/NAME.json), also read by the main server.</summary>
+    internal static JsonElement Table(string name)
     {
         return JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Config/game/common/" + name + ".json"))).RootElement;
     }

@@ -1,5 +1,5 @@
 // Stand-in for the game's battle server, monster part: once a player of a room is in the round (its role
-// info has come), an ordinary monster comes into view near it and a surprise fish farther off; the monster
+// info has come; in battle royale, once the round has started), an ordinary monster comes into view near it and a surprise fish farther off; the monster
 // roams around where it came, chases and bites a player who comes near, and lets go of one who gets away;
 // the hurts that name a monster lower its hp, and a monster whose hp is gone leaves the view and comes back
 // after a while. Monsters are made from the hero table (Resources/Config/game/common/hero.json).
@@ -60,6 +60,9 @@ public partial class BattleServer
 
     partial void TickMonsters(Room room)
     {
+        // In battle royale the monsters, like the players, wait for the round to start.
+        if (room.m_nMode == (int)eFightMode.ESCAPE && room.m_fTime < ESCAPE_WAIT)
+            return;
         List<Player> live = room.m_Players.FindAll(p => p.m_nHp > 0);
         for (int kind = 0; kind < MONSTER_KINDS.Length; kind++)
         {

@@ -45,9 +45,10 @@ public partial class BattleServer
     partial void InitRound()
     {
         // The next fish of the room still in the round after the one watched: Int32 role id, Int8 1 (a player).
+        // A room that has ended is no longer watched.
         m_Handlers[(int)eGameMessage.CMSG_CHANGE_SIGHT] = (player, body) =>
         {
-            List<Player> others = player.m_Room?.m_Players.FindAll(p => p != player && !p.m_bOut && p.m_ChooseRole != null);
+            List<Player> others = m_Rooms.Contains(player.m_Room) ? player.m_Room.m_Players.FindAll(p => p != player && p.m_bStarted && !p.m_bOut) : null;
             if (others == null || others.Count == 0)
                 return;
             Player next = others[(others.FindIndex(p => p.m_nRoleId == player.m_nSightId) + 1) % others.Count];

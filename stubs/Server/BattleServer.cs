@@ -60,6 +60,7 @@ public partial class BattleServer
                         TickMonsters(room);
                         TickRound(room);
                     }
+                    SendInvite();
                 }
             }
         }) { IsBackground = true }.Start();

@@ -1,8 +1,9 @@
-// Stand-in for the game's main server, lobby part: the season leaderboard, rename (a name another
-// player holds is refused), barrage lines from the recent feedback, the kept feedback and GM lines,
-// and the world weight share at the end of a round.
+// Stand-in for the game's main server, lobby part: the season leaderboard with each tier's rewards,
+// rename (a name another player holds is refused), barrage lines from the recent feedback, the kept
+// feedback and GM lines, and the world weight share at the end of a round.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 
 public partial class MainServer
 {
@@ -93,7 +94,36 @@ public partial class MainServer
 
     static EatGameMsg.RankData RankData(LobbyPlayer player, int rank)
     {
-        return new EatGameMsg.RankData { playerGUID = player.m_GUID, rankScore = player.m_nStars, rank = rank, playerName = player.m_sName };
+        return new EatGameMsg.RankData { playerGUID = player.m_GUID, rankScore = player.m_nStars, rank = rank, playerName = player.m_sName, rewards = Rewards(player.m_nStars) };
+    }
+
+    /// <summary>
+    /// The rewards of every tier (rank.json) the stars have reached, in tier order, as "type_value"
+    /// pairs: a tier whose reward icon is a skin unlocks the next skin that is not a base one
+    /// (skin.json), one whose icon is a role the next hero after the first, which everyone has (hero.json).
+    /// </summary>
+    static string Rewards(int stars)
+    {
+        Queue<int> skins = new Queue<int>(), heroes = new Queue<int>();
+        foreach (JsonProperty skin in BattleServer.Table("skin").EnumerateObject())
+        {
+            if (skin.Value.GetProperty("isBaseSkin").GetInt32() == 0)
+                skins.Enqueue(skin.Value.GetProperty("id").GetInt32());
+        }
+        foreach (JsonProperty hero in BattleServer.Table("hero").EnumerateObject())
+        {
+            if (!heroes.Contains(hero.Value.GetProperty("id").GetInt32()))
+                heroes.Enqueue(hero.Value.GetProperty("id").GetInt32());
+        }
+        heroes.Dequeue();
+        List<string> rewards = new List<string>();
+        foreach (JsonProperty tier in BattleServer.Table("rank").EnumerateObject())
+        {
+            string icon = tier.Value.GetProperty("rewardIcon").GetString();
+            if (icon != "" && stars >= tier.Value.GetProperty("totalStars").GetInt32())
+                rewards.Add(icon.EndsWith("role") ? (int)eRankRewardType.NewRole + "_" + heroes.Dequeue() : (int)eRankRewardType.NewSkin + "_" + skins.Dequeue());
+        }
+        return string.Join(",", rewards);
     }
 
     /// <summary>

@@ -73,9 +73,9 @@ public class LobbyTests
     }
 
     [Fact]
-    public void MeleePulsesThenCountsAndBattleRoyaleEntersWithTheInviteTip()
+    public void MeleePulsesThenCountsAndBattleRoyaleEnters()
     {
-        ServerHost host = Lobby();
+        Lobby();
         Transform melee = Find("UI_ChooseRole/gamestar/go").transform;
 
         Do(0, "down UI_ChooseRole/gamestar/go/bg");
@@ -88,14 +88,22 @@ public class LobbyTests
 
         Do(0.6f, "click UI_ChooseRole/BattleRoyaleMode/go/bg");
         Assert.Equal("正在进入", TextAt("UI_ChooseRole/BattleRoyaleMode/go/Text"));
+    }
 
+    [Fact]
+    public void TheInviteTipShowsWhileABattleRoyaleRoomWaitsForPlayers()
+    {
+        ServerHost host = Lobby();
+        MsgHandler other = new MsgHandler();
+        other.ConnectServer("127.0.0.1", host.m_nBattlePort, null);
+        other.SendMsg((int)eGameMessage.CMSG_MATCH_ROOM, new byte[] { 1, (byte)eFightMode.ESCAPE });
         Assert.Null(Find("UI_ChooseRole/BattleRoyaleMode/tips"));
+        Assert.True(Play.Until(() => Find("UI_ChooseRole/BattleRoyaleMode/tips") != null, 6));
+        // The room's round starts: the invite is withdrawn.
         lock (host.m_Battle.m_Lock)
-            host.m_Battle.SendInvite(null, true);
-        Assert.True(Play.Until(() => Find("UI_ChooseRole/BattleRoyaleMode/tips") != null));
-        lock (host.m_Battle.m_Lock)
-            host.m_Battle.SendInvite(null, false);
-        Assert.True(Play.Until(() => Find("UI_ChooseRole/BattleRoyaleMode/tips") == null));
+            host.m_Battle.m_Rooms.Single().m_fTime = BattleServer.ESCAPE_WAIT;
+        Assert.True(Play.Until(() => Find("UI_ChooseRole/BattleRoyaleMode/tips") == null, 3));
+        other.CloseSocket();
     }
 
     [Fact]

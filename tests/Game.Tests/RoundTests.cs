@@ -221,6 +221,9 @@ public class RoundTests : IDisposable
 
         Server(host, me.m_nRoleId, p => p.m_nHp = me.m_nHp);
         Server(host, other.m_nRoleId, p => p.m_nHp = 100);
+        // No monster comes while they wait: a fish eaten before the start would never start.
+        Play.Frames(0.3f);
+        Server(host, me.m_nRoleId, p => Assert.Empty(p.m_Room.m_Monsters));
         Clock(host, BattleServer.ESCAPE_WAIT);
         Assert.True(Play.Until(() => UIBattle.instance.m_bHasStartGame));
         Play.Frames(1.2f);
@@ -258,8 +261,9 @@ public class RoundTests : IDisposable
     public void OutOfTheBattleRoyaleTheViewSwitchesBetweenTheFishLeftAndTheGameOverReturnsToTheLobby()
     {
         ServerHost host = Lobby();
-        using Raw a = new Raw(host, eFightMode.ESCAPE, "A"), b = new Raw(host, eFightMode.ESCAPE, "B");
-        Charactor2D_My me = Battle(eFightMode.ESCAPE, a, b);
+        // C has no hp at the start (as if eaten while waiting), so it never starts and is not watched; it is not out either.
+        using Raw a = new Raw(host, eFightMode.ESCAPE, "A"), b = new Raw(host, eFightMode.ESCAPE, "B"), c = new Raw(host, eFightMode.ESCAPE, "C");
+        Charactor2D_My me = Battle(eFightMode.ESCAPE, a, b, c);
         foreach (int role in new[] { me.m_nRoleId, a.m_nRoleId, b.m_nRoleId })
             Server(host, role, p => p.m_nHp = 100);
         Clock(host, BattleServer.ESCAPE_WAIT);
@@ -269,7 +273,7 @@ public class RoundTests : IDisposable
         Eat(host, a.m_nRoleId, me.m_nRoleId, me.m_nHp);
         Assert.True(Play.Until(() => UIGameover.isShow, 5));
         Play.Frames(0.1f);
-        Assert.Equal("3", TextAt("UIGameover/escapeModel/Text_ranking"));
+        Assert.Equal("4", TextAt("UIGameover/escapeModel/Text_ranking"));
         Assert.Null(Commands.Find("UIGameover/Win"));
 
         MyFollowTarget view = GameObject.FindObjectOfType<MyFollowTarget>();
@@ -279,20 +283,22 @@ public class RoundTests : IDisposable
         Assert.True(UIBattle.instance.m_eBattleState == eBattleState.WATCH_GAME && !UIGameover.isShow);
         Do(0, "click UI_Battle/dieUI/SwitchingAngle");
         Assert.True(Play.Until(() => view.target != first && (view.target == a.Fish.transform || view.target == b.Fish.transform)));
+        Do(0, "click UI_Battle/dieUI/SwitchingAngle");
+        Assert.True(Play.Until(() => view.target == first));
 
         Server(host, a.m_nRoleId, p => p.m_nHp = 0);
         Assert.True(Play.Until(() => UIChooseRole.instance != null && UIBattle.instance.m_MyRole == null, 3));
     }
 
     // A round's stars: 2 for the first, 1 for the rest of the better half, none below; the rank-up
-    // screen shows the new tier risen to when the total crosses a tier's stars, else the tier kept,
-    // and does not come below the first tier.
+    // screen shows the new tier risen to when the total crosses a tier's stars, with its reward (the
+    // rewards of every tier reached), else the tier kept, and does not come below the first tier.
     [Theory]
-    [InlineData(0, 1, 2, "青铜", true)]
-    [InlineData(2, 2, 4, "青铜", false)]
-    [InlineData(5, 1, 4, "白银", true)]
-    [InlineData(0, 2, 2, null, false)]
-    public void ARoundsStarsShowTheTierRisenToWhenTheTotalCrossesOne(int stars, int rank, int players, string tier, bool rise)
+    [InlineData(0, 1, 2, "青铜", true, "", "")]
+    [InlineData(2, 2, 4, "青铜", false, "", "")]
+    [InlineData(9, 1, 4, "黄金", true, "2_1002,1_15", "解锁角色")]
+    [InlineData(0, 2, 2, null, false, null, null)]
+    public void ARoundsStarsShowTheTierRisenToWhenTheTotalCrossesOne(int stars, int rank, int players, string tier, bool rise, string rewards, string reward)
     {
         ServerHost host = Lobby(speakToMain: true);
         host.m_Main.m_LobbyPlayers.Find(p => p.m_GUID == 0).m_nStars = stars;
@@ -309,5 +315,7 @@ public class RoundTests : IDisposable
         Assert.Equal(!rise, dan.Find("DanIcon").gameObject.activeSelf);
         Assert.Equal(tier, dan.Find((rise ? "DanUp" : "DanIcon") + "/textbg/Text").GetComponent<Text>().text);
         Assert.Equal(stars + (rank == 1 ? 2 : 1), GlobalRankMgr.m_MyRank.m_nTotalScore);
+        Assert.Equal(rewards, string.Join(",", GlobalRankMgr.m_MyRank.m_RewardList.Select(r => (int)r.type + "_" + r.reward)));
+        Assert.Equal(reward, dan.Find("DanUp/Text").GetComponent<Text>().text);
     }
 }
