@@ -105,9 +105,12 @@ public class BattleMain : MySingleton<BattleMain>
             // diagonal, so a square scene of width 100 gives about 70.7.
             RefreshSafeArea(Vector2.zero, GameUtil.m_fSceneWidth * 0.707f);
 
-            //在逃生模式下，创建模拟玩家
-            GameObject mockMgr = new GameObject("MockPlayerMgr");
-            mockMgr.AddComponent<MockPlayerMgr>();
+            //在逃生模式下，创建模拟玩家 (one: after hero select's back, the last wait's is still there)
+            if (GameObject.Find("MockPlayerMgr") == null)
+            {
+                GameObject mockMgr = new GameObject("MockPlayerMgr");
+                mockMgr.AddComponent<MockPlayerMgr>();
+            }
         }
     }
 

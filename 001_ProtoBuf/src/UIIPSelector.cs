@@ -54,11 +54,12 @@ public class UIIPSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// The picked server becomes the battle server, then the battle scene opens.
+    /// The picked server becomes the battle server; the battle channel connects to it and the battle
+    /// scene opens.
     /// </summary>
     void SelectIp(tagServerData data)
     {
         GlobalData.instance.m_BattleServerData = data;
-        UILoading.LoadNewScene(m_sSceneName, null, null);
+        AppFacade.instance.SendNotification(LuaGameMain.CMD_CONNECT_BATTLE_SERVER);
     }
 }

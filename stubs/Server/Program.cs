@@ -1,5 +1,6 @@
 // Stand-in for the game's servers: the main server, the battle server and the web server, on
-// 127.0.0.1 at the ports of the game's settings (Resources/Config/game/config_publish.json).
+// 127.0.0.1 at the ports of the game's settings (Resources/Config/game/config_publish.json); the
+// battle server also on the test servers' port.
 // `--battle-down` lists a battle server that nobody answers on; `--version N` makes the web server
 // offer the update to a game older than N.
 using System;
@@ -26,6 +27,7 @@ public static class Program
 /// <summary>The three servers together, as the player stand-in and the tests start them.</summary>
 public class ServerHost
 {
+    public const int TEST_BATTLE_PORT = 9806;
     public int m_nMainPort;
     public int m_nBattlePort;
     public string m_sWebUrl;
@@ -44,6 +46,8 @@ public class ServerHost
         host.m_Battle = new BattleServer();
         if (!battleDown)
             host.Listen(host.m_nBattlePort, host.m_Battle.Accept);
+        // A test build's server picker (UIIPSelector) offers battle servers on this port: at 127.0.0.1 it is this one.
+        host.Listen(TEST_BATTLE_PORT, host.m_Battle.Accept);
         host.m_Main = new MainServer(host.m_nBattlePort);
         host.m_Battle.m_Main = host.m_Main;
         host.Listen(host.m_nMainPort, host.m_Main.Accept);

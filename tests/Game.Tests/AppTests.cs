@@ -110,7 +110,7 @@ public class AppTests
     }
 
     [Fact]
-    public void IPSelectorButtonSetsItsTestServerAndOpensTheBattleScene()
+    public void IPSelectorButtonConnectsToItsTestServerAndOpensTheLobby()
     {
         Play.Start(battleDown: true);
         Play.Frames(0.2f);
@@ -120,12 +120,13 @@ public class AppTests
         picker.AddComponent<UIIPSelector>();
         Play.Frames(0.1f);
 
-        EngineLoop.Click(GameObject.Find("002"));
+        EngineLoop.Click(GameObject.Find("001"));
 
+        // The listed battle server is down: the battle channel that opens is the picked one's.
         Assert.False(picker.activeSelf);
-        Assert.Equal("127.0.0.2", GlobalData.instance.m_BattleServerData.ip);
-        Assert.Equal(9806, GlobalData.instance.m_BattleServerData.port);
-        Assert.True(Play.Until(() => BattleMain.instance != null));
+        Assert.Equal("127.0.0.1", GlobalData.instance.m_BattleServerData.ip);
+        Assert.Equal(ServerHost.TEST_BATTLE_PORT, GlobalData.instance.m_BattleServerData.port);
+        Assert.True(Play.Until(() => UIChooseRole.instance != null && LuaGameMain.instance.m_BattleMsgHandler.IsOpen()));
         Assert.Equal("EatMain", SceneManager.GetActiveScene().name);
     }
 

@@ -121,6 +121,13 @@ public class MatchTests : IDisposable
         Assert.Equal(100f, GameUtil.m_fSceneWidth);
         Assert.True(GameObject.Find("/Scene_ESCAPE") != null && GameObject.Find("/Scene_MELEE") == null);
         Assert.True(UIBattle.instance.transform.Find("EscapeMode").gameObject.activeSelf);
+
+        // Back again and a second battle-royale match: one set of mock fish waits (the round's start destroys one).
+        EngineLoop.Click(UISelectHero.instance.transform.Find("back").gameObject);
+        Assert.True(Play.Until(() => UIChooseRole.instance != null && host.m_Battle.m_Rooms.Count == 0));
+        Play.Frames(0.1f);
+        Match(eFightMode.ESCAPE);
+        Assert.Single(GameObject.FindObjectsOfType<MockPlayerMgr>());
     }
 
     [Fact]
