@@ -303,11 +303,12 @@ public class RoundTests : IDisposable
         ServerHost host = Lobby(speakToMain: true);
         host.m_Main.m_LobbyPlayers.Find(p => p.m_GUID == 0).m_nStars = stars;
         host.m_Main.OnRoundResult(IPAddress.Loopback, rank, players, 100);
-        Play.Frames(0.3f);
+        bool shown = Play.Until(() => UIRiseRank.instance != null, 1);
+        Play.Frames(0.1f);
 
         if (tier == null)
         {
-            Assert.True(UIRiseRank.instance == null);
+            Assert.False(shown);
             return;
         }
         Transform dan = UIRiseRank.instance.transform;
