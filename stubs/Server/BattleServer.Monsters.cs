@@ -1,6 +1,7 @@
 // Stand-in for the game's battle server, monster part: once a player of a room is in the round (its role
-// info has come; in battle royale, once the round has started), an ordinary monster comes into view near it and a surprise fish farther off; the monster
-// roams around where it came, chases and bites a player who comes near, and lets go of one who gets away;
+// info has come; in battle royale, once the round has started), an ordinary monster comes into view near
+// it and a surprise fish farther off; the monster roams around where it came, chases and bites a player
+// who comes near, and lets go of one who gets away;
 // the hurts that name a monster lower its hp, and a monster whose hp is gone leaves the view and comes back
 // after a while. Monsters are made from the hero table (Resources/Config/game/common/hero.json).
 using System;

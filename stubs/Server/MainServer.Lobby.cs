@@ -31,6 +31,8 @@ public partial class MainServer
     };
     public readonly List<string> m_GMLines = new List<string>();
     private long m_nWorldWeight;
+    /// <summary>The rank data's rewards: each tier's, given from its stars on (read once).</summary>
+    private readonly List<(int m_nStars, string m_sReward)> m_TierRewards = TierRewards();
 
     partial void InitLobby()
     {
@@ -92,17 +94,18 @@ public partial class MainServer
         return player;
     }
 
-    static EatGameMsg.RankData RankData(LobbyPlayer player, int rank)
+    EatGameMsg.RankData RankData(LobbyPlayer player, int rank)
     {
-        return new EatGameMsg.RankData { playerGUID = player.m_GUID, rankScore = player.m_nStars, rank = rank, playerName = player.m_sName, rewards = Rewards(player.m_nStars) };
+        string rewards = string.Join(",", m_TierRewards.FindAll(t => player.m_nStars >= t.m_nStars).ConvertAll(t => t.m_sReward));
+        return new EatGameMsg.RankData { playerGUID = player.m_GUID, rankScore = player.m_nStars, rank = rank, playerName = player.m_sName, rewards = rewards };
     }
 
     /// <summary>
-    /// The rewards of every tier (rank.json) the stars have reached, in tier order, as "type_value"
-    /// pairs: a tier whose reward icon is a skin unlocks the next skin that is not a base one
+    /// The rewards of the tiers (rank.json) in tier order, each with the stars that reach it, as
+    /// "type_value" pairs: a tier whose reward icon is a skin unlocks the next skin that is not a base one
     /// (skin.json), one whose icon is a role the next hero after the first, which everyone has (hero.json).
     /// </summary>
-    static string Rewards(int stars)
+    static List<(int m_nStars, string m_sReward)> TierRewards()
     {
         Queue<int> skins = new Queue<int>(), heroes = new Queue<int>();
         foreach (JsonProperty skin in BattleServer.Table("skin").EnumerateObject())
@@ -116,14 +119,14 @@ public partial class MainServer
                 heroes.Enqueue(hero.Value.GetProperty("id").GetInt32());
         }
         heroes.Dequeue();
-        List<string> rewards = new List<string>();
+        List<(int, string)> rewards = new List<(int, string)>();
         foreach (JsonProperty tier in BattleServer.Table("rank").EnumerateObject())
         {
             string icon = tier.Value.GetProperty("rewardIcon").GetString();
-            if (icon != "" && stars >= tier.Value.GetProperty("totalStars").GetInt32())
-                rewards.Add(icon.EndsWith("role") ? (int)eRankRewardType.NewRole + "_" + heroes.Dequeue() : (int)eRankRewardType.NewSkin + "_" + skins.Dequeue());
+            if (icon != "")
+                rewards.Add((tier.Value.GetProperty("totalStars").GetInt32(), icon.EndsWith("role") ? (int)eRankRewardType.NewRole + "_" + heroes.Dequeue() : (int)eRankRewardType.NewSkin + "_" + skins.Dequeue()));
         }
-        return string.Join(",", rewards);
+        return rewards;
     }
 
     /// <summary>
