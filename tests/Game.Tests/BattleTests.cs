@@ -6,6 +6,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// A melee room reached from the start: the own fish, and a second player (a raw battle client)
@@ -110,8 +111,6 @@ public class BattleTests
         EngineLoop.PointerDown(Ui("liveUI/contains/" + button));
         EngineLoop.PointerUp(Ui("liveUI/contains/" + button));
     }
-
-    static int Int(byte[] body, int offset) { return BitConverter.ToInt32(body, offset); }
 
     [Fact]
     public void TheJoystickTurnsTheSwimmingFishTheOtherSeesItATapStopsAndResumesAndFarFishHide()
@@ -403,6 +402,4 @@ public class BattleRuleTests : IClassFixture<Melee>
         mine.UseSkill(1101);
         Assert.Equal((1002, 100f), (mine.m_nCurrentSkillId, mine.m_fSp));
     }
-
-    static int Int(byte[] body, int offset) { return BitConverter.ToInt32(body, offset); }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Jobs 17 and 18: buffs and items, each from the start with a second player in the melee room.
 public class BuffItemTests
@@ -27,8 +28,6 @@ public class BuffItemTests
     {
         return fish.GetComponents<Buff>().FirstOrDefault(b => b.GetType().Name == name);
     }
-
-    static int Int(byte[] body, int offset) { return BitConverter.ToInt32(body, offset); }
 
     static Item Lying(Melee m, int template)
     {

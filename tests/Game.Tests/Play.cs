@@ -45,6 +45,9 @@ public static class Play
     {
         Until(() => false, seconds);
     }
+
+    /// <summary>The Int32 at the offset of a message body.</summary>
+    public static int Int(byte[] body, int offset) { return BitConverter.ToInt32(body, offset); }
 }
 
 /// <summary>Keeps the notifications that the lost Lua screens would have handled.</summary>
