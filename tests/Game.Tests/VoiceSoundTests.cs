@@ -53,6 +53,9 @@ public class VoiceSoundTests
         b.m_RawConn = new Conn(new TcpClient("127.0.0.1", port));
         b.m_RawConn.Run((c, id, body) =>
         {
+            // Only voice (1540): the first battle of a run also relays the game's role info here.
+            if (id != 1540)
+                return;
             DataBuffer d = new DataBuffer();
             d.Attach(body);
             int type = d.ReadInt32();
