@@ -1,8 +1,8 @@
 // Stand-in for the game's main server, round part: the season stars a round's result gives, with
 // SMSG_GAME_OVER_WORLD_RANK and the world weight share. The client tells the main server nothing at
 // the end of a round, so the battle server hands each player's result on in-process. The GUID travels
-// on the main connection only: the account is the known player (one that has sent its GUID) whose main
-// connection comes from the same address as the battle connection.
+// on the main connection only: the account is the known player (known from its main connection's connect,
+// or from the GUID it sent) whose main connection comes from the same address as the battle connection.
 using System.Net;
 
 public partial class MainServer

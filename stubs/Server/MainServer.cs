@@ -1,4 +1,5 @@
-// Stand-in for the game's main server: the battle-server list on connect (message 180), and the
+// Stand-in for the game's main server: the battle-server list on connect (message 180), a game known
+// from connect as the guest account of the GUID it holds (0: the login screen is lost), and the
 // handlers of each part of the game (each part in its own MainServer.*.cs file, joined in through
 // its Init method).
 using System;
@@ -25,6 +26,8 @@ public partial class MainServer
 
     public void Accept(Conn conn)
     {
+        lock (m_Lock)
+            LobbyPlayerOf(conn, 0);
         conn.Run(OnPacket, c => { });
         conn.Send(180, ServerList());
     }

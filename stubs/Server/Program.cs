@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the main server, the battle server and the web server, on
 // 127.0.0.1 at the ports of the game's settings (Resources/Config/game/config_publish.json); the
-// battle server also on the test servers' port.
+// battle server also on the test servers' port, at each address of config_testserver.json.
 // `--battle-down` lists a battle server that nobody answers on; `--version N` makes the web server
 // offer the update to a game older than N.
 using System;
@@ -46,8 +46,9 @@ public class ServerHost
         host.m_Battle = new BattleServer();
         if (!battleDown)
             host.Listen(host.m_nBattlePort, host.m_Battle.Accept);
-        // A test build's server picker (UIIPSelector) offers battle servers on this port: at 127.0.0.1 it is this one.
-        host.Listen(TEST_BATTLE_PORT, host.m_Battle.Accept);
+        // A test build's server picker (UIIPSelector) offers battle servers on this port at these addresses: each is this one.
+        foreach (JsonProperty ip in JsonDocument.Parse(File.ReadAllText(Path.Combine(baseDir, "Resources/Config/game/config_testserver.json"))).RootElement.EnumerateObject())
+            host.Listen(TEST_BATTLE_PORT, host.m_Battle.Accept, IPAddress.Parse(ip.Value.GetString()));
         host.m_Main = new MainServer(host.m_nBattlePort);
         host.m_Battle.m_Main = host.m_Main;
         host.Listen(host.m_nMainPort, host.m_Main.Accept);
@@ -56,9 +57,9 @@ public class ServerHost
 
     private readonly List<TcpListener> m_Listeners = new List<TcpListener>();
 
-    void Listen(int port, Action<Conn> accept)
+    void Listen(int port, Action<Conn> accept, IPAddress address = null)
     {
-        TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+        TcpListener listener = new TcpListener(address ?? IPAddress.Loopback, port);
         listener.Start();
         m_Listeners.Add(listener);
         new Thread(() =>

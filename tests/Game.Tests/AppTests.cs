@@ -120,11 +120,11 @@ public class AppTests
         picker.AddComponent<UIIPSelector>();
         Play.Frames(0.1f);
 
-        EngineLoop.Click(GameObject.Find("001"));
+        EngineLoop.Click(GameObject.Find("002 (1)"));
 
         // The listed battle server is down: the battle channel that opens is the picked one's.
         Assert.False(picker.activeSelf);
-        Assert.Equal("127.0.0.1", GlobalData.instance.m_BattleServerData.ip);
+        Assert.Equal("127.0.0.3", GlobalData.instance.m_BattleServerData.ip);
         Assert.Equal(ServerHost.TEST_BATTLE_PORT, GlobalData.instance.m_BattleServerData.port);
         Assert.True(Play.Until(() => UIChooseRole.instance != null && LuaGameMain.instance.m_BattleMsgHandler.IsOpen()));
         Assert.Equal("EatMain", SceneManager.GetActiveScene().name);

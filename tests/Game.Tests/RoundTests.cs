@@ -152,7 +152,8 @@ public class RoundTests : IDisposable
     [Fact]
     public void TheMeleeEndCountsTheScoreUpWithRecordAndWorldShareThenRanksUpAndShowsTheTable()
     {
-        ServerHost host = Lobby(speakToMain: true);
+        // The ranks screen was never opened: the main server knows the game from its connection.
+        ServerHost host = Lobby();
         using Raw other = new Raw(host, eFightMode.MELEE, "Other");
         Charactor2D_My me = Battle(eFightMode.MELEE, other);
         me.m_nExp = 300;
