@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Simulated players for the battle-royale room while it fills: BattleMain adds this when an
-/// escape match is found and destroys it when the round starts. Every second another fish of a
+/// escape match is found and destroys it when the round starts; a match of another mode found after
+/// hero select's back ends it too. Every second another fish of a
 /// random hero, with a random name, joins at a random point of the scene, up to m_nMaxCount, and
 /// each swims from point to point. The fish are children of this object, so they go with it;
 /// their colliders are off, so they touch nothing.
@@ -21,6 +22,11 @@ public class MockPlayerMgr : MonoBehaviour
 
     void Update()
     {
+        if (BattleMain.instance.FightMode != eFightMode.ESCAPE)
+        {
+            Destroy(gameObject);
+            return;
+        }
         m_fNextSpawn -= Time.deltaTime;
         if (m_fNextSpawn <= 0 && m_MockList.Count < m_nMaxCount)
         {

@@ -128,6 +128,13 @@ public class MatchTests : IDisposable
         Play.Frames(0.1f);
         Match(eFightMode.ESCAPE);
         Assert.Single(GameObject.FindObjectsOfType<MockPlayerMgr>());
+
+        // Back and a melee match: no mock fish in it.
+        EngineLoop.Click(UISelectHero.instance.transform.Find("back").gameObject);
+        Assert.True(Play.Until(() => UIChooseRole.instance != null && host.m_Battle.m_Rooms.Count == 0));
+        Play.Frames(0.1f);
+        Match(eFightMode.MELEE);
+        Assert.Empty(GameObject.FindObjectsOfType<MockPlayerMgr>());
     }
 
     [Fact]
