@@ -89,7 +89,8 @@ public class AppTests
             EngineLoop.Frame(0.03f);
         Assert.Equal(first + 3, calls());
 
-        Play.Frames(1);
+        Assert.True(Play.Until(() => calls() >= 20));
+        Play.Frames(0.2f);
         Assert.Equal(20, calls());
     }
 

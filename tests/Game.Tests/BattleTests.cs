@@ -119,29 +119,30 @@ public class BattleTests
         Charactor2D_My mine = m.m_Mine;
         Assert.True(Vector3.Angle(Vector3.right, mine.m_vCurrentDir) < 1);
 
+        // The own fish steers by the server's echo of its input, which comes back a round trip later.
         EngineLoop.Drag(Ui("liveUI/joystick"), new Vector2(0, 100));
-        m.Frames(0.25f);
+        Assert.True(m.Until(() => Vector3.Angle(Vector3.right, mine.m_vCurrentDir) >= 5));
         Assert.InRange(Vector3.Angle(Vector3.right, mine.m_vCurrentDir), 5, 85);
         Vector3 from = mine.transform.position;
-        m.Frames(1);
+        Assert.True(m.Until(() => mine.transform.position.y > from.y + 2));
         Assert.Equal(90, Vector3.Angle(Vector3.right, mine.m_vCurrentDir), 1);
-        Assert.True(mine.transform.position.y > from.y + 2);
-        byte[][] seen = m.Got(eGameMessage.SMSG_ROLE_INFO).Where(b => Int(b, 0) == mine.m_nRoleId).ToArray();
-        Assert.True(BitConverter.ToSingle(seen.Last(), 16) > BitConverter.ToSingle(seen.First(), 16) + 2);
-        Assert.Equal((0f, 1f), (BitConverter.ToSingle(seen.Last(), 20), BitConverter.ToSingle(seen.Last(), 24)));
+        Func<byte[][]> seen = () => m.Got(eGameMessage.SMSG_ROLE_INFO).Where(b => Int(b, 0) == mine.m_nRoleId).ToArray();
+        Assert.True(m.Until(() => seen().Length > 0 && BitConverter.ToSingle(seen().Last(), 16) > BitConverter.ToSingle(seen().First(), 16) + 2));
+        Assert.Equal((0f, 1f), (BitConverter.ToSingle(seen().Last(), 20), BitConverter.ToSingle(seen().Last(), 24)));
 
         // A tap on the water (right of the fish on screen, away from the joystick's half).
         GameObject world = new GameObject("water");
         world.transform.SetParent(mine.transform, false);
         world.transform.localPosition = new Vector3(4, 3, 0);
+        // It stops once the echo of the stop is back: a frame in which it does not move.
         EngineLoop.Click(world);
-        m.Frames(0.5f);
+        Vector3? last = null;
+        Assert.True(m.Until(() => { bool still = mine.transform.position == last; last = mine.transform.position; return still; }));
         Vector3 stopped = mine.transform.position;
         m.Frames(0.5f);
         Assert.Equal(stopped, mine.transform.position);
         EngineLoop.Click(world);
-        m.Frames(0.5f);
-        Assert.True(mine.transform.position.y > stopped.y + 1);
+        Assert.True(m.Until(() => mine.transform.position.y > stopped.y + 1));
 
         Vector3 near = mine.transform.position + Vector3.right * 3;
         m.Info(near, 100, 10);

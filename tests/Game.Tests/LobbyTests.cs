@@ -66,7 +66,8 @@ public class LobbyTests
         Assert.Equal(name, LocalDataMgr.instance.GetString("PlayerName"));
 
         // The button still works: a name that only holds a blocked word goes on and is kept.
-        Do(1.5f, "type UI_ChooseRole/gamestar/name/Input_Name admin鱼", "down UI_ChooseRole/gamestar/go/bg");
+        Do(0, "type UI_ChooseRole/gamestar/name/Input_Name admin鱼", "down UI_ChooseRole/gamestar/go/bg");
+        Assert.True(Play.Until(() => TextAt("UI_ChooseRole/gamestar/go/MatchingText") != ""));
         Assert.Null(Find("UI_ChooseRole/gamestar/name/Text"));
         Assert.StartsWith("匹配中...", TextAt("UI_ChooseRole/gamestar/go/MatchingText"));
         Assert.Equal("admin鱼", LocalDataMgr.instance.GetString("PlayerName"));
@@ -86,8 +87,8 @@ public class LobbyTests
         Assert.Null(Find("UI_ChooseRole/gamestar/go/Text"));
         Assert.True(Play.Until(() => TextAt("UI_ChooseRole/gamestar/go/MatchingText") == "匹配中...    2秒", 1.5f));
 
-        Do(0.6f, "click UI_ChooseRole/BattleRoyaleMode/go/bg");
-        Assert.Equal("正在进入", TextAt("UI_ChooseRole/BattleRoyaleMode/go/Text"));
+        Do(0, "click UI_ChooseRole/BattleRoyaleMode/go/bg");
+        Assert.True(Play.Until(() => Find("UI_ChooseRole/BattleRoyaleMode/go/Text") != null && TextAt("UI_ChooseRole/BattleRoyaleMode/go/Text") == "正在进入"));
     }
 
     [Fact]

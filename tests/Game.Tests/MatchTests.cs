@@ -109,8 +109,7 @@ public class MatchTests : IDisposable
         Assert.Equal("经典", ui.Find("roleBody/Text").GetComponent<Text>().text);
         Text countDown = ui.Find("CountDown/Text").GetComponent<Text>();
         int first = int.Parse(countDown.text);
-        Play.Frames(1.1f);
-        Assert.True(int.Parse(countDown.text) < first);
+        Assert.True(Play.Until(() => int.Parse(countDown.text) < first, 2));
 
         EngineLoop.Click(ui.Find("back").gameObject);
         Assert.True(Play.Until(() => UIChooseRole.instance != null && UISelectHero.instance == null));

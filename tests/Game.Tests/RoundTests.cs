@@ -125,7 +125,8 @@ public class RoundTests : IDisposable
         Charactor2D_My me = Battle(eFightMode.MELEE, other);
 
         Eat(host, other.m_nRoleId, me.m_nRoleId, me.m_nHp);
-        Play.Frames(1.5f);
+        Assert.True(Play.Until(() => me.m_nHp == 0));
+        Play.Frames(1);
         Assert.Equal(0, me.m_nHp);
         Assert.True(UIDietips.instance == null);
         Assert.True(Play.Until(() => UIDietips.instance != null, 1.5f));
@@ -165,7 +166,8 @@ public class RoundTests : IDisposable
         Assert.True(Play.Until(() => UIGameover.isShow, 5));
         Play.Frames(0.2f);
         Assert.InRange(int.Parse("0" + TextAt("UIGameover/Score/Text")), 0, 299);
-        Play.Frames(1.2f);
+        // The count-up ends, and the main server's world share and rank-up come.
+        Assert.True(Play.Until(() => TextAt("UIGameover/Score/Text") == "300" && TextAt("UIGameover/Scoretips/Text (3)") == "100%" && UIRiseRank.instance != null, 3));
         Assert.Equal("300", TextAt("UIGameover/Score/Text"));
         Assert.Equal("300", TextAt("UIGameover/MyMaxWeight/MyMaxWeight/NEWText"));
         Assert.Equal("100%", TextAt("UIGameover/Scoretips/Text (3)"));
@@ -227,7 +229,7 @@ public class RoundTests : IDisposable
         Server(host, me.m_nRoleId, p => Assert.Empty(p.m_Room.m_Monsters));
         Clock(host, BattleServer.ESCAPE_WAIT);
         Assert.True(Play.Until(() => UIBattle.instance.m_bHasStartGame));
-        Play.Frames(1.2f);
+        Assert.True(Play.Until(() => TextAt("UI_Battle/EscapeMode/scorebg/Text_ player") == "2"));
         Assert.Empty(GameObject.FindObjectsOfType<MockPlayerMgr>());
         Assert.Equal("2", TextAt("UI_Battle/EscapeMode/scorebg/Text_ player"));
 
