@@ -94,6 +94,13 @@ public class MatchTests : IDisposable
     public void MatchFoundOpensHeroSelectWithSkinsAndCountdownAndBackLeavesForASecondMatch()
     {
         ServerHost host = ToLobby();
+        // Hero select's "back": the lobby again, and the room left.
+        void Back()
+        {
+            EngineLoop.Click(UISelectHero.instance.transform.Find("back").gameObject);
+            Assert.True(Play.Until(() => UIChooseRole.instance != null && UISelectHero.instance == null && host.m_Battle.m_Rooms.Count == 0));
+            Play.Frames(0.1f);
+        }
         Transform ui = Match(eFightMode.MELEE);
 
         Assert.True(UIChooseRole.instance == null);
@@ -111,10 +118,7 @@ public class MatchTests : IDisposable
         int first = int.Parse(countDown.text);
         Assert.True(Play.Until(() => int.Parse(countDown.text) < first, 2));
 
-        EngineLoop.Click(ui.Find("back").gameObject);
-        Assert.True(Play.Until(() => UIChooseRole.instance != null && UISelectHero.instance == null));
-        Assert.True(Play.Until(() => host.m_Battle.m_Rooms.Count == 0));
-        Play.Frames(0.1f);
+        Back();
         Match(eFightMode.ESCAPE);
 
         Assert.Equal(100f, GameUtil.m_fSceneWidth);
@@ -122,16 +126,12 @@ public class MatchTests : IDisposable
         Assert.True(UIBattle.instance.transform.Find("EscapeMode").gameObject.activeSelf);
 
         // Back again and a second battle-royale match: one set of mock fish waits (the round's start destroys one).
-        EngineLoop.Click(UISelectHero.instance.transform.Find("back").gameObject);
-        Assert.True(Play.Until(() => UIChooseRole.instance != null && host.m_Battle.m_Rooms.Count == 0));
-        Play.Frames(0.1f);
+        Back();
         Match(eFightMode.ESCAPE);
         Assert.Single(GameObject.FindObjectsOfType<MockPlayerMgr>());
 
         // Back and a melee match: no mock fish in it.
-        EngineLoop.Click(UISelectHero.instance.transform.Find("back").gameObject);
-        Assert.True(Play.Until(() => UIChooseRole.instance != null && host.m_Battle.m_Rooms.Count == 0));
-        Play.Frames(0.1f);
+        Back();
         Match(eFightMode.MELEE);
         Assert.Empty(GameObject.FindObjectsOfType<MockPlayerMgr>());
     }
