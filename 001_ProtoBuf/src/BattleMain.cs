@@ -137,6 +137,7 @@ public class BattleMain : MySingleton<BattleMain>
 
     void OnApplicationPause(bool pauseStatus)
     {
+        if (!pauseStatus) return;
         GameUtil.OnPlayerEvent("8");
         m_nLastLockTime = GameUtil.GetTimeStamp();
     }

@@ -29,7 +29,7 @@ class BattleUtil
 		//被扣除的HP值  应该受技能伤害*角色攻击力
         int damage_atter = Mathf.CeilToInt(nDamage*(int)(double)Attacker.m_pRoleCfg["damage"]);
         damage_atter = (int)(damage_atter * Attacker.m_fSkillRatio);
-        damage_atter = (int)(damage_atter * Attacker.m_fBeAttackedRatio);
+        damage_atter = (int)(damage_atter * Defener.m_fBeAttackedRatio);
         damage_atter = Mathf.Clamp(damage_atter, 0, Defener.m_nHp);
 
 		//增加的EXP经验值

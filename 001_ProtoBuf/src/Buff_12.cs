@@ -25,10 +25,11 @@ public class Buff_12 : Buff
                 yield break;
             }
 
-            // Damage is applied only when the local player made it, so each tick is dealt once.
+            // Damage, param2 of the owner's hp, is applied only when the local player made it, so
+            // each tick is dealt once.
             if (m_pMaker is Charactor2D_My)
             {
-                BattleUtil.OnDamage(m_pMaker, m_Owner, 1f, -1);
+                BattleUtil.OnDamage(m_pMaker, m_Owner, m_Owner.m_nHp * m_fHpRatio, -1);
             }
                 
             m_Owner.ShowHurtHighLight(0.7f);

@@ -25,7 +25,7 @@ public class Buff_16 : Buff
             int time = (int)(double)m_pBuffCfg["time"];
 
             // Both originals are saved before SetModulus overwrites them, so the end callback can
-            // put them back.
+            // put them back (all but MP).
             m_pOriModelus = GetOriModulus(type);
             m_pOriModelus2 = m_pMaker.m_fCritialValue;
 
@@ -42,7 +42,11 @@ public class Buff_16 : Buff
                     }
                 },
                 () => {
-                    SetModulus(type, m_pOriModelus, m_pOriModelus2);
+                    // MP is a gain, not a setting: it is not given back.
+                    if (type != eModulusType.MP)
+                    {
+                        SetModulus(type, m_pOriModelus, m_pOriModelus2);
+                    }
                 }
                 );
         }

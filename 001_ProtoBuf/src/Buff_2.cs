@@ -52,6 +52,7 @@ class Buff_2 : Buff
         if (m_Owner.IsHurt())
         {
             RealDestroyMyself();
+            return;
         }
         m_OrgDir = m_Owner.m_vLastNoneZeroInput;
         m_Owner.m_fBuffMoveSpeed *= (float)(double)m_Owner.m_pRoleCfg["sprintspeed"];

@@ -1822,7 +1822,7 @@ public class Charactor2D : LifeObj
         // hp; AddHp can also trigger death when it drops to zero.
         AddMp(-(float)(double)skillconfig["energyconsumption"]);
         int nDecHp = (int)(m_nHp * -(float)(double)skillconfig["hpyconsumption"]);
-        AddHp(nDecHp, null, m_nHp - nDecHp);
+        AddHp(nDecHp, null, m_nHp + nDecHp);
         AddSp(-(float)(double)skillconfig["skillconsumption"]);
 
 

@@ -728,7 +728,7 @@ public class GameUtil
 
             Ray ray = new Ray(_fanCenter, rayDir);
             RaycastHit hit;
-            if (Physics.Raycast(ray, out hit,LayerMask.NameToLayer("Default")))
+            if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Default")))
             {
                 Collider enemy2 = hit.collider;
                 if (enemy2 != _collider)

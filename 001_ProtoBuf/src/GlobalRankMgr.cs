@@ -63,8 +63,7 @@ public class GlobalRankMgr
         {
             return false;
         }
-        // More than one entry is required, so a single reward does not count here.
-        return m_MyRank.m_RewardList.Count > 1;
+        return m_MyRank.m_RewardList.Count > 0;
     }
 
     public static void SetMyInListName(string name)

@@ -87,9 +87,7 @@ public class ItemMgr : MySingleton<ItemMgr>
             bool isPlayer = dataBuf.ReadInt8() == 1;
             Vector2 pos = new Vector2(posX, posY);
 
-            // CreateItem takes id then template id, so the second int read here goes in as the id
-            // and the first as the template id.
-            MySingleton<ItemMgr>.instance.CreateItem(type, id, pos, nMakerId, isPlayer);
+            MySingleton<ItemMgr>.instance.CreateItem(id, type, pos, nMakerId, isPlayer);
         }
     }
 

@@ -83,7 +83,7 @@ public class JoyStick:MySingleton<JoyStick>
         {
             Vector3 pos = Input.touches[i].position;
             if (!PointInRect(pos, m_pTouchRect)) continue;
-            Vector2 offset = pos - (Vector2)m_pUICam.WorldToScreenPoint(transform.position);
+            Vector2 offset = (Vector2)pos - (Vector2)m_pUICam.WorldToScreenPoint(transform.position);
             // Touch direction is normalized, so unlike RefreshDir its length is always 1 whatever
             // the drag distance.
             m_vDir = offset.normalized;
@@ -92,6 +92,7 @@ public class JoyStick:MySingleton<JoyStick>
             return;
         }
         // Reached only when touches exist but none fall inside the rect.
+        m_vDir = Vector2.zero;
         m_pThumb.localPosition = Vector2.zero;
     }
 

@@ -134,8 +134,8 @@ public class MiniMap : MySingleton<MiniMap>
 
         foreach (KeyValuePair<MonsterAI, Image> pair in surpriseFishList)
         {
-            // Skips entries whose Image was already destroyed in Update.
-            if (pair.Value)
+            // Skips entries whose monster or Image was already destroyed.
+            if (pair.Value && pair.Key)
             {
                 pair.Value.transform.localPosition = GetPlayerPosInMinimap(pair.Key.transform.position);
             }

@@ -968,13 +968,15 @@ public class NetMsg_Game
 
         Charactor2D charator = PlayerMgr.instance.FindPlayer(nRoleId);
         // The same role reporting the same template is a duplicate and is ignored. A new template
-        // for a known role loads a fresh model.
+        // for a known role loads a fresh model in place of the old one.
         if (charator != null)
         {
             if (charator.m_nTemplateId == nTemplateId)
             {
                 return;
             }
+            PlayerMgr.instance.RemovePlayer(charator);
+            GameObject.Destroy(charator.gameObject);
         }
 
         JsonData pHeroData = GameUtil.m_pHeroCfg[nTemplateId.ToString()];

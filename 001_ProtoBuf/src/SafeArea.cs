@@ -52,11 +52,12 @@ public class SafeArea : MonoBehaviour
 
     public void SetSafeArea(Vector2 center, float radius, float diffuseTime)
     {
-        // Transitions last at most one second; zero snaps at once without changing the stored
-        // centre and radius.
+        // Transitions last at most one second; zero snaps at once.
         diffuseTime = diffuseTime > 1f ? 1f : diffuseTime;
         if (Mathf.Approximately(diffuseTime, 0))
         {
+            m_vCenter = center;
+            m_fRadius = m_fTargetRadius = radius;
             RefreshSafeArea(center, radius);
             return;
         }

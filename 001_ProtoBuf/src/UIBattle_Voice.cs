@@ -50,19 +50,26 @@ public class UIBattle_Voice : MonoBehaviour
         SetSpeakState(eVoiceState.enable);
         UIEventListener.Get(m_SpeakObj).onDown = (GameObject go, PointerEventData data) =>
         {
+            // Only an enabled mic records (not in its cool-down nor while another player speaks).
             // Stopping all coroutines first keeps a second press from starting another StartRecord
             // while one is still waiting out its delay.
+            if (m_CurState != eVoiceState.enable) return;
             StopAllCoroutines();
             StartCoroutine(StartRecord());
         };
         UIEventListener.Get(m_SpeakObj).onUp = (GameObject go, PointerEventData data) =>
          {
-             // Release only ends recording if the 0.5 second delay in StartRecord has finished;
-             // releasing earlier just hides the timer.
+             // Release ends recording if the 0.5 second delay in StartRecord has finished;
+             // releasing earlier drops the waiting recording.
              if (m_bStartSpeak)
              {
                  SetSpeakState(eVoiceState.disable);
                  VoiceMgr.instance.StopRecord();
+             }
+             else if (m_CurState == eVoiceState.enable)
+             {
+                 StopAllCoroutines();
+                 ResumeBgSound();
              }
              m_TimeObj.SetActive(false);
          };
@@ -70,7 +77,7 @@ public class UIBattle_Voice : MonoBehaviour
         m_OpenVoiceToggle.onValueChanged.AddListener((bool value) =>
         {
             m_OpenVoiceToggle.transform.Find("Label").GetComponent<Text>().text =
-            value == true ? "开启" : "静音";
+            value == true ? "静音" : "开启";
         });
         m_VoiceTipObj.SetActive(false);
         // Off means incoming voice is played; the label reads "静音" when on, and SetTip skips

@@ -60,6 +60,7 @@ public class UIGameover : MonoBehaviour
     {
 
         GameObject go = AssetMgr.instance.LoadInstance("Prefabs/UI/UI_Gameover");
+        go.name = "UIGameover";
         go.transform.SetParent(LuaGameMain.instance.m_UIRoot.transform);
         UIGameover gameover = go.AddComponent<UIGameover>();
         gameover.m_pRankList = rankList;
@@ -77,6 +78,7 @@ public class UIGameover : MonoBehaviour
     public static void Show(int rank,int killNum,int liveTime)
     {
         GameObject go = AssetMgr.instance.LoadInstance("Prefabs/UI/UI_Gameover");
+        go.name = "UIGameover";
         go.transform.SetParent(LuaGameMain.instance.m_UIRoot.transform);
         UIGameover gameover = go.AddComponent<UIGameover>();
         gameover.m_nRank = rank;

@@ -55,7 +55,10 @@ public class UISelectHero : MySingleton<UISelectHero>
         {
             m_pTextRecordTime.text = "0";
             m_pTextRecordTime.GetComponent<Animator>().enabled = false;
-            SelectHero();
+            if (!m_bHasSelectHero)
+            {
+                SelectHero();
+            }
         });
 
         CheckOnRole();

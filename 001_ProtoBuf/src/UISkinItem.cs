@@ -45,7 +45,7 @@ public class UISkinItem : MonoBehaviour
             Sprite skinIcon = GameUtil.GetSprite((string)data["icon"]);
             transform.Find("Skinpic").GetComponent<Image>().sprite = skinIcon;
             transform.Find("Text").GetComponent<Text>().text = (string)data["skinName"];
-            GetComponent<Toggle>().enabled = m_bIsActive;
+            GetComponent<Toggle>().enabled = m_bIsActive && m_bIsUnLock;
             Selected(GetComponent<Toggle>().isOn);
             gameObject.SetActive(m_bIsActive);
         }

@@ -118,8 +118,8 @@ public partial class BattleServer
     }
 
     /// <summary>
-    /// Puts one item in the room (body, ItemMgr.OnMsgCreateItems: count, then x, y, the template id, the
-    /// item id - the reader hands the second to CreateItem as the id - the maker and its is-player byte).
+    /// Puts one item in the room (body, ItemMgr.OnMsgCreateItems: count, then x, y, the item id, the
+    /// template id, the maker and its is-player byte).
     /// </summary>
     void Release(Room room, int template, int makerId, bool makerIsPlayer, float x, float y, float seconds)
     {
@@ -131,8 +131,8 @@ public partial class BattleServer
             w.Write((byte)1);
             w.Write(x);
             w.Write(y);
-            w.Write(template);
             w.Write(item.m_nId);
+            w.Write(template);
             w.Write(makerId);
             w.Write((byte)(makerIsPlayer ? 1 : 0));
         }));

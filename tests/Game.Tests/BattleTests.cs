@@ -321,8 +321,8 @@ public class BattleRuleTests : IClassFixture<Melee>
         Assert.InRange(mine.transform.position.x, 29.9f, 30);
     }
 
-    // A bite (skill 1003, damage 30) on a fish in the attack box: the bitten fish loses the damage times the biter's hero damage, skill ratio and
-    // be-attacked ratio, at most its hp, then less its debuff share; the biter gains damage times
+    // A bite (skill 1003, damage 30) on a fish in the attack box: the bitten fish loses the damage times the biter's hero damage and skill ratio
+    // and its own be-attacked ratio, at most its hp, then less its debuff share; the biter gains damage times
     // its damageexperience, skill ratio and attack ratio (and critical value on a critical), at most
     // the bitten hp; a dodge makes both 0.
     [Theory]
@@ -341,13 +341,13 @@ public class BattleRuleTests : IClassFixture<Melee>
         m.Info(theirs.transform.position, hp, 10);
         Assert.True(m.Until(() => m.Server(m.m_nRoleId).m_nHp == hp && theirs.m_nHp == hp));
         int hurts = m.Got(eGameMessage.SMSG_PLAYER_HURT).Count();
-        (mine.m_fSkillRatio, mine.m_fBeAttackedRatio, mine.m_fAttackRatio) = (skill, beAttacked, attack);
+        (mine.m_fSkillRatio, theirs.m_fBeAttackedRatio, mine.m_fAttackRatio) = (skill, beAttacked, attack);
         (mine.m_fCritialRatio, mine.m_fCritialValue) = (critical, 3f);
         (theirs.m_fDebuffRatio, theirs.m_fDodgeRatio) = (debuff, dodge);
 
         mine.m_AttackTargetList.Add(theirs);
         mine.UseSkill(1003);
-        (mine.m_fSkillRatio, mine.m_fBeAttackedRatio, mine.m_fAttackRatio, mine.m_fCritialRatio) = (1, 1, 1, 0);
+        (mine.m_fSkillRatio, theirs.m_fBeAttackedRatio, mine.m_fAttackRatio, mine.m_fCritialRatio) = (1, 1, 1, 0);
         (theirs.m_fDebuffRatio, theirs.m_fDodgeRatio) = (0, 0);
         Assert.True(m.Until(() => m.Got(eGameMessage.SMSG_PLAYER_HURT).Count() > hurts));
         byte[] hurt = m.Got(eGameMessage.SMSG_PLAYER_HURT).Last();

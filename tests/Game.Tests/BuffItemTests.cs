@@ -102,7 +102,7 @@ public class BuffItemTests
         // Ink: the skill item's skill lays an ink cloud that slows the fish it touches; the others' screens are covered.
         SwimOver(m, mine, Lying(m, 3201));
         EngineLoop.Click(UIBattle.instance.transform.Find("liveUI/Item/Item").gameObject);
-        Assert.True(m.Until(() => m.Got((eGameMessage)NetCmd.SICreateItems).Any(b => Int(b, 9) == 3303 && Int(b, 17) == mine.m_nRoleId)));
+        Assert.True(m.Until(() => m.Got((eGameMessage)NetCmd.SICreateItems).Any(b => Int(b, 13) == 3303 && Int(b, 17) == mine.m_nRoleId)));
         Item ink = Lying(m, 3303);
         m.Frames(0.5f);
         Assert.False(ink.gameObject.activeSelf);
@@ -135,7 +135,7 @@ public class BuffItemTests
         // A barrier lands where it is released.
         Release(m, 0);
         Item barrier = Lying(m, 3301);
-        byte[] made = m.Got((eGameMessage)NetCmd.SICreateItems).Last(b => Int(b, 9) == 3301);
+        byte[] made = m.Got((eGameMessage)NetCmd.SICreateItems).Last(b => Int(b, 13) == 3301);
         Assert.Equal(new Vector2(BitConverter.ToSingle(made, 1), BitConverter.ToSingle(made, 5)), (Vector2)barrier.transform.position);
     }
 
@@ -189,6 +189,29 @@ public class BuffItemTests
         Assert.Null(mine.GetComponent<Buff_8>());
         Assert.Equal((1f, true, true), (mine.m_fBuffMoveSpeed, mine.m_bCanMove, mine.m_bUnbeatable));
         Assert.True(m.Until(() => !mine.m_bUnbeatable, 4));
+
+        // A hurt fish's sprint ends at once and leaves its speed and trail alone.
+        mine.ChangeMotionState(Charactor2D.eMotionState.Hurt);
+        mine.AddBuff(201, mine);
+        m.Frames(0.1f);
+        Assert.Null(Has(mine, "Buff_2"));
+        Assert.Equal(1f, mine.m_fBuffMoveSpeed);
+        Assert.False(GameUtil.FindChild(mine.transform, "Effect_Sprinttrail").gameObject.activeSelf);
+
+        // The poison takes its share (param2, 0.05) of the owner's hp each tick.
+        m.Info(m.m_Theirs.transform.position, 100, 10);
+        Assert.True(m.Until(() => m.m_Theirs.m_nHp == 100));
+        int hurts = m.Got(eGameMessage.SMSG_PLAYER_HURT).Count();
+        m.m_Theirs.AddBuff(1201, mine);
+        Assert.True(m.Until(() => m.Got(eGameMessage.SMSG_PLAYER_HURT).Count() > hurts));
+        Assert.Equal(-5, Int(m.Got(eGameMessage.SMSG_PLAYER_HURT).ElementAt(hurts), 10));
+
+        // Buff_7's and Buff_13's fan takes a collider whose centre is outside the half angle when the edge's ray reaches it.
+        GameObject edge = new GameObject("edge");
+        edge.transform.position = new Vector3(500, 501.2f, 0);
+        SphereCollider ball = edge.AddComponent<SphereCollider>();
+        ball.radius = 0.5f;
+        Assert.True(GameUtil.CheckColliderInFan(ball, new Vector3(499, 500, 0), 3, Vector3.right, 90));
 
         // The first eater of an item has it; a later one hears that it is gone.
         Item box = Lying(m, 3204);

@@ -187,12 +187,13 @@ public class MatchTests : IDisposable
         Assert.Equal(shown, skin.gameObject.activeSelf);
         Assert.Equal(today, skin.transform.Find("Lock").gameObject.activeSelf);
         Assert.Equal(shown && !today, skin.GetComponent<Toggle>().isOn);
+        Assert.Equal(shown && !today, skin.GetComponent<Toggle>().enabled);
     }
 
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void TheChoiceGoesOutOnceWhetherGoIsPressedTwiceOrAfterTheCountdownChose(bool countdownFirst)
+    public void TheChoiceGoesOutOnceWhetherGoIsPressedTwiceOrAfterTheCountdownChoseOrTheCountdownEndsAfterGo(bool countdownFirst)
     {
         ServerHost host = ToLobby();
         using Other other = new Other(host);
@@ -203,6 +204,8 @@ public class MatchTests : IDisposable
         else
             EngineLoop.Click(ui.Find("go").gameObject);
         EngineLoop.Click(ui.Find("go").gameObject);
+        // The countdown ends after go.
+        EngineLoop.Frame(10.5f);
         Assert.True(Until(() => UIBattle.instance.m_MyRole != null, other));
         Until(() => false, other, 0.5f);
 
@@ -230,5 +233,12 @@ public class MatchTests : IDisposable
         Assert.Equal(Vector2.zero, theirs.m_vAutoDir);
         Assert.Same(mine.transform, GameObject.FindObjectOfType<MyFollowTarget>().target);
         Assert.Contains(mine.m_nRoleId, other.m_Chosen);
+
+        // A choice of another hero replaces the fish.
+        other.Choose(10001, "Other");
+        Assert.True(Until(() => PlayerMgr.instance.FindPlayer(other.m_nRoleId)?.m_nTemplateId == 10001, other));
+        Play.Frames(0.1f);
+        Assert.Equal(2, PlayerMgr.instance.GetAllPlayer().Count);
+        Assert.Single(GameObject.FindObjectsOfType<Charactor2D>(), c => c.m_nRoleId == other.m_nRoleId);
     }
 }

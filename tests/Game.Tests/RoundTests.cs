@@ -244,6 +244,10 @@ public class RoundTests : IDisposable
         Clock(host, BattleServer.ESCAPE_WAIT + BattleServer.ZONE_FIRST + BattleServer.ZONE_WARN + BattleServer.ZONE_SHRINK / 2 - 0.05f);
         Assert.True(Play.Until(() => zone.m_fRadius < BattleServer.SAFE_RADIUS[0], 1));
         Assert.True(Play.Until(() => Math.Abs(zone.m_fRadius - half) < 0.5f, 1.5f));
+        // A zone set at once stays as set.
+        BattleMain.instance.RefreshSafeArea(Vector2.zero, 40);
+        Play.Frames(0.1f);
+        Assert.Equal(40, zone.m_fRadius);
 
         me.transform.position = new Vector3(45, 45, 0);
         Server(host, me.m_nRoleId, p => { p.m_fX = 45; p.m_fY = 45; });

@@ -127,6 +127,13 @@ public class VoiceSoundTests
 
         Transform bar = UIBattle.instance.transform.Find("liveUI/voice");
         GameObject mic = bar.Find("mic").gameObject;
+        // Released within the half second before recording begins: nothing is recorded or sent.
+        EngineLoop.PointerDown(mic);
+        Play.Frames(0.1f);
+        EngineLoop.PointerUp(mic);
+        Play.Frames(0.7f);
+        Assert.Empty(b.m_Heard);
+        Assert.Equal((true, 1f), (bg.isPlaying, bg.volume));
         EngineLoop.PointerDown(mic);
         Play.Frames(0.1f);
         Assert.Equal((false, 0.1f), (bg.isPlaying, bg.volume));
@@ -145,6 +152,12 @@ public class VoiceSoundTests
         AudioClip own = voice.clip;
         Assert.True(voice.isPlaying);
         Assert.InRange(own.samples, 6400, 12000);
+
+        // In its cool-down the mic records nothing.
+        EngineLoop.PointerDown(mic);
+        Play.Frames(0.7f);
+        EngineLoop.PointerUp(mic);
+        Assert.Equal(2, b.m_Heard.Count);
 
         // The other player says the same clip: its name and icon show and it plays.
         Transform tip = bar.Find("mictips");
@@ -169,7 +182,7 @@ public class VoiceSoundTests
         Assert.NotSame(heard, voice.clip);
         heard = voice.clip;
         EngineLoop.Click(tip.Find("switch").gameObject);
-        Assert.Equal("开启", tip.Find("switch/Label").GetComponent<Text>().text);
+        Assert.Equal("静音", tip.Find("switch/Label").GetComponent<Text>().text);
         b.Say(2, clip);
         Play.Frames(0.5f);
         Assert.Same(heard, voice.clip);
