@@ -186,7 +186,7 @@ class Buff_5 : Buff
         // ends.
         InvokeRepeating("CheckMakerBuff", 0.0f, 0.05f);
 
-        int nMonsterType = MySingleton<MonsterAIMgr>.instance.GetMonsterType(m_pMaker.m_nRoleId);
+        int nMonsterType = m_Owner.IsNpc() ? MySingleton<MonsterAIMgr>.instance.GetMonsterType(m_Owner.m_nRoleId) : 0;
 
         //非冰火受击者需要有闪光
         if(nMonsterType != (int)eMonsterType.IceMonster && nMonsterType != (int)eMonsterType.FireMonster)

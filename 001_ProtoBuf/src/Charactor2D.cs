@@ -717,9 +717,11 @@ public class Charactor2D : LifeObj
         else
         {
             Debug.Log("<color=lime><size=15>其它玩家复活</size></color>");
-            // Another player's rebirth is ignored if it arrives within DeadWaitTime of the death.
+            // Another player's rebirth is ignored if it arrives within DeadWaitTime of the death,
+            // and the body stays protected.
             if (Time.time - lastDeadTime < DeadWaitTime)
             {
+                m_bIsProtected = true;
                 return;
             }
             Show(true);
@@ -1213,8 +1215,7 @@ public class Charactor2D : LifeObj
         }
 
         // The buff component goes on m_Owner, which InitBuff sets to this object. A buff type
-        // missing from the map returns null, and the public AddBuff overloads would then fail on
-        // the null.
+        // missing from the map returns null, which the public AddBuff overloads pass on.
         Buff pBuff = (Buff)m_Owner.gameObject.AddComponent(m_BuffTypeMap[nType]);
         pBuff.m_pBuffCfg = skillconfig;
         pBuff.m_nId = pBuff.GetInstanceID();
@@ -1227,6 +1228,10 @@ public class Charactor2D : LifeObj
     public Buff AddBuff(int nBuffId, Charactor2D pMaker,int nCurrentUseSkill=-1)
     {
         Buff pBuff = AddBuff(nBuffId);
+        if (pBuff == null)
+        {
+            return null;
+        }
         pBuff.m_pMaker = pMaker;
         pBuff.m_nCurrUseSkillId = nCurrentUseSkill;
         return pBuff;
@@ -1235,6 +1240,10 @@ public class Charactor2D : LifeObj
     public Buff AddBuffAndSync(int nBuffId, Charactor2D pMaker, int nCurrentUseSkill = -1)
     {
         Buff pBuff = AddBuff(nBuffId);
+        if (pBuff == null)
+        {
+            return null;
+        }
         pBuff.m_pMaker = pMaker;
         pBuff.m_nCurrUseSkillId = nCurrentUseSkill;
         // The sync variant also sends the buff to the server; plain AddBuff stays local.
@@ -1633,7 +1642,7 @@ public class Charactor2D : LifeObj
             SkillData skill = FindSkill(nSkillId);
             float lastUseTime = skill.m_fLastUseTime;
             int nRelatedSkillId = (int)m_pSkillCfg[nSkillId + string.Empty]["relatedSkillId"];
-            if (nRelatedSkillId > 0)
+            if (nRelatedSkillId > 0 && FindSkill(nRelatedSkillId) != null)
             {
                 lastUseTime = Mathf.Max(lastUseTime, FindSkill(nRelatedSkillId).m_fLastUseTime);
             }

@@ -54,11 +54,10 @@ public class ConfigMgr
 
     public string LoadRawConfig(string strPath)
     {
-        // The cast and asset.text throw when the asset is missing, so the null check below never
-        // sees that case.
+        // A missing asset gives null text, which the check below logs.
         TextAsset asset = (TextAsset)AssetMgr.instance.LoadRes(strPath, typeof(TextAsset));
 
-        string strData = asset.text;
+        string strData = asset ? asset.text : null;
         if (strData == null)
         {
             Debug.LogError(strPath + " LoadConfig failed");
@@ -70,10 +69,11 @@ public class ConfigMgr
     {
         TextAsset asset = (TextAsset)AssetMgr.instance.LoadRes(strPath, typeof(TextAsset));
 
-        string strData = asset.text;
+        string strData = asset ? asset.text : null;
         if (strData == null)
         {
             Debug.LogError(strPath + " LoadConfig failed");
+            return null;
         }
 
         // Parses the whole file; malformed JSON throws from here.

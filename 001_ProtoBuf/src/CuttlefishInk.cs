@@ -34,7 +34,7 @@ public class CuttlefishInk : MonoBehaviour
 		if( c == m_pMaker ) return ;
 		
 		// Only the local player's ink applies the debuff, and it is synced from here.
-		if( m_pMaker is Charactor2D_My )
+		if( c && m_pMaker is Charactor2D_My )
 		{
 			c.AddBuffAndSync( m_nDebuffId, m_pMaker, -1 ) ;
 		}

@@ -7,14 +7,16 @@ using UnityEngine;
 /// </summary>
 class DebugUtil
 {
+    static Material m_pGLMat;
+
     public static void GLLine(List<Vector3> worldPosList, Color col, Material mat = null)
     {
-        // With no material passed, a new Material is built from the "Shader/forGL" resource on
-        // every call.
+        // With no material passed, one shared Material built from the "Shader/forGL" resource is
+        // used.
         if (!mat)
         {
             Shader sh = AssetMgr.instance.LoadRes("Shader/forGL", typeof(Shader)) as Shader;
-            mat = new Material(sh);
+            mat = m_pGLMat ? m_pGLMat : (m_pGLMat = new Material(sh));
         }
         GL.PushMatrix();
         // The pass must be set before GL.Begin so the vertices draw with this shader.
@@ -81,7 +83,7 @@ class DebugUtil
         if (!mat)
         {
             Shader sh = AssetMgr.instance.LoadRes("Shader/forGL", typeof(Shader)) as Shader;
-            mat = new Material(sh);
+            mat = m_pGLMat ? m_pGLMat : (m_pGLMat = new Material(sh));
         }
         GL.PushMatrix();
         mat.SetPass(0);
@@ -137,7 +139,7 @@ class DebugUtil
         if (!mat)
         {
             Shader sh = AssetMgr.instance.LoadRes("Shader/forGL", typeof(Shader)) as Shader;
-            mat = new Material(sh);
+            mat = m_pGLMat ? m_pGLMat : (m_pGLMat = new Material(sh));
         }
         GL.PushMatrix();
         mat.SetPass(0);

@@ -189,7 +189,7 @@ public class GameUtil
             string destFile = Path.Combine(toDir, fileName);
 
             //拷贝文件
-            File.Copy(file, destFile);
+            File.Copy(file, destFile, true);
         }
 
         //获取源目录中的子目录列表
@@ -277,7 +277,7 @@ public class GameUtil
     public static double GetMillisecond()
     {
         System.DateTime Jan1st1970 = System.DateTime.Parse("1970-1-1");
-        System.TimeSpan ts = System.DateTime.Now - Jan1st1970;
+        System.TimeSpan ts = System.DateTime.UtcNow - Jan1st1970;
         return ts.TotalMilliseconds;
     }
 

@@ -26,9 +26,9 @@ public class LTFPSPanel : MonoBehaviour
 	void Update () 
     {
         mTimeLeft -= Time.deltaTime;
-        // Sums per-frame rates scaled by timeScale; 60 frames of 1/60 s at scale 1 sum to 3600,
-        // averaging 60.00.
-        mAccum += Time.timeScale / Time.deltaTime;
+        // Sums per-frame rates of real time, so a paused time scale does not divide 0 by 0; 60
+        // frames of 1/60 s sum to 3600, averaging 60.00.
+        mAccum += 1f / Time.unscaledDeltaTime;
         ++mFrames;
         // Without fpsText the counters are not reset, so the first shown value averages over the
         // whole time since start.

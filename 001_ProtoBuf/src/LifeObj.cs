@@ -180,9 +180,9 @@ public class LifeObj : MonoBehaviour
             this.OnHurt(pAttacker);
         }
 
-        // Further damage to an object already below 0 hp leaves hp unchanged and raises no second
-        // kill; healing still applies.
-        if (this.m_nHp < 0 && nHp < 0)
+        // Further damage to an object already at or below 0 hp leaves hp unchanged and raises no
+        // second kill; healing still applies.
+        if (this.m_nHp <= 0 && nHp < 0)
             return;
         // Hp takes the absolute value passed in, not m_nHp + nHp.
         this.m_nHp = hp;

@@ -70,7 +70,7 @@ public class LocalAsset : MonoBehaviour, ILoadAsset
             if (loaded != null)
             {
                 UnityEngine.Object instance = null;
-                if (needInstiate)
+                if (needInstiate && asset)
                 {
                     // A cache hit returns immediately and never calls progress.
                     instance = Instantiate(asset);
@@ -105,7 +105,7 @@ public class LocalAsset : MonoBehaviour, ILoadAsset
         if (loaded != null)
         {
             UnityEngine.Object instance = null;
-            if (needInstiate)
+            if (needInstiate && request.asset)
             {
                 instance = Instantiate(request.asset);
             }

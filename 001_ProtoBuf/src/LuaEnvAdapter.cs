@@ -76,7 +76,7 @@ public class LuaEnvAdapter : ILuaEnv
     public void DoFile(string fileName)
     {
         var iter = m_LuaState.customLoaders.GetEnumerator();
-        // Every loader that finds the file runs it, so two hits run it twice; no hit runs nothing.
+        // As with require, the first loader that finds the file runs it; no hit runs nothing.
         while (iter.MoveNext())
         {
             // A fresh name each pass, since loaders take it by ref.
@@ -85,6 +85,7 @@ public class LuaEnvAdapter : ILuaEnv
             if (luaBinary != null)
             {
                 m_LuaState.DoString(luaBinary, fileName, null);
+                break;
             }
         }
     }

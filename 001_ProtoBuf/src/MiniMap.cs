@@ -65,11 +65,11 @@ public class MiniMap : MySingleton<MiniMap>
     {
         foreach (KeyValuePair<MonsterAI, Image> pair in surpriseFishList)
         {
-            // Unity's null check is true for destroyed monsters; only the Image component is
-            // destroyed, and the entry stays in the dictionary.
-            if (!pair.Key)
+            // Unity's null check is true for destroyed monsters; the marker object is destroyed
+            // once, and the entry stays in the dictionary.
+            if (!pair.Key && pair.Value)
             {
-                Destroy(pair.Value);
+                Destroy(pair.Value.gameObject);
             }
         }
     }

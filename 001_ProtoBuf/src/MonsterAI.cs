@@ -288,6 +288,10 @@ public class MonsterAI : MonoBehaviour
         {
             m_pOwner.m_AttackTargetList.Remove(otherMy);
         }
+        if (m_pOwner.m_AttackTargetList.Count == 0)
+        {
+            m_fCollisionStartTime = 0;
+        }
     }
     public void OnHurt(Charactor2D pAttacker)
     {

@@ -35,9 +35,9 @@ public class UIChooseRole : MySingleton<UIChooseRole>
         {
             // A first-run name is one random left half plus one random right half from the name
             // config; it is saved right away, so it stays the same on the next launch.
-            int randomIndex = (int)Mathf.Floor(UnityEngine.Random.Range(0, 1.0f) * GameUtil.m_pMonster_NameCfg.Count);
+            int randomIndex = UnityEngine.Random.Range(0, GameUtil.m_pMonster_NameCfg.Count);
             string name1 = (string)GameUtil.m_pMonster_NameCfg[randomIndex]["liftname"];
-            randomIndex = (int)Mathf.Floor(UnityEngine.Random.Range(0, 1.0f) * GameUtil.m_pMonster_NameCfg.Count);
+            randomIndex = UnityEngine.Random.Range(0, GameUtil.m_pMonster_NameCfg.Count);
             string name2 = (string)GameUtil.m_pMonster_NameCfg[randomIndex]["rightname"];
 
             m_PlayerName.text = name1 + name2;

@@ -167,6 +167,7 @@ public class UIEscapeMode : MonoBehaviour, IUIFightMode
         m_pTipTimeText.text = (int)m_fDelay + "";
         // The first tick comes one second after showing. For example, a delay of 30 reads 30, then
         // 29 and so on, and the timer stops after the tick that reaches 0.
+        CancelInvoke("ResetDelayTime");
         InvokeRepeating("ResetDelayTime", 1f, 1f);
         JsonData jsonData = GameUtil.m_pPollution[id.ToString()];
         string showText = (string)jsonData["tipsText"];

@@ -169,10 +169,11 @@ public class UISelectHero : MySingleton<UISelectHero>
             }
         }
 
-        // The message box does not stop the send, so an invalid id is still sent.
+        // An invalid id shows the message box and is not sent.
         if (nTemplateId <= 0)
         {
             GameUtil.ShowMsgBox("TemplateID:" + nTemplateId + " 格式错误", "提示", "", "确定");
+            return;
         }
 
         NetMsg_Game.SendChooseRole(UIBattle.instance.m_nRoleId, nTemplateId, PureSingleton<LocalDataMgr>.instance.GetString("PlayerName"),skinId);
