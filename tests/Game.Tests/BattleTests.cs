@@ -151,6 +151,18 @@ public class BattleTests
         m.Info(mine.transform.position + Vector3.right * (mine.transform.position.x > 0 ? -25 : 25), 100, 10);
         Assert.True(m.Until(() => !m.m_Theirs.m_pModelHolder.gameObject.activeSelf));
         Assert.False(m.m_Theirs.m_bVisable);
+
+        // A finger held on the joystick that moves out of its half of the screen no longer steers.
+        GameObject finger = new GameObject("finger");
+        finger.transform.SetParent(Ui("liveUI/joystick").transform, false);
+        finger.transform.localPosition = new Vector3(1, 1, 0);
+        EngineLoop.PointerDown(finger);
+        m.Frames(0.1f);
+        Assert.NotEqual(Vector2.zero, JoyStick.instance.Dir);
+        EngineLoop.PointerDown(world);
+        m.Frames(0.1f);
+        Assert.Equal(Vector2.zero, JoyStick.instance.Dir);
+        EngineLoop.PointerUp(world);
     }
 
     [Fact]
