@@ -127,11 +127,11 @@ public class SocketBlockClient
             if (m_Socket != null)
                 Close();
 
-            // Only a literal IPv4 address is accepted, and a malformed one throws from here.
+            // Only a literal IPv4 or IPv6 address is accepted, and a malformed one throws from here.
             IPAddress ipAddress = IPAddress.Parse(strHost);
             IPEndPoint remoteEP = new IPEndPoint(ipAddress, nPort);
 
-            m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            m_Socket = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             m_Socket.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.NoDelay, true);
             m_Socket.NoDelay = true;
 
@@ -172,8 +172,8 @@ public class SocketBlockClient
                 if (m_Socket.Connected)
                 {
                     m_Socket.Shutdown(SocketShutdown.Both);
-                    m_Socket.Close();
                 }
+                m_Socket.Close();
                 m_Socket = null;
             }
         }
@@ -182,8 +182,14 @@ public class SocketBlockClient
         }
 
         // Packets still queued in either direction are dropped.
-        m_lstRecvPackets.Clear();
-        m_lstSendPackets.Clear();
+        lock (m_lockRecv)
+        {
+            m_lstRecvPackets.Clear();
+        }
+        lock (m_lockSend)
+        {
+            m_lstSendPackets.Clear();
+        }
 
         // stop thread
         if (m_ThreadSend != null)

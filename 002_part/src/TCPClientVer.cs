@@ -172,18 +172,22 @@ public class TCPClientVer {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Close() {
         if (tcpClient != null) {
-            if (tcpClient.Connected) {
-                tcpClient.Close();
-            }
+            tcpClient.Close();
 
             tcpClient = null;
         }
 
-        receivedPackets.Clear();
+        lock (recvLock) {
+            receivedPackets.Clear();
+        }
 
         pendingPackets.Clear();
 
         pendingBuffer = null;
+
+        // A part of a packet from this connection is dropped with it.
+        receivedLength = 0;
+        packetLength = 0;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -218,6 +222,7 @@ public class TCPClientVer {
                 if (packetLength <= 0 || packetLength >= 30700) {
                     MsgError("packet head not right [{0}]", packetLength);
                     packetLength = 0;
+                    Close();
                     break;
                 }
             }

@@ -180,7 +180,7 @@ public class AsyncSocketClient
 
         IPAddress ipAddress = IPAddress.Parse(strHost);
         IPEndPoint remoteEndPoint = new IPEndPoint(ipAddress, nPort);
-        m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        m_Socket = new Socket(ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         m_Socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
         // Turns off Nagle batching so small messages go out at once.
         m_Socket.NoDelay = true;
@@ -216,7 +216,13 @@ public class AsyncSocketClient
     {
         try
         {
-            m_RecvPackets.Clear();
+            lock (m_RecvLock)
+            {
+                m_RecvPackets.Clear();
+                // A part of a packet from this connection is dropped with it.
+                m_nRecvLen = 0;
+                m_nPacketLen = 0;
+            }
             m_SendQueue.Clear();
             m_SendingBuf = null;
             if (m_Socket != null)
@@ -225,8 +231,8 @@ public class AsyncSocketClient
                 if (m_Socket.Connected)
                 {
                     m_Socket.Shutdown(SocketShutdown.Both);
-                    m_Socket.Close();
                 }
+                m_Socket.Close();
                 m_Socket = null;
             }
         }

@@ -13,7 +13,7 @@ public class UDPSocket
 	}
 	
 	private Socket m_Socket;
-	private byte[] m_RecvBuff = new byte[2000];
+	private byte[] m_RecvBuff = new byte[65535]; // Send takes up to 65535 bytes, so any datagram fits whole
 	private List<tagPacket> m_listRecvPacket = new List<tagPacket>();
 	private List<tagPacket> m_listSendPacket = new List<tagPacket>();
 	private object m_objRecvLock = new object();
@@ -159,6 +159,12 @@ public class UDPSocket
 	
 	public void Close()
 	{
+		// .NET has no Thread.Abort: the receive thread ends when its socket closes, the send
+		// thread when it is no longer m_hSendThread. Both are let go before the socket closes, so
+		// a thread woken by this Close does not close a socket started after it.
+		m_hSendThread = null;
+		m_hRecvThread = null;
+
 		if (m_Socket != null)
 		{
 			if (m_Socket.Connected)
@@ -170,18 +176,20 @@ public class UDPSocket
 			m_Socket = null;
 		}
 
-		m_listRecvPacket.Clear();
-		m_listSendPacket.Clear();
-
-		// .NET has no Thread.Abort: the receive thread ends when its socket closes, the send
-		// thread when it is no longer m_hSendThread.
-		m_hSendThread = null;
-		m_hRecvThread = null;
+		lock (m_objRecvLock)
+		{
+			m_listRecvPacket.Clear();
+		}
+		lock (m_objSendLock)
+		{
+			m_listSendPacket.Clear();
+		}
 	}
 
 	public bool IsOpen()
 	{
-		if (m_Socket == null || !m_Socket.Connected)
+		// A UDP socket here is never connected, so it is open while it exists.
+		if (m_Socket == null)
 		{
 			return false;
 		}
@@ -218,7 +226,10 @@ public class UDPSocket
 		catch (Exception e)
 		{
 			MsgError(e.Message);
-			Close();
+			if (m_hRecvThread == Thread.CurrentThread)
+			{
+				Close();
+			}
 		}
 	}
 	
@@ -260,7 +271,10 @@ public class UDPSocket
 			catch (Exception e)
 			{
 				MsgError(e.Message);
-				Close();
+				if (m_hSendThread == Thread.CurrentThread)
+				{
+					Close();
+				}
 				return;
 			}
 		}

@@ -114,6 +114,29 @@ public class NetworkTests
         listener.Stop();
     }
 
+    [Theory]
+    [InlineData("async")]
+    [InlineData("block")]
+    [InlineData("ver")]
+    public void AConnectAfterAPeerLeftMidFrameReadsTheNewStreamFromItsStart(string kind)
+    {
+        var (listener, port) = Listen();
+        var client = Framed.Make(kind);
+        client.Connect(port);
+        // The first peer leaves in the middle of a frame.
+        using (var peer = listener.AcceptTcpClient())
+            peer.GetStream().Write(Frame(1, 2, 3), 0, 4);
+        for (int i = 0; i < 200 && client.Errors().Count == 0; i++) Thread.Sleep(10);
+        Thread.Sleep(100);
+
+        client.Connect(port);
+        using var again = listener.AcceptTcpClient();
+        again.GetStream().Write(Frame(4, 5));
+        Assert.Equal(new[] { new byte[] { 4, 5 } }, Collect(client, 1));
+        client.Close();
+        listener.Stop();
+    }
+
     [Fact]
     public void AsyncConnectToAServerThatIsDownOnlyReportsThroughTheCallback()
     {
@@ -140,15 +163,35 @@ public class NetworkTests
         Assert.True(server.StartServer(port));
         var client = new UDPSocket();
         client.StartClient();
+        Assert.True(server.IsOpen());
+        Assert.True(client.IsOpen());
+        UDPSocket.tagPacket Next()
+        {
+            UDPSocket.tagPacket packet = null;
+            for (int i = 0; i < 200 && (packet = server.GetPacket()) == null; i++) Thread.Sleep(10);
+            return packet;
+        }
 
         client.Send("127.0.0.1", port, new byte[] { 4, 5, 6, 0 }, 3);
-        UDPSocket.tagPacket packet = null;
-        for (int i = 0; i < 200 && (packet = server.GetPacket()) == null; i++) Thread.Sleep(10);
+        Assert.Equal(new byte[] { 4, 5, 6 }, Next().m_Buff);
+        // Send takes up to 65535 bytes, so a datagram over 2000 bytes comes in whole too.
+        client.Send("127.0.0.1", port, new byte[3000], 3000);
+        Assert.Equal(3000, Next().m_Buff.Length);
+        // Each start closes the socket before it, and the receive thread that this wakes leaves the new one
+        // open. Twenty starts, as that thread is only sometimes late enough to reach the new socket.
+        for (int i = 0; i < 20; i++)
+        {
+            Assert.True(server.StartServer(port));
+            Thread.Sleep(20);
+            Assert.True(server.IsOpen());
+        }
+        client.Send("127.0.0.1", port, new byte[] { 7 }, 1);
+        Assert.Equal(new byte[] { 7 }, Next()?.m_Buff);
 
-        Assert.Equal(new byte[] { 4, 5, 6 }, packet.m_Buff);
         client.Close();
         server.Close();
         Assert.Null(server.GetPacket());
+        Assert.False(server.IsOpen());
     }
 
     [Fact]
