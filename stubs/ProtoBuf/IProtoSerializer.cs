@@ -1,5 +1,5 @@
 // Stand-in for protobuf-net's internal IProtoSerializer (internal in the NuGet package): only the
-// members that the serializer copies under 001_ProtoBuf/src/ProtoBuf/Serializers use.
+// members that the serializer copies under src/ProtoBuf/Serializers use.
 namespace ProtoBuf.Serializers
 {
     internal interface IProtoSerializer
