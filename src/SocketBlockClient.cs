@@ -86,9 +86,9 @@ public class SocketBlockClient
         byte[] npSendBuff = new byte[nBufLen + m_packet_head_size];
         // The two header bytes hold only the payload length, in the machine's byte order. A
         // 300-byte payload becomes a 302-byte frame starting 0x2C 0x01 on a little-endian host.
-        byte[] nLen = BitConverter.GetBytes(nBufLen);
+        byte[] lenBuff = BitConverter.GetBytes(nBufLen);
 
-        Buffer.BlockCopy(nLen, 0, npSendBuff, 0, m_packet_head_size);
+        Buffer.BlockCopy(lenBuff, 0, npSendBuff, 0, m_packet_head_size);
         Buffer.BlockCopy(pBuff, 0, npSendBuff, m_packet_head_size, nBufLen);
 
         lock (m_lockSend)

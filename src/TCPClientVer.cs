@@ -1,6 +1,5 @@
 using System;
 
-using System.Runtime.CompilerServices;
 
 
 using Logger = UnityEngine.Debug;
@@ -38,77 +37,66 @@ public class TCPClientVer {
         errorMessages = new List<string>();
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     ~TCPClientVer() {
         Close();
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public List<string> GetLastErrMsg() {
         return errorMessages;
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void MsgError(string str, object arg0) {
         string message = string.Format(str, arg0);
         MsgError(message);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void MsgError(string str, object arg0, object arg1) {
         string message = string.Format(str, arg0, arg1);
         MsgError(message);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void MsgError(string msg) {
         // Errors build up until the next Connect clears them.
         errorMessages.Add(msg);
         Logger.LogError(msg);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void MsgDebug(string str, object arg0) {
         string message = string.Format(str, arg0);
         MsgDebug(message);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void MsgDebug(string str, object arg0, object arg1) {
         string message = string.Format(str, arg0, arg1);
         MsgDebug(message);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void MsgDebug(string msg) {
         Logger.Log(msg);
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public byte[] GetPacket() {
-        byte[] array = default;
+        byte[] packet = default;
 
         // Packets come out oldest first. This returns null when none are waiting.
         lock (recvLock) {
             if (receivedPackets.Count > 0) {
-                array = receivedPackets[0];
+                packet = receivedPackets[0];
                 receivedPackets.RemoveAt(0);
             }
         }
 
-        return array;
+        return packet;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Send(byte[] pBuff, int nBufLen) {
         // The cast keeps only the low 16 bits. A length of 70000 becomes 4464.
         Send(pBuff, (ushort)nBufLen);
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Send(byte[] pBuff, ushort nBufLen) {
         try {
             // A ushort cannot be negative, so this only skips empty payloads.
@@ -119,15 +107,15 @@ public class TCPClientVer {
 
             // The frame is the prefix plus the payload. Example: a 300-byte payload with a
             // headerLength of 2 gives a 302-byte write.
-            byte[] array = new byte[nBufLen + headerLength];
+            byte[] frame = new byte[nBufLen + headerLength];
 
-            byte[] array2 = BitConverter.GetBytes(nBufLen);
+            byte[] lengthBytes = BitConverter.GetBytes(nBufLen);
 
-            Buffer.BlockCopy(array2, 0, array, 0, headerLength);
+            Buffer.BlockCopy(lengthBytes, 0, frame, 0, headerLength);
 
-            Buffer.BlockCopy(pBuff, 0, array, headerLength, nBufLen);
+            Buffer.BlockCopy(pBuff, 0, frame, headerLength, nBufLen);
 
-            tcpClient.GetStream().Write(array, 0, array.Length);
+            tcpClient.GetStream().Write(frame, 0, frame.Length);
         }
         catch (Exception ex) {
             MsgError(ex.Message);
@@ -137,7 +125,6 @@ public class TCPClientVer {
         }
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public bool Connect(string strHost, int nPort) {
         IPAddress address;
         IPEndPoint ipEndPoint;
@@ -169,7 +156,6 @@ public class TCPClientVer {
         return true;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void Close() {
         if (tcpClient != null) {
             tcpClient.Close();
@@ -190,7 +176,6 @@ public class TCPClientVer {
         packetLength = 0;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsOpen() {
         if (tcpClient != null && tcpClient.Connected) {
             return true;
@@ -200,23 +185,22 @@ public class TCPClientVer {
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void ProcessRecvData() {
-        // num counts unparsed bytes at the front of recvBuffer and num2 is the read offset.
-        // packetLength carries over between calls when a header was read but its body has not
-        // fully arrived.
-        int num = receivedLength;
-        int num2 = 0;
+        // restLength counts unparsed bytes at the front of recvBuffer and beginIndex is the read
+        // offset. packetLength carries over between calls when a header was read but its body has
+        // not fully arrived.
+        int restLength = receivedLength;
+        int beginIndex = 0;
         while (true) {
             if (packetLength == 0) {
-                if (num < headerLength) {
+                if (restLength < headerLength) {
                     break;
                 }
 
                 // The length prefix is read in machine byte order, the same way Send writes it.
-                packetLength = BitConverter.ToUInt16(recvBuffer, num2);
-                num2 += headerLength;
-                num -= headerLength;
+                packetLength = BitConverter.ToUInt16(recvBuffer, beginIndex);
+                beginIndex += headerLength;
+                restLength -= headerLength;
 
                 // Only body lengths from 1 to 29999 are accepted.
                 if (packetLength <= 0 || packetLength >= 30700) {
@@ -227,56 +211,55 @@ public class TCPClientVer {
                 }
             }
 
-            if (num >= packetLength) {
-                byte[] array = new byte[packetLength];
-                Buffer.BlockCopy(recvBuffer, num2, array, 0, packetLength);
+            if (restLength >= packetLength) {
+                byte[] packet = new byte[packetLength];
+                Buffer.BlockCopy(recvBuffer, beginIndex, packet, 0, packetLength);
 
                 lock (recvLock) {
-                    receivedPackets.Add(array);
+                    receivedPackets.Add(packet);
                 }
 
-                num2 += packetLength;
-                num -= packetLength;
+                beginIndex += packetLength;
+                restLength -= packetLength;
                 packetLength = 0;
 
                 // A leftover shorter than a header is moved to the front so the next read appends
                 // to it. Example: with a headerLength of 2, one leftover byte is moved to index 0.
-                if (num > 0 && num < headerLength) {
-                    byte[] array2 = new byte[headerLength + 1];
-                    Buffer.BlockCopy(recvBuffer, num2, array2, 0, num);
-                    Buffer.BlockCopy(array2, 0, recvBuffer, 0, num);
+                if (restLength > 0 && restLength < headerLength) {
+                    byte[] headBuffer = new byte[headerLength + 1];
+                    Buffer.BlockCopy(recvBuffer, beginIndex, headBuffer, 0, restLength);
+                    Buffer.BlockCopy(headBuffer, 0, recvBuffer, 0, restLength);
                     break;
                 }
 
                 continue;
             }
 
-            if (num < 0) {
+            if (restLength < 0) {
                 packetLength = 0;
-                num = 0;
-                MsgError("packet left too small [{0}]", num);
+                restLength = 0;
+                MsgError("packet left too small [{0}]", restLength);
             }
-            else if (num2 != 0) {
-                byte[] to = new byte[num];
-                Buffer.BlockCopy(recvBuffer, num2, to, 0, num);
-                Buffer.BlockCopy(to, 0, recvBuffer, 0, num);
+            else if (beginIndex != 0) {
+                byte[] restBuffer = new byte[restLength];
+                Buffer.BlockCopy(recvBuffer, beginIndex, restBuffer, 0, restLength);
+                Buffer.BlockCopy(restBuffer, 0, recvBuffer, 0, restLength);
             }
 
             break;
         }
 
-        receivedLength = num;
+        receivedLength = restLength;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void ReceiveCallback(IAsyncResult result) {
         try {
             // ReceiveCallback runs off the main thread, so receivedPackets is only touched under
             // recvLock here.
-            int num = tcpClient.GetStream().EndRead(result);
+            int readLength = tcpClient.GetStream().EndRead(result);
 
-            if (num > 0) {
-                receivedLength += num;
+            if (readLength > 0) {
+                receivedLength += readLength;
             }
             else {
                 MsgError("Close() because m_Socket.BeginReceive < 0");
@@ -298,7 +281,6 @@ public class TCPClientVer {
             Close();
         }
     }
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public string getSocketIp()
     {
         try
@@ -310,7 +292,6 @@ public class TCPClientVer {
             return null;
         }
     }
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public string getSocketPort()
     {
         try

@@ -1,6 +1,5 @@
 using System;
 
-using System.Runtime.CompilerServices;
 
 using System.Collections.Generic;
 
@@ -10,22 +9,20 @@ public class ThreadHelper {
     private object syncRoot = new object();
     private List<tagThreadParamRet> results = new List<tagThreadParamRet>();
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     private void MyThread(object obj) {
         // The handler runs on the worker thread. If it throws, no result is queued.
-        tagThreadParam tagThreadParam = (tagThreadParam)obj;
-        object @object = tagThreadParam.HandleFunc(tagThreadParam.BeforeData);
+        tagThreadParam param = (tagThreadParam)obj;
+        object afterData = param.HandleFunc(param.BeforeData);
         lock (syncRoot) {
             tagThreadParamRet item = new tagThreadParamRet {
-                AfterData = @object,
-                EndFunc = tagThreadParam.EndFunc
+                AfterData = afterData,
+                EndFunc = param.EndFunc
             };
             results.Add(item);
         }
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void CreateWork(Func<object, object> HandleFunc, Action<object> EndFunc, object Data = null) {
         tagThreadParam obj = new tagThreadParam();
         obj.HandleFunc = HandleFunc;
@@ -37,16 +34,15 @@ public class ThreadHelper {
     }
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void DoWork() {
-        tagThreadParamRet tagThreadParamRet = default;
+        tagThreadParamRet ret = default;
         // At most one result is handled per call, oldest first. EndFunc runs on the calling thread
         // while syncRoot is held, so workers finishing meanwhile wait.
         lock (syncRoot) {
             if (results.Count > 0) {
-                tagThreadParamRet = results[0];
+                ret = results[0];
                 results.RemoveAt(0);
-                tagThreadParamRet.EndFunc(tagThreadParamRet.AfterData);
+                ret.EndFunc(ret.AfterData);
             }
         }
     }
