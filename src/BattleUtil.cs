@@ -12,7 +12,7 @@ class BattleUtil
     /// hit and then kept.
     /// </summary>
     public static float m_fAttackRatio = -1;
-    public static void OnDamage(Charactor2D Attacker, Charactor2D Defener, float nDamage, int nEnemySkillId)
+    public static void OnDamage(Charactor2D Attacker, Charactor2D Defener, float fDamage, int nEnemySkillId)
 	{
 		if (Defener == null) return;
 
@@ -23,48 +23,48 @@ class BattleUtil
             {
                 m_fAttackRatio = (float)GameUtil.m_pEscapeMode[0]["damageCoefficient"];
             }
-            nDamage *= m_fAttackRatio;
+            fDamage *= m_fAttackRatio;
         }
 
 		//被扣除的HP值  应该受技能伤害*角色攻击力
-        int damage_atter = Mathf.CeilToInt(nDamage*(int)(double)Attacker.m_pRoleCfg["damage"]);
-        damage_atter = (int)(damage_atter * Attacker.m_fSkillRatio);
-        damage_atter = (int)(damage_atter * Defener.m_fBeAttackedRatio);
-        damage_atter = Mathf.Clamp(damage_atter, 0, Defener.m_nHp);
+        int hpLoss = Mathf.CeilToInt(fDamage*(int)(double)Attacker.m_pRoleCfg["damage"]);
+        hpLoss = (int)(hpLoss * Attacker.m_fSkillRatio);
+        hpLoss = (int)(hpLoss * Defener.m_fBeAttackedRatio);
+        hpLoss = Mathf.Clamp(hpLoss, 0, Defener.m_nHp);
 
 		//增加的EXP经验值
-        int damage_defener = (int)((float)(double)Attacker.m_pRoleCfg["damageexperience"]*nDamage);
-        damage_defener = (int)(damage_defener * Attacker.m_fSkillRatio);
-        damage_defener = (int)(damage_defener * Attacker.m_fAttackRatio);
+        int expGain = (int)((float)(double)Attacker.m_pRoleCfg["damageexperience"]*fDamage);
+        expGain = (int)(expGain * Attacker.m_fSkillRatio);
+        expGain = (int)(expGain * Attacker.m_fAttackRatio);
         if (UnityEngine.Random.Range(0f, 1f) <= Attacker.m_fCritialRatio && Attacker.m_fCritialRatio > 0)
         {
-            damage_defener = (int)(damage_defener * Attacker.m_fCritialValue);
+            expGain = (int)(expGain * Attacker.m_fCritialValue);
         }
         // A dodge zeroes both values.
         if (UnityEngine.Random.Range(0f, 1f) <= Defener.m_fDodgeRatio && Defener.m_fDodgeRatio > 0)
         {
-            damage_atter = 0;
-            damage_defener = 0;
+            hpLoss = 0;
+            expGain = 0;
         }
 
         // The debuff is applied after the hp cap. For example, 0.25 turns 36 into 27.
-        damage_atter = (int)(damage_atter * (1f - Defener.m_fDebuffRatio));
+        hpLoss = (int)(hpLoss * (1f - Defener.m_fDebuffRatio));
 
-        damage_defener = Mathf.Clamp(damage_defener, 0, Defener.m_nHp);
+        expGain = Mathf.Clamp(expGain, 0, Defener.m_nHp);
 		
         // Experience goes in as the attacker value and hp loss as the defender value.
-        SyncPlayerInfo(Attacker, Defener, damage_defener, damage_atter,nEnemySkillId);
+        SyncPlayerInfo(Attacker, Defener, expGain, hpLoss,nEnemySkillId);
 	}
 
     public static void OnDamageSwallow(Charactor2D Attacker, Charactor2D Defener)
     {
         if (Defener == null) return;
         // A swallow uses the defender's whole hp for both values.
-        int damage_atter = Defener.m_nHp;
-        int damage_defener = damage_atter;
-        if (damage_defener < 0) damage_defener = 0;
+        int hpLoss = Defener.m_nHp;
+        int expGain = hpLoss;
+        if (expGain < 0) expGain = 0;
         int nEnemySkillId = -1; //吞噬一般是传送或者技能BUFF，不需要敌方播放特效
-        SyncPlayerInfo(Attacker, Defener, damage_defener, damage_atter, nEnemySkillId);
+        SyncPlayerInfo(Attacker, Defener, expGain, hpLoss, nEnemySkillId);
     }
 
     /// <summary>

@@ -397,8 +397,7 @@ public class Charactor2D : LifeObj
 
     public float GetMoveSpeed()
     {
-        float fSpeed = m_fMoveSpeed;
-        return fSpeed;
+        return m_fMoveSpeed;
     }
 
     protected virtual void Rotate()
@@ -409,8 +408,8 @@ public class Charactor2D : LifeObj
         }
         else
         {
-            Quaternion v1 = m_pModelHolder.transform.localRotation;
-            m_pModelHolder.rotation = Quaternion.Lerp(v1, m_TargetRotation, Time.deltaTime * 10f);
+            Quaternion currentRotation = m_pModelHolder.transform.localRotation;
+            m_pModelHolder.rotation = Quaternion.Lerp(currentRotation, m_TargetRotation, Time.deltaTime * 10f);
         }
     }
 
@@ -423,28 +422,27 @@ public class Charactor2D : LifeObj
 
         float angle = GameUtil.FromToAngle(Vector3.right, m_vCurrentDir);
 
-        float angle2 = angle * Mathf.Deg2Rad;
-        Vector3 axis = new Vector3(Mathf.Cos(angle2), Mathf.Sin(angle2));
+        float radian = angle * Mathf.Deg2Rad;
+        Vector3 axis = new Vector3(Mathf.Cos(radian), Mathf.Sin(radian));
         Quaternion q1 = Quaternion.AngleAxis(angle, axis);
         Quaternion q2 = Quaternion.Euler(0, 0, angle);
 
-        Quaternion v1 = m_pModelHolder.rotation;
-        Quaternion v2 = q1 * q2;
-        m_pModelHolder.rotation = Quaternion.Lerp(v1, v2, Time.deltaTime * 10);
+        Quaternion currentRotation = m_pModelHolder.rotation;
+        Quaternion targetRotation = q1 * q2;
+        m_pModelHolder.rotation = Quaternion.Lerp(currentRotation, targetRotation, Time.deltaTime * 10);
     }
 
     protected virtual void CalcRotation()
     {
         float angle = MathUtil.Angle_360(m_vDstPos - transform.position, Vector2.right);
-        Transform v1 = m_pModelHolder.GetChild(0);
+        Transform container = m_pModelHolder.GetChild(0);
         // The rotation is sampled by setting the Blend parameter, forcing one animator update,
         // reading the child's rotation, then resetting Blend to 0.
-        Animator v2 = m_pModelHolder.Find("Container").GetComponent<Animator>();
-        float v3 = angle;
-        v2.SetFloat("Blend", v3);
-        v2.Update(0);
-        m_TargetRotation = v1.transform.localRotation;
-        v2.SetFloat("Blend", 0);
+        Animator containerAnimator = m_pModelHolder.Find("Container").GetComponent<Animator>();
+        containerAnimator.SetFloat("Blend", angle);
+        containerAnimator.Update(0);
+        m_TargetRotation = container.transform.localRotation;
+        containerAnimator.SetFloat("Blend", 0);
     }
 
     protected void HandleDir()
@@ -599,15 +597,14 @@ public class Charactor2D : LifeObj
         // character moves on its own along that direction.
         if (m_vAutoDir != Vector2.zero)
         {
-            Vector3 v = m_vAutoDir.normalized;
-            Move(transform.position + v);
+            Vector3 autoDir = m_vAutoDir.normalized;
+            Move(transform.position + autoDir);
         }
 
         // Characters not shown only keep moving; turning, rotation, life refresh and scaling are
         // skipped.
         if (!m_bVisable)
         {
-            Vector3 v = m_vDstPos - transform.position;
             HandleMove();
             return;
         }
@@ -808,12 +805,12 @@ public class Charactor2D : LifeObj
         int lv = GetNextLv(m_nLevel);
         int NextExp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][lv]["experience"];
         int NextHp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][lv]["life"];
-        int MsgHp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][m_nLevel]["life"];
-        int MsgExp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][m_nLevel]["experience"];
+        int CurLvHp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][m_nLevel]["life"];
+        int CurLvExp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][m_nLevel]["experience"];
         int nCurHp = m_nHp;
         // When the current and next level have the same life (the top level, since GetNextLv
         // clamps), the slope would divide by zero, so experience is left unchanged.
-        if (Mathf.Approximately(NextHp, MsgHp))
+        if (Mathf.Approximately(NextHp, CurLvHp))
         {
             return;
         }
@@ -821,7 +818,7 @@ public class Charactor2D : LifeObj
         // Experience is interpolated linearly across the current level's life band. Example: level
         // life 100→200, experience 10→30, current hp 150 gives (20/100)*50+10 = 20, then scaled by
         // m_fExpRatio.
-        exp = (int)((float)(NextExp - MsgExp) / (float)(NextHp - MsgHp) * (nCurHp - MsgHp)) + MsgExp;
+        exp = (int)((float)(NextExp - CurLvExp) / (float)(NextHp - CurLvHp) * (nCurHp - CurLvHp)) + CurLvExp;
         exp = (int)(exp * m_fExpRatio);
         m_nExp = exp;
     }
@@ -892,13 +889,13 @@ public class Charactor2D : LifeObj
 
         float size = (float)(double)m_pRoleCfg["size"];
 
-        float fSize;
+        float fNextSize;
         int CurLife = (int)m_pRoleCfg["life"];
         int ChargeLife = m_nHp;
 
         nextlv = GetNextLv((int)m_pRoleCfg["level"]);
         int cfgMaxNextHp = (int)GameUtil.m_pHerosLevelCfg[m_nProfession][nextlv]["life"];
-        fSize = (float)(double)GameUtil.m_pHerosLevelCfg[m_nProfession][nextlv]["size"];
+        fNextSize = (float)(double)GameUtil.m_pHerosLevelCfg[m_nProfession][nextlv]["size"];
         float finalSize = 1f;
 
         float Maxsize = (float)(double)GameUtil.m_pHerosLevelCfg[m_nProfession][GameUtil.m_pHerosLevelCfg[m_nProfession].Count]["size"];// MaxLevel
@@ -913,7 +910,7 @@ public class Charactor2D : LifeObj
             // Size grows linearly from this level's size toward the next level's size as hp moves
             // across the band. Example: size 1.0→1.5, life 100→200, hp 150 gives 1.25. It is then
             // clamped between the first and the last level's size.
-            finalSize = size + (fSize - size) * (ChargeLife - CurLife) / (cfgMaxNextHp - CurLife);
+            finalSize = size + (fNextSize - size) * (ChargeLife - CurLife) / (cfgMaxNextHp - CurLife);
             float minSize = (float)(double)GameUtil.m_pHerosLevelCfg[m_nProfession][1]["size"];
             finalSize = Mathf.Clamp(finalSize, minSize, Maxsize);
         }
@@ -966,15 +963,14 @@ public class Charactor2D : LifeObj
 
     #region Action Control
 
-    protected IEnumerator ActionFinishCoutine(float fValue, float fEffectTime, eEventType eStart, eEventType eEffect, eEventType eFinish)
+    protected IEnumerator ActionFinishCoutine(float fActionTime, float fEffectTime, eEventType eStart, eEventType eEffect, eEventType eFinish)
     {
-        float fBlend = 0.5f;
         FireEvent(eStart);
-        // Events fire at start, at fEffectTime, and at fValue. Attack passes fEffectTime equal to
-        // fValue, so Attack and AttackFinish fire in the same moment.
+        // Events fire at start, at fEffectTime, and at fActionTime. Attack passes fEffectTime equal
+        // to fActionTime, so Attack and AttackFinish fire in the same moment.
         yield return new WaitForSeconds(fEffectTime);
         FireEvent(eEffect);
-        yield return new WaitForSeconds(fValue - fEffectTime);
+        yield return new WaitForSeconds(fActionTime - fEffectTime);
         FireEvent(eFinish);
         m_pActionFinishCoroutine = null;
     }
@@ -1206,8 +1202,8 @@ public class Charactor2D : LifeObj
         // added.
         CheckRejectBuff(nBuffId);
 
-        JsonData skillconfig = GameUtil.m_pBuffCfg[nBuffId.ToString()];
-        int nType = (int)skillconfig["type"];
+        JsonData buffconfig = GameUtil.m_pBuffCfg[nBuffId.ToString()];
+        int nType = (int)buffconfig["type"];
 
         if (!m_BuffTypeMap.ContainsKey(nType))
         {
@@ -1217,7 +1213,7 @@ public class Charactor2D : LifeObj
         // The buff component goes on m_Owner, which InitBuff sets to this object. A buff type
         // missing from the map returns null, which the public AddBuff overloads pass on.
         Buff pBuff = (Buff)m_Owner.gameObject.AddComponent(m_BuffTypeMap[nType]);
-        pBuff.m_pBuffCfg = skillconfig;
+        pBuff.m_pBuffCfg = buffconfig;
         pBuff.m_nId = pBuff.GetInstanceID();
         pBuff.m_nTemplateId = nBuffId;
         pBuff.PreStart();
@@ -1489,8 +1485,7 @@ public class Charactor2D : LifeObj
 
     public int GetSkillDamage(int nSkillId)
     {
-        int nDamage = (int)m_pSkillCfg[nSkillId.ToString()]["damage"];
-        return nDamage;
+        return (int)m_pSkillCfg[nSkillId.ToString()]["damage"];
     }
 
     #endregion
@@ -1805,14 +1800,14 @@ public class Charactor2D : LifeObj
         }
 
         eMotionState eMotion = eMotionState.Attack;
-        float v = 1f;
+        float actionSpeed = 1f;
         if (GetSkillIdByIndex(0) == nSkillId)
         {
-            v = (float)(double)m_pRoleCfg["skill_speed_1"];
+            actionSpeed = (float)(double)m_pRoleCfg["skill_speed_1"];
         }
         if (GetSkillIdByIndex(2) == nSkillId)
         {
-            v = (float)(double)m_pRoleCfg["skill_speed_3"];
+            actionSpeed = (float)(double)m_pRoleCfg["skill_speed_3"];
         }
         if (GetSkillIdByIndex(1) == nSkillId)
         {
@@ -1820,10 +1815,10 @@ public class Charactor2D : LifeObj
 
             // The sprint skill (index 1) removes existing Buff_2 components first, so speed-up
             // buffs do not stack with the run.
-            Buff_2[] v2 = GetComponents<Buff_2>();
-            foreach (Buff_2 ii in v2)
+            Buff_2[] speedUpBuffs = GetComponents<Buff_2>();
+            foreach (Buff_2 buff in speedUpBuffs)
             {
-                ii.RealDestroyMyself();
+                buff.RealDestroyMyself();
             }
         }
 
@@ -1858,7 +1853,7 @@ public class Charactor2D : LifeObj
         data.m_fLastUseTime = Time.time;
         if (actionName.Length > 0)
         {
-            ChangeMotionState(eMotion, actionName, actionTime, v);
+            ChangeMotionState(eMotion, actionName, actionTime, actionSpeed);
         }
         else
         {
@@ -1881,8 +1876,7 @@ public class Charactor2D : LifeObj
     {
         SkillData data = FindSkill(skillId);
         JsonData skillconfig = m_pSkillCfg[data.m_nSkillId.ToString()];
-        int BuffId = (int)skillconfig["buffId"];
-        return BuffId;
+        return (int)skillconfig["buffId"];
     }
 
     public virtual void OnFinishUseSkill(int nSkillId)

@@ -140,8 +140,7 @@ public class Charactor2D_My : Charactor2D
             int nDamage = GetSkillDamage(nSkillId);
             for (int i = m_AttackTargetList.Count - 1; i >= 0; i--)
             {
-                var target = m_AttackTargetList[i];
-                Charactor2D otherActor = target as Charactor2D;
+                Charactor2D otherActor = m_AttackTargetList[i];
                 if (otherActor == null)
                 {
                     m_AttackTargetList.RemoveAt(i);

@@ -175,15 +175,15 @@ public class MonsterAI : MonoBehaviour
         {
             return;
         }
-        Charactor2D otherMy = other.GetComponentInParent<Charactor2D>();
-        if (!otherMy)
+        Charactor2D target = other.GetComponentInParent<Charactor2D>();
+        if (!target)
         {
             return;
         }
 
-        if (!m_pOwner.m_AttackTargetList.Contains(otherMy))
+        if (!m_pOwner.m_AttackTargetList.Contains(target))
         {
-            m_pOwner.m_AttackTargetList.Add(otherMy);
+            m_pOwner.m_AttackTargetList.Add(target);
         }
         // The first contact only starts the timer; the attack fires after m_fDelayTime seconds of
         // continued contact. With a delay of 0.8, contact from 10.0 attacks at 10.8 or later.
@@ -258,8 +258,8 @@ public class MonsterAI : MonoBehaviour
                 if (nDamage > 0)
                 {
                     // Skill config is keyed by the skill id as a string.
-                    int nBaseSkillId = (int)GameUtil.m_pSkillCfg[nSkillId + ""]["enemySkillId"];
-                    BattleUtil.OnDamage(m_pOwner, other, nDamage,nBaseSkillId);
+                    int nEnemySkillId = (int)GameUtil.m_pSkillCfg[nSkillId + ""]["enemySkillId"];
+                    BattleUtil.OnDamage(m_pOwner, other, nDamage,nEnemySkillId);
                 }
             }
             if (nDamage > 0)
@@ -278,15 +278,15 @@ public class MonsterAI : MonoBehaviour
         {
             return;
         }
-        Charactor2D otherMy = other.attachedRigidbody.GetComponent<Charactor2D>();
-        if (!otherMy)
+        Charactor2D target = other.attachedRigidbody.GetComponent<Charactor2D>();
+        if (!target)
         {
             return;
         }
 
-        if (m_pOwner.m_AttackTargetList.Contains(otherMy))
+        if (m_pOwner.m_AttackTargetList.Contains(target))
         {
-            m_pOwner.m_AttackTargetList.Remove(otherMy);
+            m_pOwner.m_AttackTargetList.Remove(target);
         }
         if (m_pOwner.m_AttackTargetList.Count == 0)
         {

@@ -93,13 +93,13 @@ class MonsterAIMgr : MySingleton<MonsterAIMgr>
     /// </summary>
     public void RefreshMonsterHp(int monsterId, int monsterHp, bool isRelive = false)
     {
-        Charactor2D my = FindMonster(monsterId);
-        if (!my)
+        Charactor2D pMonster = FindMonster(monsterId);
+        if (!pMonster)
         {
             return;
         }
 
-        my.m_nHp = monsterHp;
+        pMonster.m_nHp = monsterHp;
     }
 
     public void OnMonsterHurt(int id, Charactor2D pAttacker)
@@ -109,8 +109,8 @@ class MonsterAIMgr : MySingleton<MonsterAIMgr>
             return;
         }
 
-        Charactor2D my = FindMonster(id);
-        if (!my)
+        Charactor2D pMonster = FindMonster(id);
+        if (!pMonster)
         {
             return;
         }
