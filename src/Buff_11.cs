@@ -14,9 +14,9 @@ public class Buff_11 : Buff
     void BuildEffect()
     {
         // Abs keeps a negative param3 from giving a negative delay.
-        float faceTime = Math.Abs((float)(double)m_pBuffCfg["param3"]);
+        float delayTime = Math.Abs((float)(double)m_pBuffCfg["param3"]);
         // Invoke finds the method by name, so this string must match DelayEffectTime.
-        Invoke("DelayEffectTime", faceTime);
+        Invoke("DelayEffectTime", delayTime);
     }
 
     void DelayEffectTime()

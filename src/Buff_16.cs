@@ -7,8 +7,8 @@ using LitJson;
 /// </summary>
 public class Buff_16 : Buff
 {
-    private float m_pOriModelus;
-    private float m_pOriModelus2;
+    private float m_fOriModelus;
+    private float m_fOriCritialValue;
     public int m_nItemId;
     
     public override void Start()
@@ -26,8 +26,8 @@ public class Buff_16 : Buff
 
             // Both originals are saved before SetModulus overwrites them, so the end callback can
             // put them back (all but MP).
-            m_pOriModelus = GetOriModulus(type);
-            m_pOriModelus2 = m_pMaker.m_fCritialValue;
+            m_fOriModelus = GetOriModulus(type);
+            m_fOriCritialValue = m_pMaker.m_fCritialValue;
 
             SetModulus(type, modelus, (float)(double)m_pBuffCfg["param4"]);
             
@@ -45,7 +45,7 @@ public class Buff_16 : Buff
                     // MP is a gain, not a setting: it is not given back.
                     if (type != eModulusType.MP)
                     {
-                        SetModulus(type, m_pOriModelus, m_pOriModelus2);
+                        SetModulus(type, m_fOriModelus, m_fOriCritialValue);
                     }
                 }
                 );

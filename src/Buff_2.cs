@@ -68,9 +68,9 @@ class Buff_2 : Buff
         m_fBuffTime = fBuffDistance / m_fBuffSpeed;
         
         m_Owner.ChangeMotionState(Charactor2D.eMotionState.Run, "Sprint", m_fBuffTime, 1f);
-        Transform fxTranStr = GameUtil.FindChild(base.transform, "Effect_Sprinttrail");
-        fxTranStr.gameObject.SetActive(true);
-        trail = fxTranStr.GetComponent<TrailRenderer>();
+        Transform fxTran = GameUtil.FindChild(base.transform, "Effect_Sprinttrail");
+        fxTran.gameObject.SetActive(true);
+        trail = fxTran.GetComponent<TrailRenderer>();
 
         SetTrailAlpha(1);
         m_fPrimWidth = trail.startWidth;
@@ -152,7 +152,6 @@ class Buff_2 : Buff
             }
             else
             {
-                float fTime = (float)(double)m_pBuffCfg["param2"];
                 // Works on the inverse of the speed, so the inverse changes linearly with time.
                 m_Owner.m_fBuffMoveSpeed = 1 / (1 / m_Owner.m_fBuffMoveSpeed - Time.deltaTime * fSlowSpeed);
                 float fAlpha = 1.0f - (Time.time - m_fStartSlowTime) / (float)(double)m_pBuffCfg["param2"];
@@ -178,29 +177,29 @@ class Buff_2 : Buff
             target = Vector3.right;
         }
 
-        Vector3 vEulerAngle = m_Owner.m_pModelHolder.right;
-        vEulerAngle.z = 0;
-        vEulerAngle.Normalize();
+        Vector3 vForwardDir = m_Owner.m_pModelHolder.right;
+        vForwardDir.z = 0;
+        vForwardDir.Normalize();
 
-        float fAngle = Vector2.Dot(target, vEulerAngle);
+        float fAngle = Vector2.Dot(target, vForwardDir);
         // If the target is within 90 degrees of the facing, the direction turns 2% toward it each
         // frame; otherwise it turns toward the perpendicular on the target's side, so the dash
         // never reverses in one step.
         if (fAngle > -Mathf.Epsilon)
         {
-            Vector3 curDir = Vector2.Lerp(vEulerAngle, target, 0.02f).normalized;
+            Vector3 curDir = Vector2.Lerp(vForwardDir, target, 0.02f).normalized;
             m_OrgDir = curDir;
         }
         else
         {
-            Vector3 newVec = new Vector3(-vEulerAngle.y, vEulerAngle.x);
-            Vector3 cross = Vector3.Cross(vEulerAngle, target).normalized;
-            Vector3 cross2 = Vector3.Cross(vEulerAngle, newVec).normalized;
+            Vector3 newVec = new Vector3(-vForwardDir.y, vForwardDir.x);
+            Vector3 cross = Vector3.Cross(vForwardDir, target).normalized;
+            Vector3 cross2 = Vector3.Cross(vForwardDir, newVec).normalized;
             if (Mathf.Sign(cross.z * cross2.z) < 0)
             {
                 newVec *= -1;
             }
-            Vector3 vLastDir = Vector2.Lerp(vEulerAngle, newVec, 0.02f).normalized;
+            Vector3 vLastDir = Vector2.Lerp(vForwardDir, newVec, 0.02f).normalized;
             m_OrgDir = vLastDir;
         }
 

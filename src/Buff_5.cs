@@ -29,9 +29,9 @@ class Buff_5 : Buff
     
     private void CalcSizeDelta()
     {
-        int nMakerLevel = m_Owner.m_nLevel;
-        int nTargetLevel = m_pMaker.m_nLevel;
-        int nDetaLevel = nMakerLevel - nTargetLevel;
+        int nOwnerLevel = m_Owner.m_nLevel;
+        int nMakerLevel = m_pMaker.m_nLevel;
+        int nDetaLevel = nOwnerLevel - nMakerLevel;
 
         // A level gap of up to 10 either way makes the victim follow the bone and selects the
         // larger blood effect; a larger gap does neither.
@@ -89,14 +89,14 @@ class Buff_5 : Buff
         //计算距离这个离的最近的collider最近的点
         Vector3 vPos = closetCldr.ClosestPoint(attackBoxTran.position);
 
-        int m_nMonsterType = 0;
+        int nMonsterType = 0;
         if (m_Owner.IsNpc())
         {
-            m_nMonsterType = MySingleton<MonsterAIMgr>.instance.GetMonsterType(m_Owner.m_nRoleId);
+            nMonsterType = MySingleton<MonsterAIMgr>.instance.GetMonsterType(m_Owner.m_nRoleId);
         }
 
         //冰火不添加效果
-        if (m_nMonsterType == (int)eMonsterType.IceMonster || m_nMonsterType == (int)eMonsterType.FireMonster)
+        if (nMonsterType == (int)eMonsterType.IceMonster || nMonsterType == (int)eMonsterType.FireMonster)
         {
             return;
         }

@@ -32,11 +32,11 @@ public class Buff_7 : Buff
     }
     void DelayEffect()
     {
-        Transform roItems = transform.Find(m_pModelpath);
+        Transform modelTran = transform.Find(m_pModelpath);
         m_pEffect = AssetMgr.instance.LoadInstance(m_pEffectpath);
         if (m_pEffect != null)
         {
-            m_pEffect.transform.SetParent(roItems);
+            m_pEffect.transform.SetParent(modelTran);
             m_pEffect.transform.localPosition = Vector3.zero;
             m_pEffect.transform.rotation = m_Owner.m_pModelHolder.rotation;
             m_pEffect.transform.localScale *= m_fRadius;
@@ -50,7 +50,7 @@ public class Buff_7 : Buff
     {
         List<Collider> enemyCollider = GameUtil.CheckInSightColliders(m_Owner, m_fRadius, m_fAngle);
         
-        List<Charactor2D> otherChar2 = new List<Charactor2D>();
+        List<Charactor2D> checkedOthers = new List<Charactor2D>();
         if (enemyCollider == null)
         {
             return;
@@ -73,10 +73,10 @@ public class Buff_7 : Buff
                 }
                 // A character hit by more than one collider in the same check receives the buff
                 // only once.
-                if (!otherChar2.Contains(other))
+                if (!checkedOthers.Contains(other))
                 {
                     CheckAddBuff(other);
-                    otherChar2.Add(other);
+                    checkedOthers.Add(other);
                 }
             }
             else
@@ -92,9 +92,9 @@ public class Buff_7 : Buff
 
     void Update()
     {
-        JsonData itemInfo = GameUtil.m_pBuffCfg["" + nBuffId];
+        JsonData buffInfo = GameUtil.m_pBuffCfg["" + nBuffId];
         // Pull speed is the inverse of the applied buff's param1.
-        float speed = 1 / (float)(double)itemInfo["param1"];
+        float speed = 1 / (float)(double)buffInfo["param1"];
         
         foreach (Transform itemTransform in m_pNeedMoveObjects)
         {
@@ -121,7 +121,7 @@ public class Buff_7 : Buff
             return;
         }
 
-        if ((Buff_8)other.GetComponent<Buff_8>())
+        if (other.GetComponent<Buff_8>())
         {
             return;
         }

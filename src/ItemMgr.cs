@@ -9,7 +9,7 @@ using LitJson;
 public class ItemMgr : MySingleton<ItemMgr>
 {
     public Dictionary<int, Item> m_ItemDict;
-    GameObject m_ItemMgr = null;
+    GameObject m_ItemMgrObj = null;
 
     public Dictionary<int, Item> m_ObjDict;
 
@@ -43,15 +43,15 @@ public class ItemMgr : MySingleton<ItemMgr>
         // Lazily finds or creates the single parent object for all spawned items.
         get
         {
-            if (m_ItemMgr != null)
-                return m_ItemMgr;
+            if (m_ItemMgrObj != null)
+                return m_ItemMgrObj;
             GameObject itemMgr = GameObject.Find("itemMgr");
             if (itemMgr == null)
             {
                 itemMgr = new GameObject();
                 itemMgr.name = "itemMgr";
             }
-            m_ItemMgr = itemMgr;
+            m_ItemMgrObj = itemMgr;
             return itemMgr;
         }
     }
@@ -170,7 +170,7 @@ public class ItemMgr : MySingleton<ItemMgr>
         // Writes 0 for an NPC and 1 otherwise, while OnMsgEatItem reads 1 as NPC.
         data.WriteInt8((byte)(isNpc ? 0 : 1));
         byte[] message = new byte[data.GetPos()];
-        System.Buffer.BlockCopy((System.Array)data.GetBuffer(), 0, (System.Array)message, 0, data.GetPos());
+        System.Buffer.BlockCopy(data.GetBuffer(), 0, message, 0, data.GetPos());
         NetMsg_Game.SendMsg((int)NetCmd.COEatItem, message);
     }
 
@@ -185,7 +185,7 @@ public class ItemMgr : MySingleton<ItemMgr>
         data.WriteInt32(state);
         data.WriteInt8((byte)makerIsPlayer);
         byte[] message = new byte[data.GetPos()];
-        System.Buffer.BlockCopy((System.Array)data.GetBuffer(), 0, (System.Array)message, 0, data.GetPos());
+        System.Buffer.BlockCopy(data.GetBuffer(), 0, message, 0, data.GetPos());
         NetMsg_Game.SendToAllPlayer((int)NetCmd.SIUseItem, message);
     }
 

@@ -80,11 +80,11 @@ public class RewardItem : MonoBehaviour {
     {
         // Only an attack box picks up the reward; protected characters cannot collect it.
         if (other.name != "AttackBox") return;
-        var npc = other.GetComponentInParent<Charactor2D>();
-        if (!npc) return;
-        if (npc.m_bIsProtected) return;
+        var role = other.GetComponentInParent<Charactor2D>();
+        if (!role) return;
+        if (role.m_bIsProtected) return;
         // The new hp passed in is the current hp plus the reward, with no cap at max hp.
-        npc.AddHp(vo.RewardValue, null, npc.m_nHp + vo.RewardValue);
+        role.AddHp(vo.RewardValue, null, role.m_nHp + vo.RewardValue);
         Destroy(gameObject);
         // Cancels the life-time timer so it cannot run after this pickup is consumed.
         CancelInvoke("DestroyAtTime");

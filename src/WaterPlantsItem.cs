@@ -60,11 +60,11 @@ public class WaterPlantsItem : Item
     {
         var _state = (eState)state;
 
-        Charactor2D npc = GameUtil.FindCharactor(triggerId, makerIsPlayer);
-        if (npc != null)
+        Charactor2D role = GameUtil.FindCharactor(triggerId, makerIsPlayer);
+        if (role != null)
         {
             // A character's name is hidden while inside the plants and shown again on "Out".
-            npc.m_bNameVisable = (_state == eState.Out);
+            role.m_bNameVisable = (_state == eState.Out);
         }
         // Names inside the plants show only when the local role is inside too, so players sharing
         // a plant see each other.
@@ -74,9 +74,9 @@ public class WaterPlantsItem : Item
 
     void SetListNameVisable(bool value) {
         for (int i = 0; i < m_InPlantsList.Count; i++) {
-            var item = m_InPlantsList[i];
-            if (item != null) {
-                item.m_bNameVisable = value;
+            var role = m_InPlantsList[i];
+            if (role != null) {
+                role.m_bNameVisable = value;
             }
         }
     }
