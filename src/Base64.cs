@@ -22,8 +22,7 @@ public class Base64
             // Encoding.Default depends on the platform, so both ends must run where Default
             // matches or non-ASCII text will differ.
             byte[] bytes = System.Text.Encoding.Default.GetBytes(value);
-            string result = Convert.ToBase64String(bytes);
-            return result;
+            return Convert.ToBase64String(bytes);
         }
         catch (Exception)
         {
@@ -45,8 +44,7 @@ public class Base64
             // Invalid Base64 or null throws and gives an empty string, indistinguishable from
             // decoding "".
             byte[] bytes = Convert.FromBase64String(value);
-            string result = System.Text.Encoding.Default.GetString(bytes);
-            return result;
+            return System.Text.Encoding.Default.GetString(bytes);
         }
         catch (Exception)
         {

@@ -58,9 +58,9 @@ class BattleIPSelector : MonoBehaviour
 
     void OnDestroy()
     {
-        foreach (var i in m_PingDataList)
+        foreach (var pingData in m_PingDataList)
         {
-            i.msgHandler.OnDestroy();
+            pingData.msgHandler.OnDestroy();
         }
 
         m_PingDataList.Clear();
@@ -74,9 +74,9 @@ class BattleIPSelector : MonoBehaviour
         {
             Destroy(this);
         }
-        foreach (var i in m_PingDataList)
+        foreach (var pingData in m_PingDataList)
         {
-            i.msgHandler.Update();
+            pingData.msgHandler.Update();
         }
     }
 
@@ -90,18 +90,18 @@ class BattleIPSelector : MonoBehaviour
         {
             tagPingData selectedPingData = null;
 
-            foreach (var i in m_PingDataList)
+            foreach (var pingData in m_PingDataList)
             {
                 // A ping time of 0 means no reply yet; among replies the smallest wins.
-                if (i.nPingTime > 0)
+                if (pingData.nPingTime > 0)
                 {
                     if (selectedPingData == null)
                     {
-                        selectedPingData = i;
+                        selectedPingData = pingData;
                     }
-                    else if (selectedPingData.nPingTime > i.nPingTime)
+                    else if (selectedPingData.nPingTime > pingData.nPingTime)
                     {
-                        selectedPingData = i;
+                        selectedPingData = pingData;
                     }
                 }
             }
@@ -114,9 +114,9 @@ class BattleIPSelector : MonoBehaviour
 
                 if (m_bIsDebug == false)
                 {
-                    foreach (var i in m_PingDataList)
+                    foreach (var pingData in m_PingDataList)
                     {
-                        i.msgHandler.OnDestroy();
+                        pingData.msgHandler.OnDestroy();
                     }
 
                     m_PingDataList.Clear();
@@ -129,9 +129,9 @@ class BattleIPSelector : MonoBehaviour
         AppFacade.instance.SendNotification("CMD_SHOW_MSG_BOX", "提示|无法连接到战斗服务器|Application.Quit()");
     }
 
-    public void ConnectAndPing(object obj)
+    public void ConnectAndPing(object pingData)
     {
-        tagPingData pPingData = obj as tagPingData;
+        tagPingData pPingData = pingData as tagPingData;
         string strIp = pPingData.data.ip;
         int nPort = pPingData.data.port;
 
@@ -146,15 +146,14 @@ class BattleIPSelector : MonoBehaviour
             }
             Debug.Log(string.Format("Try to Ping {0}:{1}", strIp, nPort));
             // Message 177 is the ping; its reply time is measured from m_fStartTime.
-            pMsgHandler.SendMsg(177, null);
+            pMsgHandler.SendMsg((int)eGameMessage.CMSG_PING, null);
 
         });
 
-        pMsgHandler.RegEvent(177, (nMsgId, MsgData) =>
+        pMsgHandler.RegEvent((int)MSGID.ID_MS_PING, (nMsgId, MsgData) =>
         {
             pPingData.nPingTime = (float)(GameUtil.GetMillisecond() - pPingData.m_fStartTime);
-            string strLog = string.Format("server ping time:{0} {1} {2}", pPingData.nPingTime, strIp, nPort);
-            Debug.Log(strLog);
+            Debug.Log(string.Format("server ping time:{0} {1} {2}", pPingData.nPingTime, strIp, nPort));
 
             pMsgHandler.RemoveAllEvent();
             pMsgHandler.CloseSocket();

@@ -14,24 +14,24 @@ public class FPSAndPingRecord : MySingleton<BattleMain>
     private float m_pAveragePing;
     private float m_pMaxPing;
     private float m_pMinPing;
-    private float m_pCurrentTime;
+    private float m_pWindowStartTime;
     private long m_pFrameCount;
     private long m_pLastFrameTime;
     private float m_pLimitdTime = 60;//unit:second!
 
-    private int m_pIndex = 0;
-    private float m_pLastPing = 0;
+    private int m_pFpsIndex = 0;
+    private float m_pPingSum = 0;
     private int m_pPingIndex = 0;
     /// <summary>
     /// Set from outside through SetPing. OnPing runs once per frame and re-adds the current value,
     /// so AverPing is averaged over frames, not over ping replies.
     /// </summary>
     private static float m_pEveryPing = 0;
-    private static long m_pLastFps = 0;
+    private static long m_pFpsSum = 0;
 
     private void Start()
     {
-        m_pCurrentTime = Time.time;
+        m_pWindowStartTime = Time.time;
     }
 
     private void PrintAllValue()
@@ -63,7 +63,7 @@ public class FPSAndPingRecord : MySingleton<BattleMain>
         m_pPingIndex++;
 
         float delay = m_pEveryPing;
-        m_pLastPing += delay;
+        m_pPingSum += delay;
 
         // Max and min both zero mean no sample yet, so the next delay seeds both.
         if (0 == m_pMaxPing && 0 == m_pMinPing)
@@ -113,8 +113,8 @@ public class FPSAndPingRecord : MySingleton<BattleMain>
                 m_pMinFPS = (long)Mathf.Min(m_pMinFPS, fpsTemp);
             }
             //把每次的FPS相加
-            m_pLastFps += fpsTemp;
-            m_pIndex++;
+            m_pFpsSum += fpsTemp;
+            m_pFpsIndex++;
 
             m_pFrameCount = 0;//每次记录的帧数置为0
             m_pLastFrameTime = current;
@@ -134,7 +134,7 @@ public class FPSAndPingRecord : MySingleton<BattleMain>
     {
         // Within the window each frame samples FPS and ping. The first frame past 60 s reports and
         // resets instead.
-        if (Time.time - m_pCurrentTime <= m_pLimitdTime)
+        if (Time.time - m_pWindowStartTime <= m_pLimitdTime)
         {
             OnFPS();
             OnPing();
@@ -142,22 +142,22 @@ public class FPSAndPingRecord : MySingleton<BattleMain>
         else
         {
             //上报FPS,Ping
-            m_pAverageFPS = m_pLastFps / m_pIndex;
-            m_pAveragePing = (float)System.Math.Round(m_pLastPing / m_pPingIndex, 3);
+            m_pAverageFPS = m_pFpsSum / m_pFpsIndex;
+            m_pAveragePing = (float)System.Math.Round(m_pPingSum / m_pPingIndex, 3);
             PrintAllValue();
 
             // The reset runs after PrintAllValue, which reads these fields.
-            m_pCurrentTime = Time.time;
+            m_pWindowStartTime = Time.time;
 
-            m_pIndex = 0;
-            m_pLastFps = 0;
+            m_pFpsIndex = 0;
+            m_pFpsSum = 0;
             m_pMaxFPS = 0;
             m_pMinFPS = 0;
             m_pAverageFPS = 0;
             m_pMaxPing = 0;
             m_pMinPing = 0;
             m_pAveragePing = 0;
-            m_pLastPing = 0;
+            m_pPingSum = 0;
             m_pPingIndex = 0;
             m_pEveryPing = 0;
         }

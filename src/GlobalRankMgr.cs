@@ -203,8 +203,7 @@ public class GlobalRank
                 return null;
             }
             // Icon names use the base name with "b" for the big sprite and "s" for the small one.
-            Sprite sprite = GameUtil.GetSprite((string)m_pCfg["icon"] + "b");
-            return sprite;
+            return GameUtil.GetSprite((string)m_pCfg["icon"] + "b");
         }
     }
 
@@ -215,8 +214,7 @@ public class GlobalRank
             if(m_pCfg == null) {
                 return null;
             }
-            Sprite sprite = GameUtil.GetSprite((string)m_pCfg["icon"] + "s");
-            return sprite;
+            return GameUtil.GetSprite((string)m_pCfg["icon"] + "s");
         }
     } 
 

@@ -170,8 +170,8 @@ public class NetMsg_Game
     {
         DataBuffer dataBuffer = new DataBuffer();
         dataBuffer.Attach(MsgData);
-        int num = dataBuffer.ReadInt32();
-        for (int i = 0; i < num; i++)
+        int count = dataBuffer.ReadInt32();
+        for (int i = 0; i < count; i++)
         {
             int type = dataBuffer.ReadInt32();
             int packageId = dataBuffer.ReadInt32();
@@ -233,8 +233,8 @@ public class NetMsg_Game
             );
 
         // The player's own rank arrives separately from the list.
-        EatGameMsg.RankData rankData2 = rankMsg.selfRankData;
-        GlobalRankMgr.m_MyRank = new GlobalRank(rankData2.rank, rankData2.rankScore, rankData2.playerName, rankData2.rewards, rankData2.playerGUID);
+        EatGameMsg.RankData selfRankData = rankMsg.selfRankData;
+        GlobalRankMgr.m_MyRank = new GlobalRank(selfRankData.rank, selfRankData.rankScore, selfRankData.playerName, selfRankData.rewards, selfRankData.playerGUID);
         UIGrade.instance.SetRank();
     }
 
@@ -285,9 +285,9 @@ public class NetMsg_Game
     {
         DataBuffer dataBuffer = new DataBuffer();
         dataBuffer.Attach(MsgData);
-        int num = dataBuffer.ReadInt8();
+        int count = dataBuffer.ReadInt8();
         Dictionary<int, Charactor2D> dict = new Dictionary<int, Charactor2D>();
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < count; i++)
         {
             // A camp byte above zero maps to 1; anything else maps to -1.
             int camp = dataBuffer.ReadInt8() > 0 ? 1 : -1;
@@ -320,9 +320,9 @@ public class NetMsg_Game
         Debug.Log("<color=lime>游戏结束排行</color>");
         DataBuffer dataBuffer = new DataBuffer();
         dataBuffer.Attach(MsgData);
-        int num = dataBuffer.ReadInt8();
+        int count = dataBuffer.ReadInt8();
         List<tagRankData> list = new List<tagRankData>();
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < count; i++)
         {
             int roleId = dataBuffer.ReadInt32();
             int killNum = dataBuffer.ReadInt32();
@@ -509,15 +509,15 @@ public class NetMsg_Game
 
     public static void OnMsgMotionState(int nMsgId, byte[] msgData)
     {
-        EatGameMsg.MsgMotionState msgData2 = ProtobufHelper.DeSerialize<EatGameMsg.MsgMotionState>(msgData);
-        Charactor2D charactor = GameUtil.FindCharactor(msgData2.m_nRoleId);
+        EatGameMsg.MsgMotionState msg = ProtobufHelper.DeSerialize<EatGameMsg.MsgMotionState>(msgData);
+        Charactor2D charactor = GameUtil.FindCharactor(msg.m_nRoleId);
         if (charactor == null)
         {
             return;
         }
         // Sent through the relay to every other player. A receiver whose role is not present
         // ignores it.
-        charactor.ChangeMotionState((Charactor2D.eMotionState)msgData2.state, msgData2.actionName, msgData2.fActionTime, msgData2.fActionSpeed);
+        charactor.ChangeMotionState((Charactor2D.eMotionState)msg.state, msg.actionName, msg.fActionTime, msg.fActionSpeed);
     }
 
     public static void SendDelBuff(Charactor2D pRole, int nBuffId)
@@ -533,8 +533,8 @@ public class NetMsg_Game
 
     static void OnMsgDelBuff(int nMsgId, byte[] MsgData)
     {
-        EatGameMsg.MsgDelBuff msgData2 = ProtobufHelper.DeSerialize<EatGameMsg.MsgDelBuff>(MsgData);
-        Charactor2D charactor = GameUtil.FindCharactor(msgData2.nRoleID, msgData2.bRoleIsPlayer);
+        EatGameMsg.MsgDelBuff msg = ProtobufHelper.DeSerialize<EatGameMsg.MsgDelBuff>(MsgData);
+        Charactor2D charactor = GameUtil.FindCharactor(msg.nRoleID, msg.bRoleIsPlayer);
         if (charactor == null)
         {
             return;
@@ -543,7 +543,7 @@ public class NetMsg_Game
         Buff[] pBuffs = charactor.GetComponents<Buff>();
         foreach (Buff one in pBuffs)
         {
-            if (one.m_nTemplateId == msgData2.nBuffId)
+            if (one.m_nTemplateId == msg.nBuffId)
             {
                 one.DestroyMyself();
                 break;
@@ -879,8 +879,8 @@ public class NetMsg_Game
 
     public static void SendLogin()
     {
-        EatGameMsg.MsgPlayerId msg2 = new EatGameMsg.MsgPlayerId();
-        byte[] buffer = ProtobufHelper.Serialize<EatGameMsg.MsgPlayerId>(msg2);
+        EatGameMsg.MsgPlayerId msg = new EatGameMsg.MsgPlayerId();
+        byte[] buffer = ProtobufHelper.Serialize<EatGameMsg.MsgPlayerId>(msg);
     }
 
     static void OnMsgLoginRes(int nMsgId, byte[] MsgData)
@@ -981,15 +981,15 @@ public class NetMsg_Game
 
         JsonData pHeroData = GameUtil.m_pHeroCfg[nTemplateId.ToString()];
 
-        bool m_bIsMainRole = false;
+        bool bIsMainRole = false;
 
         // A skin id of -1 uses the hero's default model. Any other value is looked up in the skin
         // config.
         string _model = nSkinId == -1 ? (string)pHeroData["model"] : (string)GameUtil.m_pSkinCfg[nSkinId.ToString()]["prefabs"];
         string assetPath = "Prefabs/Role/" + _model;
-        AssetMgr.instance.LoadInstanceAsync(assetPath, (assetPath2, obj) =>
+        AssetMgr.instance.LoadInstanceAsync(assetPath, (loadedPath, loadedObject) =>
         {
-            GameObject role = (GameObject)obj;
+            GameObject role = (GameObject)loadedObject;
             Charactor2D pRole;
             // Only the role whose id matches the one assigned at match time becomes the
             // controllable local role. It takes over the camera, replaces hero select, clears
@@ -1000,7 +1000,7 @@ public class NetMsg_Game
                 UIBattle.instance.m_MyRole = pRole as Charactor2D_My;
                 BattleMain.instance.m_MyRole = pRole as Charactor2D_My;
                 GameObject.FindObjectOfType<MyFollowTarget>().target = pRole.transform;
-                m_bIsMainRole = true;
+                bIsMainRole = true;
                 GameObject.Destroy(UISelectHero.instance.gameObject);
                 LuaGameMain.instance.StartCoroutine(CaclFrame());
 
@@ -1033,7 +1033,7 @@ public class NetMsg_Game
             pRole.Init(nTemplateId);
             pRole.LifeChanged(true);
             pRole.SetNameVisiable(false);
-            if (m_bIsMainRole)
+            if (bIsMainRole)
             {
                 UIBattle.instance.OnChooseRole();
             }
