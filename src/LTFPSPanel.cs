@@ -34,9 +34,8 @@ public class LTFPSPanel : MonoBehaviour
         // whole time since start.
         if (mTimeLeft <= 0 && fpsText)
         {
-            float val = mAccum / mFrames;
-            string text = string.Format("{0:F2}", val);
-            fpsText.text = text;
+            float averageFps = mAccum / mFrames;
+            fpsText.text = string.Format("{0:F2}", averageFps);
             // Restarts a full interval; any overshoot is dropped.
             mTimeLeft = mUpdateInterval;
             mAccum = 0;

@@ -80,8 +80,8 @@ public class UIBattle : MySingleton<UIBattle> {
         Transform pTransform = transform.Find("FPS");
         pTransform.gameObject.AddComponent<LTFPSPanel>().fpsText = pTransform.GetComponent<Text>();
 
-        GameObject pObj = (GameObject)AssetMgr.instance.LoadRes("Prefabs/UI/BattleJoystick", typeof(GameObject));
-        Transform pJoyStick = GameObject.Instantiate(pObj, transform.Find("liveUI")).transform;
+        GameObject pJoyStickPrefab = (GameObject)AssetMgr.instance.LoadRes("Prefabs/UI/BattleJoystick", typeof(GameObject));
+        Transform pJoyStick = GameObject.Instantiate(pJoyStickPrefab, transform.Find("liveUI")).transform;
         pJoyStick.name = "joystick";
         pJoyStick.gameObject.AddComponent<JoyStick>();
         pJoyStick.transform.localScale = Vector3.one * 0.7f;
@@ -123,8 +123,8 @@ public class UIBattle : MySingleton<UIBattle> {
                     // Sprint is refused unless the role's size scale is above the level-1 "size"
                     // value of its profession; the touch effect still plays so the press gives
                     // feedback.
-                    float CONST_NEED_WEIGHT = (float)(double)GameUtil.m_pHerosLevelCfg[m_MyRole.m_nProfession][1]["size"];
-                    if(m_MyRole.m_fSizeScale <= CONST_NEED_WEIGHT)
+                    float fNeedWeight = (float)(double)GameUtil.m_pHerosLevelCfg[m_MyRole.m_nProfession][1]["size"];
+                    if(m_MyRole.m_fSizeScale <= fNeedWeight)
                     {
                         return;
                     }
@@ -144,8 +144,8 @@ public class UIBattle : MySingleton<UIBattle> {
             };
         }
 
-        Transform pTransform1 = transform.Find("Toggle_showRoleInfo");
-        pTransform1.gameObject.SetActive(false);
+        Transform pRoleInfoToggle = transform.Find("Toggle_showRoleInfo");
+        pRoleInfoToggle.gameObject.SetActive(false);
         m_bShowRoleInfo = false;
         // Skill icons and gauges refresh 8 times per second (every 0.125 s) rather than every
         // frame.
@@ -385,14 +385,14 @@ public class UIBattle : MySingleton<UIBattle> {
             pSkillImage.color = Color.blue;
             tagSkillInfoData skillInfo = m_MyRole.GetSkillCDInfo(nSkill);
 
-            string pTimeRecord = string.Empty;
+            string strCDTime = string.Empty;
             // A ratio below 1 means the skill is cooling; the remaining seconds are rounded up, so
             // 0.2 s shows "1".
             if (skillInfo.fCDRatio < 1)
             {
-                pTimeRecord = Math.Ceiling(skillInfo.fCDLeft) + string.Empty;
+                strCDTime = Math.Ceiling(skillInfo.fCDLeft) + string.Empty;
             }
-            pSkillTime.text = pTimeRecord;
+            pSkillTime.text = strCDTime;
             pSkillImage.fillAmount = 1 - skillInfo.fCDRatio;
 
             // The first button's cooldown also drives the cooldown ring that follows the player.
@@ -467,25 +467,25 @@ public class UIBattle : MySingleton<UIBattle> {
         }
 
         float fPercent = current / max;
-        int fTypeValue = 0;
+        int nPowerLevel = 0;
         if (fPercent > 0.75f)
         {
-            fTypeValue = 100;
+            nPowerLevel = 100;
         }
         else if (fPercent > 0.5f)
         {
-            fTypeValue = 75;
+            nPowerLevel = 75;
         }
         else if (fPercent > 0.25f)
         {
-            fTypeValue = 50;
+            nPowerLevel = 50;
         }
         else
         {
-            fTypeValue = 25;
+            nPowerLevel = 25;
         }
 
-        Sprite pSprite = (Sprite)AssetMgr.instance.LoadRes("Prefabs/Icon/power" + fTypeValue, typeof(Sprite));
+        Sprite pSprite = (Sprite)AssetMgr.instance.LoadRes("Prefabs/Icon/power" + nPowerLevel, typeof(Sprite));
         circleImage.overrideSprite = pSprite;
     }
 
@@ -568,8 +568,8 @@ public class UIBattle : MySingleton<UIBattle> {
                 {
                     GameUtil.OnDisconnect();
                 }
-                List<string> vct = LuaGameMain.instance.m_BattleMsgHandler.GetLastErrMsg();
-                foreach (string strTemp in vct)
+                List<string> lastErrMsgs = LuaGameMain.instance.m_BattleMsgHandler.GetLastErrMsg();
+                foreach (string strTemp in lastErrMsgs)
                 {
                     Debug.LogError(strTemp);
                 }

@@ -102,7 +102,7 @@ public class UIBattle_Voice : MonoBehaviour
             CuttingSend(data);
         });
         // 广播自己正在说话
-        SendVoice(0, null, MySingleton<UIBattle>.instance.m_MyRole.m_nRoleId);
+        SendVoice((int)eVoice.Speaker, null, MySingleton<UIBattle>.instance.m_MyRole.m_nRoleId);
     }
 
     void SetSpeakState(eVoiceState state)
@@ -302,12 +302,12 @@ public class UIBattle_Voice : MonoBehaviour
                 recomputeLength = (count - 1 == i) ? length - i * this.m_nVoiceSize : this.m_nVoiceSize;
                 buffer = new byte[recomputeLength];
                 Array.Copy(bytes, i * this.m_nVoiceSize, buffer, 0, recomputeLength);
-                SendVoice(count - 1 == i ? 2 : 1, buffer, MySingleton<UIBattle>.instance.m_MyRole.m_nRoleId);
+                SendVoice(count - 1 == i ? (int)eVoice.Over : (int)eVoice.Cutting, buffer, MySingleton<UIBattle>.instance.m_MyRole.m_nRoleId);
             }
         }
         else
         {
-            SendVoice(2, bytes, MySingleton<UIBattle>.instance.m_MyRole.m_nRoleId);
+            SendVoice((int)eVoice.Over, bytes, MySingleton<UIBattle>.instance.m_MyRole.m_nRoleId);
         }
     }
     /// <summary>
@@ -333,9 +333,8 @@ public class UIBattle_Voice : MonoBehaviour
                 // The Over chunk finishes the clip; the buffer is cleared after playback so the
                 // next clip starts empty.
                 this.m_VoiceData.AddRange(bytes);
-                byte[] tmpBytes = this.m_VoiceData.ToArray();
                 // 设置提示框
-                SetTip(roleId, tmpBytes);
+                SetTip(roleId, this.m_VoiceData.ToArray());
                 this.m_VoiceData.Clear();
                 break;
         }

@@ -111,12 +111,12 @@ public class UIChooseRole : MySingleton<UIChooseRole>
     {
         m_Name = transform.Find("rank/player");
         //吧名字存到了localData里面
-        string   n = PureSingleton<LocalDataMgr>.instance.GetString("RoleName");
+        string   roleName = PureSingleton<LocalDataMgr>.instance.GetString("RoleName");
         
         // The locally stored RoleName takes priority; the rank data name is only used when nothing
         // is stored.
-        n = string.IsNullOrEmpty(n) ? GlobalRankMgr.m_MyRank.m_sRoleName : n;
-        m_Name.Find("Text_name").GetComponent<Text>().text = n;
+        roleName = string.IsNullOrEmpty(roleName) ? GlobalRankMgr.m_MyRank.m_sRoleName : roleName;
+        m_Name.Find("Text_name").GetComponent<Text>().text = roleName;
 
 
         if (!PlayerPrefs.HasKey("PlayerIcon"))
@@ -136,11 +136,11 @@ public class UIChooseRole : MySingleton<UIChooseRole>
         {
             PureSingleton<LocalDataMgr>.instance.SetString("bChangeName", "YES");
         } 
-            bool n1 = PureSingleton<LocalDataMgr>.instance.GetString("bChangeName") == "YES" ? true : false;
+            bool canChangeName = PureSingleton<LocalDataMgr>.instance.GetString("bChangeName") == "YES" ? true : false;
         
             changeBtn = m_Name.Find("modify").gameObject;
 
-           changeBtn.SetActive(n1);
+           changeBtn.SetActive(canChangeName);
 
         
 
@@ -283,7 +283,7 @@ public class UIChooseRole : MySingleton<UIChooseRole>
     public void SetEscapeTip(int tip)
     {
         // A positive value maps to enum value 0 and anything else to 1.
-        this.SetEscapeTip((eEscapeTip)(tip > 0 ? 0 : 1));
+        this.SetEscapeTip(tip > 0 ? eEscapeTip.Match : eEscapeTip.StartGame);
     }
 
     //战略逃生模式界面

@@ -12,24 +12,24 @@ public class UIDietips : MySingleton<UIDietips>
     /// Static so the attacker name can be set before the panel instance exists; the panel's Start
     /// reads it when it builds the text.
     /// </summary>
-    private static string m_pEnemyName;
+    private static string m_sEnemyName;
 
     private Text m_pTimeText;
     private Image m_pTimeImage;
-    private float m_pDeadSumUpTime = 10f;//自身死亡后复活时间
-    private float m_pCurrentTime = 10f;
+    private float m_fReviveTime = 10f;//自身死亡后复活时间
+    private float m_fLeftTime = 10f;
 
 	// Use this for initialization
     void Start()
     {
         m_pEnemyPlayer = transform.FindChild("tipsText").GetComponent<Text>();
         m_pEnemyPlayer.text = string.Empty;
-        if(m_pEnemyName != null)
+        if(m_sEnemyName != null)
         {
             // The colour tag is written back into the static field, so a later panel reusing that
             // value would wrap the name twice.
-            m_pEnemyName = "<color=#FDFF74FF>" + m_pEnemyName + "</color>";
-            m_pEnemyPlayer.text = "你被 " + m_pEnemyName + " 吃掉了";
+            m_sEnemyName = "<color=#FDFF74FF>" + m_sEnemyName + "</color>";
+            m_pEnemyPlayer.text = "你被 " + m_sEnemyName + " 吃掉了";
         }
 
         m_pTimeText = transform.FindChild("timeText").GetComponent<Text>();
@@ -50,33 +50,33 @@ public class UIDietips : MySingleton<UIDietips>
     {
         // Counts down from 10 to 0; the fill goes from 1 to 0 and the player revives on their own
         // at 0.
-        if (m_pCurrentTime <= m_pDeadSumUpTime)
+        if (m_fLeftTime <= m_fReviveTime)
         {
-            m_pCurrentTime -= Time.deltaTime;
-            if (m_pCurrentTime < 0)
+            m_fLeftTime -= Time.deltaTime;
+            if (m_fLeftTime < 0)
             {
-                m_pCurrentTime = 0;
+                m_fLeftTime = 0;
             }
         }
         RefreshData();
     }
     void RefreshData()
     {
-        if (m_pCurrentTime <= 0)
+        if (m_fLeftTime <= 0)
         {
-            m_pCurrentTime = 0;
+            m_fLeftTime = 0;
             MySingleton<UIBattle>.instance.m_MyRole.SetReborn();
             Destroy(gameObject);
             return;
         }
-        m_pTimeText.text = Mathf.Floor(m_pCurrentTime).ToString();
-        m_pTimeImage.fillAmount = m_pCurrentTime / m_pDeadSumUpTime;
+        m_pTimeText.text = Mathf.Floor(m_fLeftTime).ToString();
+        m_pTimeImage.fillAmount = m_fLeftTime / m_fReviveTime;
     }
     public static void GetAttackerName(string Attackername)
     {
         if(Attackername != null)
         {
-            m_pEnemyName = Attackername;
+            m_sEnemyName = Attackername;
         }
     }
 

@@ -80,8 +80,8 @@ public class UIFeedback : MonoBehaviour {
             };
 
         m_pBarrage = transform.Find("Barrage").gameObject.AddComponent<Barrage>();
-        Toggle m_pBarrageToggle = transform.Find("toggle_Barrage").GetComponent<Toggle>();
-        m_pBarrageToggle.onValueChanged.AddListener(delegate(bool value) 
+        Toggle barrageToggle = transform.Find("toggle_Barrage").GetComponent<Toggle>();
+        barrageToggle.onValueChanged.AddListener(delegate(bool value) 
                 {
                     m_pBarrage.enabled = value;
                 }

@@ -7,9 +7,9 @@ using UnityEngine.UI;
 public class UIGameover : MonoBehaviour
 {
     GameObject m_pSettlePanel;               //结算界面
-    int i_pScore = 0;                     //得分
+    int m_nScore = 0;                     //得分
     Text m_pShowScoreText;
-    int i_ScoreChangevalue = 0;
+    int m_nShownScore = 0;
 
     GameObject m_pReward01;                  //奖励一
     Text m_pShowGoldText;
@@ -207,17 +207,17 @@ public class UIGameover : MonoBehaviour
 
         if (BattleMain.instance.FightMode == eFightMode.MELEE)
         {
-            i_pScore = (int) UIBattle.instance.m_MyRole.m_nExp;
+            m_nScore = UIBattle.instance.m_MyRole.m_nExp;
 
             m_pShowScoreText = transform.FindChild("Score/Text").GetComponent<Text>();
             m_pShowScoreText.text = "";
 
             // A score equal to the stored maximum also counts as a record.
-            bool isRecord = i_pScore >= m_nMaxWeight;
+            bool isRecord = m_nScore >= m_nMaxWeight;
             transform.Find("MyMaxWeight/MyMaxWeight").GetComponent<Animator>().enabled = isRecord;
             var newText = transform.Find("MyMaxWeight/MyMaxWeight/NEWText");
             newText.gameObject.SetActive(isRecord);
-            newText.GetComponent<Text>().text = i_pScore.ToString();
+            newText.GetComponent<Text>().text = m_nScore.ToString();
 
             //  金币图标动画设置
             Image  goldImg = transform.FindChild("levelicon/Image").GetComponent<Image>();
@@ -246,8 +246,7 @@ public class UIGameover : MonoBehaviour
         if (tempTransform != null)
         {
             tempTransform.localScale = startScale;
-            Tweener tweener1 = tempTransform.DOScale(endScale, t);
-            tweener1.SetUpdate(true);
+            tempTransform.DOScale(endScale, t).SetUpdate(true);
         }
     }
 
@@ -265,7 +264,7 @@ public class UIGameover : MonoBehaviour
         return ret;
     }
 
-    float m_pTimeTemp = 0f;
+    float m_fRollTime = 0f;
 
     //数字滚入成功
     void RollNumber()
@@ -275,24 +274,24 @@ public class UIGameover : MonoBehaviour
         // The count climbs by score × frame time, so it reaches the score in about one second. For
         // example, 600 at 60 fps adds 10 per frame. The cast truncates, so if score × frame time
         // is below 1 the count stays put. After 3 s the final score is shown anyway.
-        if (m_pTimeTemp <= 3)
+        if (m_fRollTime <= 3)
         {
-            m_pTimeTemp += Time.deltaTime;
-            if (i_ScoreChangevalue < i_pScore)
+            m_fRollTime += Time.deltaTime;
+            if (m_nShownScore < m_nScore)
             {
-                i_ScoreChangevalue += (int)(i_pScore * Time.deltaTime);
-                m_pShowScoreText.text = (i_ScoreChangevalue).ToString();
+                m_nShownScore += (int)(m_nScore * Time.deltaTime);
+                m_pShowScoreText.text = (m_nShownScore).ToString();
             }
-            if (i_ScoreChangevalue >= i_pScore)
+            if (m_nShownScore >= m_nScore)
             {
                 // Clamps any overshoot from the last step.
-                i_ScoreChangevalue = i_pScore;
-                m_pShowScoreText.text = (i_ScoreChangevalue).ToString();
+                m_nShownScore = m_nScore;
+                m_pShowScoreText.text = (m_nShownScore).ToString();
             }
         }
         else
         {
-            m_pShowScoreText.text = (i_pScore).ToString();
+            m_pShowScoreText.text = (m_nScore).ToString();
         }
     }
 
@@ -305,7 +304,6 @@ public class UIGameover : MonoBehaviour
         UIRank rank = m_pSettlePanel.AddComponent<UIRank>();
         rank.RankList = m_pRankList;
         m_pSettlePanel.transform.localPosition = Vector3.zero;
-        Vector3 v3_Scale = new Vector3(0.97f, 0.95f, 1);
-        m_pSettlePanel.transform.localScale = v3_Scale;
+        m_pSettlePanel.transform.localScale = new Vector3(0.97f, 0.95f, 1);
     }
 }

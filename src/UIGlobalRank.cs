@@ -12,8 +12,7 @@ public class UIGlobalRank : MySingleton<UIGlobalRank>
     {
         GameObject obj = AssetMgr.instance.LoadInstance("Prefabs/UI/UI_RankingList");
         obj.transform.SetParent(LuaGameMain.instance.m_UIRoot.transform, false);
-        UIGlobalRank rank = obj.AddComponent<UIGlobalRank>();
-        return rank;
+        return obj.AddComponent<UIGlobalRank>();
     }
 
     public void Hide()

@@ -30,13 +30,13 @@ public class UIGlobalRankItem : MonoBehaviour
 
             Transform rankText = transform.Find("Text_rank");
             // Ranks below 4 show the medal image SettlementNO<rank> instead of the number.
-            bool isRank = data.m_nRank < 4;
-            if (isRank)
+            bool showMedal = data.m_nRank < 4;
+            if (showMedal)
             {
                 SetIcon("Prefabs/Icon/SettlementNO" + data.m_nRank, rankText.Find("Image"));
             }
-            rankText.Find("Image").gameObject.SetActive(isRank);
-            rankText.GetComponent<Text>().text = isRank ? string.Empty : data.m_nRank.ToString();
+            rankText.Find("Image").gameObject.SetActive(showMedal);
+            rankText.GetComponent<Text>().text = showMedal ? string.Empty : data.m_nRank.ToString();
 
             transform.Find("Text_playerName").GetComponent<Text>().text = data.m_sRoleName;
             transform.Find("logo/Text").GetComponent<Text>().text = data.m_nTotalScore + "";

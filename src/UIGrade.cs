@@ -11,7 +11,7 @@ public class UIGrade : MySingleton<UIGrade>
 {
     Transform m_List;
     Transform m_MyRank;
-    GameObject about_g;
+    GameObject m_AboutObj;
 
     /// <summary>
     /// Instantiates the board under the UI root and resets scale and position, because reparenting
@@ -45,9 +45,9 @@ public class UIGrade : MySingleton<UIGrade>
 
     public void HideRankAbout()
     {
-        if (about_g != null)
+        if (m_AboutObj != null)
         {
-            GameObject.Destroy(about_g);
+            GameObject.Destroy(m_AboutObj);
         }
     }
 

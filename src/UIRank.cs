@@ -71,8 +71,8 @@ public class UIRank : MonoBehaviour
             item.localScale = Vector3.one;
 
             //我的排名
-            GameObject self_rank_obj = item.transform.Find("Text_rank").gameObject;
-            ShowRankImageOrText(i, self_rank_obj);
+            GameObject rankObj = item.transform.Find("Text_rank").gameObject;
+            ShowRankImageOrText(i, rankObj);
 
             //角色名字
             item.Find("Text_playerName").GetComponent<Text>().text = data.name;
@@ -99,8 +99,8 @@ public class UIRank : MonoBehaviour
             // order.
             if (m_pRankList[i].isMainRole)
             {
-                GameObject self_icon = transform.Find("RankingItemself/Text_rank").gameObject;
-                ShowRankImageOrText(i, self_icon);
+                GameObject selfRankObj = transform.Find("RankingItemself/Text_rank").gameObject;
+                ShowRankImageOrText(i, selfRankObj);
                 transform.Find("RankingItemself/Text_fishName").GetComponent<Text>().text = (string)UIBattle.instance.m_MyRole.m_pRoleCfg["name"];
                 transform.Find("RankingItemself/Text_playerName").GetComponent<Text>().text = data.name;
                 transform.Find("RankingItemself/icon").GetComponent<Image>().overrideSprite = AssetMgr.instance.LoadRes("Prefabs/Icon/" + UnityEngine.Random.Range(0, 3) + "_s", typeof(Sprite)) as Sprite;

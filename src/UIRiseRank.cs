@@ -54,7 +54,7 @@ public class UIRiseRank : MySingleton<UIRiseRank>
             SetRankName(newObj.transform, "textbg/NEWText", (string)(newRank.m_pCfg)["rankName"]);
             SetRankName(newObj.transform, "textbg/Text", (string)(newRank.m_pCfg)["rankName"]);
 
-            RankReward hasReward = GlobalRankMgr.GetNewReward(newRank.m_RewardList);
+            RankReward newReward = GlobalRankMgr.GetNewReward(newRank.m_RewardList);
         }
         else
         {

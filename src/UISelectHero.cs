@@ -79,7 +79,7 @@ public class UISelectHero : MySingleton<UISelectHero>
             toggle.onValueChanged.AddListener((value) =>
             {
                 if(toggle.isOn){
-                    InitSkin((int)roleId);
+                    InitSkin(roleId);
                 }
             });
             toggle.transform.Find("lock").gameObject.SetActive(false);
@@ -89,7 +89,7 @@ public class UISelectHero : MySingleton<UISelectHero>
             {
                 toggle.gameObject.SetActive(true);
                 toggle.isOn = true;
-                InitSkin((int)roleId);
+                InitSkin(roleId);
             }
             else
             {
@@ -207,15 +207,15 @@ public class UISelectHero : MySingleton<UISelectHero>
             skin.transform.SetParent(parent,false);
             // Items are stacked by hand, 140 units apart: 0, -140, -280, and so on.
             skin.transform.localPosition = new Vector3(0,-140*i,0);
-            var data = skin.AddComponent<UISkinItem>();
-            data.Data = skinCfg;
-            data.SetGroup(parent);
-            skinList.Add(data);
+            var skinItem = skin.AddComponent<UISkinItem>();
+            skinItem.Data = skinCfg;
+            skinItem.SetGroup(parent);
+            skinList.Add(skinItem);
             skin.GetComponent<Toggle>().onValueChanged.AddListener((isOn)=>{
-                data.Selected(isOn);
+                skinItem.Selected(isOn);
                 if(isOn){
                     GameUtil.DestroyAllChild(modelCon);
-                    string path = "Prefabs/Role/"+(string)data.Data["prefabs"];
+                    string path = "Prefabs/Role/"+(string)skinItem.Data["prefabs"];
                     var obj = AssetMgr.instance.LoadInstance(path);
                     // The Rigidbody is removed so the preview model does not fall under physics.
                     var rd = obj.GetComponent<Rigidbody>();
@@ -223,14 +223,14 @@ public class UISelectHero : MySingleton<UISelectHero>
                         GameObject.Destroy(rd);
                     }
                     obj.transform.SetParent(modelCon,false);
-                    transform.Find("roleBody/Text").GetComponent<Text>().text = (string)data.Data["skinName"];
+                    transform.Find("roleBody/Text").GetComponent<Text>().text = (string)skinItem.Data["skinName"];
                 }
 
             });
             
             // Setting isOn fires the listener, so the active unlocked skin loads its model at
             // once.
-            skin.GetComponent<Toggle>().isOn = (data.m_bIsActive && data.m_bIsUnLock);
+            skin.GetComponent<Toggle>().isOn = (skinItem.m_bIsActive && skinItem.m_bIsUnLock);
             
         }
     }

@@ -22,18 +22,18 @@ public class UISkinItem : MonoBehaviour
             m_bIsUnLock = true;
             if (m_bIsActive)
             {
-                string[] arr= PureSingleton<LocalDataMgr>.instance.GetString("AddRankRewardTime").Split(',');
-                for(int i=0;i<arr.Length;i++)//保存领取的时间
+                string[] rewardTimes= PureSingleton<LocalDataMgr>.instance.GetString("AddRankRewardTime").Split(',');
+                for(int i=0;i<rewardTimes.Length;i++)//保存领取的时间
                 {
-                    string[] strs = arr[i].Split('_');
-                    if (arr[i]==string.Empty || int.Parse(strs[1]) == 0)
+                    string[] parts = rewardTimes[i].Split('_');
+                    if (rewardTimes[i]==string.Empty || int.Parse(parts[1]) == 0)
                     {
                         continue;
                     }
-                    int type= int.Parse(arr[i].Split('_')[0]);
+                    int type= int.Parse(rewardTimes[i].Split('_')[0]);
                     if (type == rankReward.reward)
                     {
-                        DateTime time = Convert.ToDateTime(arr[i].Split('_')[2]);
+                        DateTime time = Convert.ToDateTime(rewardTimes[i].Split('_')[2]);
                         double day = DateTime.Today.Subtract(time).TotalDays;
                         m_bIsUnLock = day >= 1;
                         break;

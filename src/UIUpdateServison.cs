@@ -17,8 +17,7 @@ public class UIUpdateServison : MySingleton<UIUpdateServison>
         UPDATE_APK = Application.persistentDataPath + "/update.apk";
         GameObject go = AssetMgr.instance.LoadInstance("Prefabs/UI/UI_UpdateVersion");
         go.transform.SetParent(MySingleton<LuaGameMain>.instance.m_UIRoot.transform, false);
-        UIUpdateServison update = go.AddComponent<UIUpdateServison>();
-        return update;
+        return go.AddComponent<UIUpdateServison>();
     }
     void Awake()
     {
@@ -32,11 +31,11 @@ public class UIUpdateServison : MySingleton<UIUpdateServison>
     
     void SetProgress(long cur, long total)
     {
-        var M = Math.Pow(1024, 2);  //1048576            
-        float curfloat = cur / (float)M;
-        float totalfloat = total / (float)M;
+        var bytesPerMB = Math.Pow(1024, 2);  //1048576            
+        float curMB = cur / (float)bytesPerMB;
+        float totalMB = total / (float)bytesPerMB;
         slider.value = cur * 1f / total;
-        transform.Find("progress").GetComponent<Text>().text = string.Format("{0:F}M/{1:F}M", curfloat, totalfloat);
+        transform.Find("progress").GetComponent<Text>().text = string.Format("{0:F}M/{1:F}M", curMB, totalMB);
     }
     
     public void StartUpdate(string path)
