@@ -18,8 +18,7 @@ public class BarrageText : MonoBehaviour
 		m_pText = GetComponent<Text>();
 		// Drops any z offset so the text stays flat on the UI plane.
 		transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y ) ;
-		Color c = GetRandomColor() ;
-		m_pText.color = c ;
+		m_pText.color = GetRandomColor() ;
 
 		Invoke( "DestroyMySelf", 30);
 		
@@ -40,15 +39,15 @@ public class BarrageText : MonoBehaviour
 		
 		Color c = new Color () ;
 		
-		int num = Random.Range(0,list.Count);
-		c.r = list[num];
-		list.RemoveAt(num);
+		int index = Random.Range(0,list.Count);
+		c.r = list[index];
+		list.RemoveAt(index);
 		
-		num = Random.Range(0,list.Count);
-		c.g = list[num];
-		list.RemoveAt(num);
+		index = Random.Range(0,list.Count);
+		c.g = list[index];
+		list.RemoveAt(index);
 		
-		num = Random.Range(0,list.Count);
+		index = Random.Range(0,list.Count);
 		c.b = list[0];
 		
 		c.a = 1;

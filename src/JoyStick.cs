@@ -29,8 +29,8 @@ public class JoyStick:MySingleton<JoyStick>
         UIEventListener.Get(gameObject).onDown = (GameObject go, PointerEventData data) =>
         {
             if (Input.touchCount > 1) return;
-            var screenPos = m_pUICam.ScreenToWorldPoint(Input.mousePosition);
-            screenPos.z = m_vPrimPos.z;
+            var worldPos = m_pUICam.ScreenToWorldPoint(Input.mousePosition);
+            worldPos.z = m_vPrimPos.z;
             m_bIsDrag = true;
         };
         UIEventListener.Get(gameObject).onUp = (GameObject go, PointerEventData data) =>
@@ -103,13 +103,13 @@ public class JoyStick:MySingleton<JoyStick>
     private void SetThumbPos(Vector3 worldPos)
     {
         m_pThumb.position = worldPos;
-        Vector3 normalize = m_pThumb.localPosition;
-        normalize.z = 0;
-        if (normalize.magnitude > m_fRadius)
+        Vector3 localPos = m_pThumb.localPosition;
+        localPos.z = 0;
+        if (localPos.magnitude > m_fRadius)
         {
-            normalize = normalize.normalized * m_fRadius;
+            localPos = localPos.normalized * m_fRadius;
         }
-        m_pThumb.localPosition = normalize;
+        m_pThumb.localPosition = localPos;
     }
 
     /// <summary>
@@ -143,11 +143,11 @@ public class JoyStick:MySingleton<JoyStick>
     /// <returns></returns>
     static bool PointInRect(Vector2 pos, Rect rect)
     {
-        var hw = rect.width / 2;
-        var hh = rect.height / 2;
-        var v1 = rect.position + Vector2.right * -hw + Vector2.up * -hh;
-        var v2 = rect.position + Vector2.right * hw + Vector2.up * hh;
-        return PointInRect(pos, v1, v2);
+        var halfWidth = rect.width / 2;
+        var halfHeight = rect.height / 2;
+        var bottomLeft = rect.position + Vector2.right * -halfWidth + Vector2.up * -halfHeight;
+        var topRight = rect.position + Vector2.right * halfWidth + Vector2.up * halfHeight;
+        return PointInRect(pos, bottomLeft, topRight);
     }
 
     static bool PointInRect(Vector2 pos, Vector2 bottomLeft, Vector2 topRight)

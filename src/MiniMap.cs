@@ -47,18 +47,18 @@ public class MiniMap : MySingleton<MiniMap>
         image.SetNativeSize();
         image.transform.localScale = Vector3.one;
 
-        string no = string.Empty;
+        string iconSuffix = string.Empty;
         // Only typeIds 3 and 4 get their own icons; any other typeId loads the plain "minimap"
         // sprite.
         if (monster.typeId == 3)
         {
-            no = "NO4";
+            iconSuffix = "NO4";
         }
         else if (monster.typeId == 4)
         {
-            no = "NO5";
+            iconSuffix = "NO5";
         }
-        image.sprite = (Sprite)AssetMgr.instance.LoadRes("Prefabs/Icon/minimap" + no, typeof(Sprite));
+        image.sprite = (Sprite)AssetMgr.instance.LoadRes("Prefabs/Icon/minimap" + iconSuffix, typeof(Sprite));
     }
 
     void Update()
@@ -89,25 +89,25 @@ public class MiniMap : MySingleton<MiniMap>
                 {
                     miniPlayers[i].gameObject.SetActive(true);
 
-                    string no = string.Empty;
+                    string iconSuffix = string.Empty;
                     // The top three ranks get distinct icons and the rest share "others".
                     if (i == 0)
                     {
-                        no = "NO1";
+                        iconSuffix = "NO1";
                     }
                     else if (i == 1)
                     {
-                        no = "NO2";
+                        iconSuffix = "NO2";
                     }
                     else if (i == 2)
                     {
-                        no = "NO3";
+                        iconSuffix = "NO3";
                     }
                     else
                     {
-                        no = "others";
+                        iconSuffix = "others";
                     }
-                    miniPlayers[i].sprite = (Sprite)AssetMgr.instance.LoadRes("Prefabs/Icon/minimap" + no, typeof(Sprite));
+                    miniPlayers[i].sprite = (Sprite)AssetMgr.instance.LoadRes("Prefabs/Icon/minimap" + iconSuffix, typeof(Sprite));
 
                     if (rankList[i + 1])
                     {

@@ -46,27 +46,27 @@ public class SurprisedFishTips : MonoBehaviour
 		
 		Show() ;
 		
-		Vector3 ss = m_pOwner.transform.position - Camera.main.transform.position ;
+		Vector3 dir = m_pOwner.transform.position - Camera.main.transform.position ;
 		
-		ss.z = 0 ;
+		dir.z = 0 ;
 		
-		ss.Normalize() ;
+		dir.Normalize() ;
 
 		// The arrow art points up, so 90 degrees are subtracted from the angle measured from the
 		// right.
-		float rad = GameUtil.FromToAngle( Vector3.right, ss ) ;
+		float angle = GameUtil.FromToAngle( Vector3.right, dir ) ;
 		if(!m_pRotateRoot)
 		{
 			m_pRotateRoot = transform.Find("bg") ;
 		}
-		m_pRotateRoot.localRotation = Quaternion.Euler( 0, 0, rad - 90 ) ;
+		m_pRotateRoot.localRotation = Quaternion.Euler( 0, 0, angle - 90 ) ;
 	
 		// Maps the unit direction onto an ellipse 45% of the screen size around the centre, e.g.
 		// straight right gives x at 95% of the width.
-		ss *= 0.45f ;
-		ss += new Vector3(0.5f, 0.5f);
+		dir *= 0.45f ;
+		dir += new Vector3(0.5f, 0.5f);
 		
-		Vector3 screenPoint = new Vector3(ss.x * Screen.width, ss.y * Screen.height);
+		Vector3 screenPoint = new Vector3(dir.x * Screen.width, dir.y * Screen.height);
 		
 		screenPoint.z = 0.0f;
 		
