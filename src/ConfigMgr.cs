@@ -77,8 +77,7 @@ public class ConfigMgr
         }
 
         // Parses the whole file; malformed JSON throws from here.
-        JsonData data = JsonMapper.ToObject(strData);
-        return data;
+        return JsonMapper.ToObject(strData);
     }
 
     public void Clear()

@@ -48,7 +48,7 @@ class DebugUtil
         // XY plane at pos.z.
         for (int j = 1; j < 4; j++)
         {
-            List<Vector3> ts = new List<Vector3>();
+            List<Vector3> points = new List<Vector3>();
             float radius = 0.3f * j;
             for (int i = 0; i < 360; i += 5)
             {
@@ -56,15 +56,15 @@ class DebugUtil
                 float x = Mathf.Cos(angle);
                 float y = Mathf.Sin(angle);
                 Vector3 p = pos + new Vector3(x, y) * radius;
-                ts.Add(p);
+                points.Add(p);
             }
-            GLLine(ts, Color.red);
+            GLLine(points, Color.red);
         }
     }
 
     public static void DrawCircle(Vector3 center, float radius)
     {
-        List<Vector3> ts = new List<Vector3>();
+        List<Vector3> points = new List<Vector3>();
         // 72 points at 0°, 5° … 355° in the XY plane around center.
         for (int i = 0; i < 360; i += 5)
         {
@@ -72,10 +72,10 @@ class DebugUtil
             float x = Mathf.Cos(angle);
             float y = Mathf.Sin(angle);
             Vector3 p = center + new Vector3(x, y) * radius;
-            ts.Add(p);
+            points.Add(p);
         }
 
-        GLLine(ts, Color.red);
+        GLLine(points, Color.red);
     }
 
     public static void DrawFan(Vector3 _fanCenter, float _fanRadius, float _fanAngle, Vector3 _fanDir, Color col, Material mat = null)
@@ -99,10 +99,10 @@ class DebugUtil
         // _fanAngle to each side.
         float beginAngle = GameUtil.FromToAngle(Vector3.right, _fanDir) - _fanAngle * 0.5f;
         // The step count rounds up so no step exceeds 5°. For example, 90° gives 18 steps of 5°
-        // and 92° gives 19 steps of about 4.84°, with num+1 arc points.
-        float num = Mathf.Ceil(_fanAngle / 5);
-        float deltaAngle = _fanAngle / num;
-        for (int i = 0; i <= num; i++)
+        // and 92° gives 19 steps of about 4.84°, with stepCount+1 arc points.
+        float stepCount = Mathf.Ceil(_fanAngle / 5);
+        float deltaAngle = _fanAngle / stepCount;
+        for (int i = 0; i <= stepCount; i++)
         {
             float angle = beginAngle + deltaAngle * i;
             angle = angle * Mathf.Deg2Rad;

@@ -206,10 +206,10 @@ public class GameUtil
 
     public static void SetEnableCollider(GameObject pObj, bool bValue)
     {
-        Collider[] arr = pObj.GetComponentsInChildren<Collider>();
-        foreach (Collider v in arr)
+        Collider[] colliders = pObj.GetComponentsInChildren<Collider>();
+        foreach (Collider collider in colliders)
         {
-            v.enabled = bValue;
+            collider.enabled = bValue;
         }
     }
 
@@ -259,13 +259,13 @@ public class GameUtil
     {
         //1.使用标准屏幕坐标系  默认相机 （0，0）为左下角
         //第0个摄像机为ui摄像机
-        Vector3 mousePosition = GameObject.Find("/Main Camera").GetComponent<Camera>().WorldToScreenPoint(worldGoPos);
+        Vector3 screenPos = GameObject.Find("/Main Camera").GetComponent<Camera>().WorldToScreenPoint(worldGoPos);
 
         // 2.转换到UGUI坐标系 把改坐标从屏幕坐标系世界转换到   pCanvas.worldCamera下
         //  (Screen.width*0.5f, Screen.height*0.5f)为UI摄像机下的左下角坐标
         Vector2 localPos;
         // 这里第三个参数传入UI摄像机
-        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(pCanvas.transform as RectTransform, mousePosition, pCanvas.worldCamera, out localPos))
+        if (RectTransformUtility.ScreenPointToLocalPointInRectangle(pCanvas.transform as RectTransform, screenPos, pCanvas.worldCamera, out localPos))
         {
             return localPos;
         }
@@ -569,8 +569,8 @@ public class GameUtil
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit))
                 {
-                    Charactor2D enemy2 = hit.collider.GetComponent<Charactor2D>();
-                    if (enemy2 != enemy)
+                    Charactor2D hitEnemy = hit.collider.GetComponent<Charactor2D>();
+                    if (hitEnemy != enemy)
                         continue;
                     _charactor2Ds.Add(enemy, distance);
                 }
@@ -658,8 +658,8 @@ public class GameUtil
                 RaycastHit hit;
                 if (Physics.Raycast(ray, out hit))
                 {
-                    Charactor2D enemy2 = hit.collider.GetComponent<Charactor2D>();
-                    if (enemy2 != enemy)
+                    Charactor2D hitEnemy = hit.collider.GetComponent<Charactor2D>();
+                    if (hitEnemy != enemy)
                         continue;
                     _charactor2Ds.Add(enemy);
                 }
@@ -689,8 +689,7 @@ public class GameUtil
 
         foreach (Collider overlap in overlaps)
         {
-            bool value = CheckColliderInFan(overlap,sphere.transform.position, roleRight, _angle);
-            if (value)
+            if (CheckColliderInFan(overlap,sphere.transform.position, roleRight, _angle))
                 collider2Ds.Add(overlap);
         }
         return collider2Ds;
@@ -730,8 +729,8 @@ public class GameUtil
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("Default")))
             {
-                Collider enemy2 = hit.collider;
-                if (enemy2 != _collider)
+                Collider hitCollider = hit.collider;
+                if (hitCollider != _collider)
                     return false;
                 return true;
 
@@ -779,10 +778,10 @@ public class GameUtil
             time = 0;
         }
 
-        int presentSecond = (int)(time / 60); //分钟数
-        int presentMillisecond = (int)time % 60; //秒数
+        int minutes = (int)(time / 60); //分钟数
+        int seconds = (int)time % 60; //秒数
          
-        return (presentSecond < 10 ? "0" : string.Empty) + presentSecond + ":" + (presentMillisecond < 10 ? "0" : string.Empty) + presentMillisecond;
+        return (minutes < 10 ? "0" : string.Empty) + minutes + ":" + (seconds < 10 ? "0" : string.Empty) + seconds;
     }
 
     //x，z为场景大小，家族长方形对角线两端点， 检测坐标是否在场景范围内
@@ -948,9 +947,9 @@ public class GameUtil
     {
         string tick = System.DateTime.Now.Ticks.ToString();
         int cutIndex = tick.Length / 2;
-        string rs1 = tick.Substring(0, cutIndex);
-        string rs2 = tick.Substring(cutIndex, tick.Length - cutIndex);
-        string result = DToAny(System.Convert.ToInt32(rs1), 36) + DToAny(System.Convert.ToInt32(rs2), 36);
+        string firstHalf = tick.Substring(0, cutIndex);
+        string secondHalf = tick.Substring(cutIndex, tick.Length - cutIndex);
+        string result = DToAny(System.Convert.ToInt32(firstHalf), 36) + DToAny(System.Convert.ToInt32(secondHalf), 36);
         return result;
     }
 
@@ -958,27 +957,27 @@ public class GameUtil
     /// <summary>
     /// 10 进制转任意进制（16  转 2, 8, 36 ）
     /// </summary>
-    /// <param name="DB">10进制范围类型int</param>                            
-    /// <param name="Type">需要转化的进制</param> 
+    /// <param name="value">10进制范围类型int</param>                            
+    /// <param name="radix">需要转化的进制</param> 
     /// <returns>可以返回任何进制的字符串 S</returns>   
-    public static string DToAny(long DB, int Type)
+    public static string DToAny(long value, int radix)
     {
         string X36 = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
         long IntPart;
         double DotPart;
-        string DotNum = string.Empty;
-        string DToN = string.Empty;
-        IntPart = DB;
-        DotPart = DB - IntPart;
+        string IntDigits = string.Empty;
+        string DotDigits = string.Empty;
+        IntPart = value;
+        DotPart = value - IntPart;
         if (IntPart == 0)
         {
-            DotNum = "0";
+            IntDigits = "0";
         }
 
         while (IntPart != 0)
         {
-            DotNum = X36[(int)IntPart % Type] + DotNum;
-            IntPart = IntPart / Type;
+            IntDigits = X36[(int)IntPart % radix] + IntDigits;
+            IntPart = IntPart / radix;
         }
 
         for (int i = 0; i < 7; i++)
@@ -989,18 +988,18 @@ public class GameUtil
             }
             else
             {
-                DToN = DToN + X36[(int)(DotPart * Type)];
-                DotPart = DotPart * Type - (int)(DotPart * Type);
+                DotDigits = DotDigits + X36[(int)(DotPart * radix)];
+                DotPart = DotPart * radix - (int)(DotPart * radix);
             }
         }
 
-        if (DToN == string.Empty)
+        if (DotDigits == string.Empty)
         {
-            return DotNum;
+            return IntDigits;
         }
         else
         {
-            return DotNum + "." + DToN;
+            return IntDigits + "." + DotDigits;
         }
     }
     #endregion
@@ -1079,11 +1078,11 @@ public class GameUtil
         return tex;
     }
 
-    public static void DestroyAllChild(Transform obj)
+    public static void DestroyAllChild(Transform parent)
     {
-        for (int i = 0; i < obj.childCount; i++)
+        for (int i = 0; i < parent.childCount; i++)
         {
-            GameObject.Destroy(obj.GetChild(i).gameObject);
+            GameObject.Destroy(parent.GetChild(i).gameObject);
         }
     }
 

@@ -41,7 +41,6 @@ public abstract class IConfig
         // Round-trips the node through JSON text to map it onto T. A missing Id logs and returns
         // null instead.
         string strData = jsonCfg[Id].ToJson();
-        T obj = JsonMapper.ToObject<T>(strData);
-        return obj;
+        return JsonMapper.ToObject<T>(strData);
     }
 }

@@ -9,16 +9,16 @@ public class LocalDataMgr : PureSingleton<LocalDataMgr>
     /// <summary>
     /// Changing this value wipes all stored preferences the next time this class is constructed.
     /// </summary>
-    private const string m_nVersion = "2";
+    private const string m_sVersion = "2";
     public LocalDataMgr()
     {
         //如果版本变更
-        if (GetString("LocalDataMgr_Ver") != m_nVersion)
+        if (GetString("LocalDataMgr_Ver") != m_sVersion)
         {
             // This clears every PlayerPrefs key, not only those written here; the version is
             // rewritten so the wipe runs once per change.
             PlayerPrefs.DeleteAll();
-            SetString("LocalDataMgr_Ver", m_nVersion);
+            SetString("LocalDataMgr_Ver", m_sVersion);
         }
     }
 

@@ -200,9 +200,9 @@ public class LuaGameMain : MySingleton<LuaGameMain>
         Debug.Log("<color=lime>ON CHOOSE IP</color>");
         DataBuffer buff = new DataBuffer();
         buff.Attach(msgData);
-        Int16 num = buff.ReadInt16();
-        m_ServerList = new tagServerData[num];
-        for (Int16 idx = 0; idx < num; ++idx)
+        Int16 serverCount = buff.ReadInt16();
+        m_ServerList = new tagServerData[serverCount];
+        for (Int16 idx = 0; idx < serverCount; ++idx)
         {
             string sIP = buff.ReadASCIIString(16);
             Int16 port = buff.ReadInt16();

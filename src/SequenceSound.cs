@@ -18,7 +18,7 @@ public class SequenceSound
 	/// Time accumulated toward the next sound. It is never reset after a sound plays, so the delays
 	/// add up, e.g. "a|4,b|6" plays a at 4s and b at 6s.
 	/// </summary>
-	float soundCount = 0;
+	float elapsedTime = 0;
 	/// <summary>
 	/// The value -1 marks that no delay has been taken yet, so the first parsed entry sets it.
 	/// </summary>
@@ -28,7 +28,7 @@ public class SequenceSound
 
 	public void Reset()
 	{
-		soundCount = 0;
+		elapsedTime = 0;
 		curDuration = -1;
 		m_SeqSoundList.Clear();
 	}
@@ -72,8 +72,8 @@ public class SequenceSound
 		// Plays at most one sound per frame, even when several delays have already passed.
 		if(m_SeqSoundList.Count > 0)
 		{
-			soundCount += Time.deltaTime;
-			if(soundCount >= curDuration)
+			elapsedTime += Time.deltaTime;
+			if(elapsedTime >= curDuration)
 			{
 				SoundObject soundObj = m_SeqSoundList[0];
 				if(m_SeqSoundList.Count > 1)

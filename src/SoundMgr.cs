@@ -38,9 +38,9 @@ public class SoundMgr : MySingleton<SoundMgr>
 	void Update()
 	{
 		// Emptied sequences stay in the list until the next PlayProtoSound removes them.
-		foreach(SequenceSound soundObj in m_SeqSoundList)
+		foreach(SequenceSound seqSound in m_SeqSoundList)
 		{
-			soundObj.UpdateSequence();
+			seqSound.UpdateSequence();
 		}
 	}
 
