@@ -44,7 +44,7 @@ class BattleIPSelector : MonoBehaviour
     {
         public tagServerData data;
         public MsgHandler msgHandler;
-        public float nPingTime;
+        public float fPingTime;
         public double m_fStartTime = -1;
 
         public int m_nIndex = -1;
@@ -93,13 +93,13 @@ class BattleIPSelector : MonoBehaviour
             foreach (var pingData in m_PingDataList)
             {
                 // A ping time of 0 means no reply yet; among replies the smallest wins.
-                if (pingData.nPingTime > 0)
+                if (pingData.fPingTime > 0)
                 {
                     if (selectedPingData == null)
                     {
                         selectedPingData = pingData;
                     }
-                    else if (selectedPingData.nPingTime > pingData.nPingTime)
+                    else if (selectedPingData.fPingTime > pingData.fPingTime)
                     {
                         selectedPingData = pingData;
                     }
@@ -152,8 +152,8 @@ class BattleIPSelector : MonoBehaviour
 
         pMsgHandler.RegEvent((int)MSGID.ID_MS_PING, (nMsgId, MsgData) =>
         {
-            pPingData.nPingTime = (float)(GameUtil.GetMillisecond() - pPingData.m_fStartTime);
-            Debug.Log(string.Format("server ping time:{0} {1} {2}", pPingData.nPingTime, strIp, nPort));
+            pPingData.fPingTime = (float)(GameUtil.GetMillisecond() - pPingData.m_fStartTime);
+            Debug.Log(string.Format("server ping time:{0} {1} {2}", pPingData.fPingTime, strIp, nPort));
 
             pMsgHandler.RemoveAllEvent();
             pMsgHandler.CloseSocket();

@@ -117,7 +117,7 @@ class Buff_5 : Buff
         // The blood effect removes itself after 2 seconds.
         DelayAction delay = m_pEffect_Blood.AddComponent<DelayAction>();
         delay.m_fTime = 2.0f;
-        delay.m_DelayAction1 = () =>
+        delay.m_DelayAction = () =>
         {
             Object.Destroy(delay.gameObject);
         };

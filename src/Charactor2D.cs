@@ -85,7 +85,7 @@ public class Charactor2D : LifeObj
     private bool m_bNeedRefreshLife = false;
     private float m_fCallRefreshTime = 0f;
 
-    public List<DG.Tweening.Tweener> m_pTweener = new List<Tweener>();
+    public List<DG.Tweening.Tweener> m_TweenerList = new List<Tweener>();
     public int ModelId { get; set; }
 
     public enum eMotionState
@@ -140,9 +140,9 @@ public class Charactor2D : LifeObj
     protected virtual void OnEventAttackFinish(object arg)
     {
         ChangeMotionState(eMotionState.Idle);
-        for (int i = 0; i < m_SkillIdList.Count; ++i)
+        for (int i = 0; i < m_SkillList.Count; ++i)
         {
-            SkillData data = m_SkillIdList[i];
+            SkillData data = m_SkillList[i];
             if (data.m_nSkillId == m_nCurrentSkillId && (int)m_pSkillCfg[data.m_nSkillId + string.Empty]["PostCD"] == 1)
             {
                 data.m_fLastUseTime = Time.time;
@@ -324,7 +324,7 @@ public class Charactor2D : LifeObj
     #region BuildSkillList
     public void BuildSkillList()
     {
-        m_SkillIdList.Clear();
+        m_SkillList.Clear();
         int nSkillId = -1;
         for (int i = 1; i <= UIBattle.CONST_MAX_SKILL_ICON; ++i)
         {
@@ -1296,13 +1296,13 @@ public class Charactor2D : LifeObj
 
     #region Skill List
 
-    public List<SkillData> m_SkillIdList = new List<SkillData>();
+    public List<SkillData> m_SkillList = new List<SkillData>();
 
     #endregion
 
     public SkillData FindSkill(int nSkillId)
     {
-        foreach (SkillData data in m_SkillIdList)
+        foreach (SkillData data in m_SkillList)
         {
             if (data.m_nSkillId == nSkillId)
             {
@@ -1321,7 +1321,7 @@ public class Charactor2D : LifeObj
         SkillData data = new SkillData();
         data.m_nSkillId = nSkillId;
 
-        m_SkillIdList.Add(data);
+        m_SkillList.Add(data);
         return true;
     }
 
@@ -1333,7 +1333,7 @@ public class Charactor2D : LifeObj
             return;
         }
 
-        m_SkillIdList.Remove(data);
+        m_SkillList.Remove(data);
     }
 
     public void ReplaceSkill(int nOldSkillId, int nNewSkillId)
@@ -1444,16 +1444,16 @@ public class Charactor2D : LifeObj
 
     public int GetSkillIdByIndex(int nIndex)
     {
-        if (m_SkillIdList.Count <= nIndex)
+        if (m_SkillList.Count <= nIndex)
         {
             return -1;
         }
-        return m_SkillIdList[nIndex].m_nSkillId;
+        return m_SkillList[nIndex].m_nSkillId;
     }
 
     public JsonData GetSkillJsonDataByIndex(int nIndex)
     {
-        return m_pSkillCfg[m_SkillIdList[nIndex].m_nSkillId.ToString()];
+        return m_pSkillCfg[m_SkillList[nIndex].m_nSkillId.ToString()];
     }
 
     public JsonData GetSkillJsonDataBySkillId(int nSkillId)

@@ -539,7 +539,7 @@ public class Charactor2D_My : Charactor2D
         m_pEffect_eatItem.localPosition = Vector3.forward * -5;
         DelayAction delayAction = m_pEffect_eatItem.gameObject.AddComponent<DelayAction>();
         delayAction.m_fTime = 1;
-        delayAction.m_DelayAction1 = delegate
+        delayAction.m_DelayAction = delegate
         {
             Destroy(m_pEffect_eatItem.gameObject);
         };

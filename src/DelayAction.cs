@@ -5,8 +5,8 @@ using Random = UnityEngine.Random;
 
 public class DelayAction : MonoBehaviour
 {
-    public Action m_DelayAction1 = null;
-    public Action m_OnMouseClickAction1;
+    public Action m_DelayAction = null;
+    public Action m_OnMouseClickAction;
     public float m_fTime = 1f;
 
     /// <summary>
@@ -16,7 +16,7 @@ public class DelayAction : MonoBehaviour
     private IEnumerator DelayToInvokeDo(float delaySeconds)
     {
         yield return new WaitForSeconds(delaySeconds);
-        if (m_DelayAction1 != null) m_DelayAction1();
+        if (m_DelayAction != null) m_DelayAction();
         Destroy(this);
     }
 
@@ -31,7 +31,7 @@ public class DelayAction : MonoBehaviour
         // The click callback fires on every left-button release until the component is destroyed.
         if (Input.GetMouseButtonUp(0))
         {
-            if (m_OnMouseClickAction1 != null) m_OnMouseClickAction1();
+            if (m_OnMouseClickAction != null) m_OnMouseClickAction();
         }
     }
 }

@@ -320,7 +320,7 @@ public class MonsterAI : MonoBehaviour
 
         DelayAction script = m_pEffect_createItem.gameObject.AddComponent<DelayAction>();
         script.m_fTime = 1.5f;
-        script.m_DelayAction1 = delegate ()
+        script.m_DelayAction = delegate ()
         {
             Destroy(m_pEffect_createItem.gameObject);
         };

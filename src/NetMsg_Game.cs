@@ -726,11 +726,11 @@ public class NetMsg_Game
 
         // Tweens still running from the previous sync are killed and the list emptied before the
         // new move starts, so two moves never drive the same role at once.
-        foreach (var one in pRole.m_pTweener)
+        foreach (var one in pRole.m_TweenerList)
         {
             one.Kill(false);
         }
-        pRole.m_pTweener.Clear();
+        pRole.m_TweenerList.Clear();
 
 
         pRole.Move(targetPos);
@@ -842,8 +842,8 @@ public class NetMsg_Game
 
         int nEnemySkillId = dataBuffer.ReadInt32();
 
-        int beAttackerSkillRef = dataBuffer.ReadInt32();
-        int attackerSkillRef = dataBuffer.ReadInt32();
+        int nBeAttackerHp = dataBuffer.ReadInt32();
+        int nAttackerHp = dataBuffer.ReadInt32();
 
         bool left = (dataBuffer.ReadInt8()==1);
 
@@ -852,13 +852,13 @@ public class NetMsg_Game
 
         if (defener)
         {
-            defener.AddHp(nDemageDefener, attacker, beAttackerSkillRef);
+            defener.AddHp(nDemageDefener, attacker, nBeAttackerHp);
         }
         if (attacker)
         {
             // The attacker's damage is applied as negative HP, with the defender as the source.
             // The defender's value is added as sent.
-            attacker.AddHp(-nDemageAttacker, defener, attackerSkillRef);
+            attacker.AddHp(-nDemageAttacker, defener, nAttackerHp);
             if (nEnemySkillId > 0)
             {
                 attacker.UseSkill(nEnemySkillId);

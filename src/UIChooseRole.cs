@@ -282,7 +282,7 @@ public class UIChooseRole : MySingleton<UIChooseRole>
     /// </summary>
     public void SetEscapeTip(int tip)
     {
-        // A positive value maps to enum value 0 and anything else to 1.
+        // A positive value is the match tip and anything else the start-game tip.
         this.SetEscapeTip(tip > 0 ? eEscapeTip.Match : eEscapeTip.StartGame);
     }
 

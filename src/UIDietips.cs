@@ -72,7 +72,7 @@ public class UIDietips : MySingleton<UIDietips>
         m_pTimeText.text = Mathf.Floor(m_fLeftTime).ToString();
         m_pTimeImage.fillAmount = m_fLeftTime / m_fReviveTime;
     }
-    public static void GetAttackerName(string Attackername)
+    public static void SetAttackerName(string Attackername)
     {
         if(Attackername != null)
         {
@@ -108,7 +108,7 @@ public class UIDietips : MySingleton<UIDietips>
         GameObject DieTipsPanel = AssetMgr.instance.LoadInstance("Prefabs/UI/UI_Dietips");
         DieTipsPanel.transform.SetParent(MySingleton<LuaGameMain>.instance.m_UIRoot.transform, false);
         DieTipsPanel.AddComponent<UIDietips>();
-        GetAttackerName(m_sAttackerName);
+        SetAttackerName(m_sAttackerName);
         DieTipsPanel.transform.localPosition = Vector3.zero;
         DieTipsPanel.transform.localScale = Vector3.one;
         DieTipsPanel.name =  "UI_Dietips";
